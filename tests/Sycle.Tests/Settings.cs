@@ -1,0 +1,30 @@
+using System.IO;
+using System.Reflection;
+
+namespace Ixtezo.Sycle.Tests
+{
+	/// <summary>
+	/// Starts the settings over as a new process would see them: the settings file is removed and
+	/// every settings singleton is dropped, so that the next use reads the file again.
+	/// </summary>
+	static class Settings
+	{
+		internal static void Reset(bool keepFile = false)
+		{
+			if (!keepFile)
+			{
+				File.Delete(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Sycle.Configuration.xml"));
+			}
+			foreach (var type in typeof(Configuration).Assembly.GetTypes())
+			{
+				foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
+				{
+					if (field.FieldType == type && !field.IsInitOnly && !field.IsLiteral)
+					{
+						field.SetValue(null, null);
+					}
+				}
+			}
+		}
+	}
+}
