@@ -134,7 +134,7 @@ namespace Ixtezo.Sycle
 		{
 			ProgressDataPoint currentPoint = ReadTrackPointNode(trkPoint);
 
-            double d = PositionHelper.DistanceInMeters(new PositionHelper.PositionF(previousPoint.Latitude, previousPoint.Longitude), new PositionHelper.PositionF(currentPoint.Latitude, currentPoint.Longitude));
+            double d = PositionHelper.DistanceInMeters(PositionHelper.FromSemiCircleToDegrees(previousPoint.Latitude, previousPoint.Longitude), PositionHelper.FromSemiCircleToDegrees(currentPoint.Latitude, currentPoint.Longitude));
 
 			double s = d / (currentPoint.Time - previousPoint.Time).TotalSeconds;
 			// Leaves speed at zero when the point has not moved, even if both points share a
@@ -341,12 +341,10 @@ namespace Ixtezo.Sycle
 
 				currentPoint = trackPoint;
 
-				// Both points get DateTime.Now within microseconds of each other, so the record
-				// time is roughly now plus one second, not spaced along the track.
-				dateTime = trackPoint.Time.AddSeconds(1);
+				dateTime = dateTime.AddSeconds(1);
 				fitFileData.AddRecord(dateTime, new PositionHelper.Position(trackPoint.Latitude, trackPoint.Longitude), (float)distance, trackPoint.Speed, trackPoint.Cadence, trackPoint.HeartRate, trackPoint.Power, trackPoint.Altitude);
 			}
-			DateTime endTime = trackPoint.Time;
+			DateTime endTime = dateTime;
 
 			fitFileData.SaveActivity(fitFile, startTime, endTime);
 		}
@@ -368,7 +366,7 @@ namespace Ixtezo.Sycle
 		{
 			ProgressDataPoint currentPoint = ReadKmlData(kmlData);
 
-			double d = PositionHelper.DistanceInMeters(new PositionHelper.PositionF(previousPoint.Latitude, previousPoint.Longitude), new PositionHelper.PositionF(currentPoint.Latitude, currentPoint.Longitude));
+			double d = PositionHelper.DistanceInMeters(PositionHelper.FromSemiCircleToDegrees(previousPoint.Latitude, previousPoint.Longitude), PositionHelper.FromSemiCircleToDegrees(currentPoint.Latitude, currentPoint.Longitude));
 
 			// Time deltas here are near zero, so any non-zero distance gives a very large or
 			// infinite speed.

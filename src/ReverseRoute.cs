@@ -234,7 +234,7 @@ namespace Ixtezo.Sycle
       this.MinimizeBox = false;
       this.Name = "ReverseRoute";
       this.ShowInTaskbar = false;
-      this.Text = "Convert GPX to FIT";
+      this.Text = "Reverse Route";
       this.ResumeLayout(false);
       this.PerformLayout();
     }
