@@ -423,7 +423,7 @@ namespace Ixtezo.Sycle
             {
                 // Pixels per second times elapsed seconds. A 900 px plan of 1800 s puts 600 s at x
                 // = 300.
-                x = (mTotalIntervalWidth / mTotalTime) * sycleData.mElapsedTime;
+                x = (float)((mTotalIntervalWidth / mTotalTime) * sycleData.mElapsedTime);
             }
 
             if (mTrainingType == TrainingType.HeartRateInterval)
