@@ -9,6 +9,7 @@ using Newtonsoft.Json.Linq;
 using Strava.NET.Api;
 using Strava.NET.Client;
 using Strava.NET.Model;
+using Ixtezo.Components.SycleLib;
 using Xunit;
 using ApiConfiguration = Strava.NET.Client.Configuration;
 
@@ -45,10 +46,10 @@ namespace Ixtezo.Sycle.Tests
 		}
 
 		// As Form1.UploadFile: upload, then poll until the activity is ready.
-		static Upload Upload(string text, string dataType)
+		static Upload Upload(string text, string dataType, string name = "Hill", string trainer = "0")
 		{
 			var uploadApi = new UploadsApi();
-			var upload = uploadApi.CreateUpload(new MemoryStream(Encoding.UTF8.GetBytes(text)), "Hill", "", "0", "0", dataType, "virtualride", "12345");
+			var upload = uploadApi.CreateUpload(new MemoryStream(Encoding.GetEncoding(28591).GetBytes(text)), name, "", trainer, "0", dataType, "virtualride", "12345");
 			for (int tries = 0; tries < 15 && upload.Status != Ready && !upload.Status.Contains("error"); tries++)
 			{
 				upload = uploadApi.GetUploadById(upload.Id);
@@ -57,35 +58,49 @@ namespace Ixtezo.Sycle.Tests
 		}
 
 		[Fact]
-		public void UploadedGpxIsListedAfterAnEpochWithItsStreams()
+		public void DownloadedActivitiesAreSavedAsFitFilesOfTheUploadedPoints()
 		{
+			Settings.Reset();
+			string store = Path.Combine(mFolder, "Rides");
+			var xml = new System.Xml.XmlDocument();
+			xml.Load(Configuration.FileName);
+			xml.FirstChild.AppendChild(xml.CreateElement("Folders")).AppendChild(xml.CreateElement("RideStore")).InnerText = store;
+			xml.Save(Configuration.FileName);
 			ApiConfiguration.ApiKey.Add("access_token", "token");
+
 			Assert.Equal(Ready, Upload(Gpx, "gpx").Status);
+			var fit = new FitFileData();
+			DateTime start = new DateTime(2021, 4, 5, 6, 0, 0, DateTimeKind.Utc);
+			fit.AddRecord(start, new PositionHelper.Position(PositionHelper.FromDegreesToSemiCircle(59.3), PositionHelper.FromDegreesToSemiCircle(18.05)), 0, 5, 90, 130, 250, 20);
+			fit.AddRecord(start.AddSeconds(2), new PositionHelper.Position(PositionHelper.FromDegreesToSemiCircle(59.3001), PositionHelper.FromDegreesToSemiCircle(18.05)), 11.1f, 5.5f, 91, 131, 251, 21);
+			string fitFile = Path.Combine(mFolder, "ride.fit");
+			Directory.CreateDirectory(mFolder);
+			fit.SaveActivity(fitFile, start, start.AddSeconds(2));
+			Assert.Equal(Ready, Upload(File.ReadAllText(fitFile, Encoding.GetEncoding(28591)), "fit", "Trainer ride", "1").Status);
 
 			// As StravaDownloadProgress.Download: the activities after the last epoch, 10 a page.
-			int start = (int)new DateTimeOffset(2021, 3, 2, 17, 0, 0, TimeSpan.Zero).ToUnixTimeSeconds();
-			var api = new ActivitiesApi();
-			string data = api.GetLoggedInAthleteActivitiesEx(null, start - 1, null, 10);
-			Assert.StartsWith("[{\"resource_state\"", data);
-			var activity = (JObject)JArray.Parse(data).Single();
-			Assert.Equal("Hill", (string)activity["name"]);
-			Assert.Equal("VirtualRide", (string)activity["type"]);
-			Assert.Contains("\"start_date\":\"2021-03-02T17:00:00Z\"", data);
-			Assert.False((bool)activity["trainer"]);
-			Assert.Equal(33.4, (double)activity["distance"], 0);
-			Assert.Equal("[]", api.GetLoggedInAthleteActivitiesEx(null, start, null, 10));
+			int after = (int)new DateTimeOffset(2021, 3, 2, 17, 0, 0, TimeSpan.Zero).ToUnixTimeSeconds() - 1;
+			string data = new ActivitiesApi().GetLoggedInAthleteActivitiesEx(null, after, null, 10);
+			var saved = new List<string>();
+			foreach (var element in JArray.Parse(data))
+			{
+				var activity = new Activity(element.ToString(Newtonsoft.Json.Formatting.None));
+				Assert.True(activity.Ride);
+				activity.GetDetails();
+				saved.Add(activity.SaveFile());
+			}
+			Assert.Equal(new[] { "2021-03-02 - Hill.fit", "2021-04-05 - Trainer ride.fit" }, saved);
 
-			var types = new List<string> { "time", "latlng", "distance", "velocity_smooth", "cadence", "heartrate", "watts", "altitude" };
-			StreamSet streams = new StreamsApi((ApiClient)null).GetActivityStreams((long)activity["id"], types, true);
-			Assert.Equal(new int?[] { 0, 1, 3 }, streams.Time.Data);
-			Assert.Equal(59.3001f, streams.Latlng.Data[1][0]);
-			Assert.Equal(18.05f, streams.Latlng.Data[1][1]);
-			Assert.Equal(new float?[] { 0, 11.1f, 33.4f }, streams.Distance.Data.Select(d => (float?)Math.Round(d.Value, 1)));
-			Assert.Equal(11.1f, streams.VelocitySmooth.Data[2].Value, 1);
-			Assert.Equal(new float?[] { 10, 11, 12 }, streams.Altitude.Data);
-			Assert.Equal(new int?[] { 120, 121, 122 }, streams.Heartrate.Data);
-			Assert.Equal(new int?[] { 80, 81, 82 }, streams.Cadence.Data);
-			Assert.Equal(new int?[] { 200, 210, 220 }, streams.Watts.Data);
+			var gpxPoints = FitFileDataReader.ProcessFile(Path.Combine(store, "RealRides", "2021", "03 Mar", saved[0]));
+			Assert.Equal(new[] { 120, 121, 122 }, gpxPoints.Select(p => (int)p.HeartRate));
+			Assert.Equal(new[] { 200, 210, 220 }, gpxPoints.Select(p => (int)p.Power));
+			Assert.Equal(59.3003, PositionHelper.FromSemiCircleToDegrees(gpxPoints[2].Latitude), 4);
+			var fitPoints = FitFileDataReader.ProcessFile(Path.Combine(store, "TrainerRides", "2021", "04 Apr", saved[1]));
+			Assert.Equal(new[] { 90, 91 }, fitPoints.Select(p => (int)p.Cadence));
+			Assert.Equal(21, fitPoints[1].Altitude, 1);
+			Assert.Equal(11.1, fitPoints[1].Distance, 1);
+			// The last download time is the end of the last ride saved.
+			Assert.Equal(new DateTimeOffset(start.AddSeconds(2)).ToUnixTimeSeconds(), StravaConfiguration.GetConfiguration().LastEpoch.TotalSeconds);
 		}
 
 		[Fact]
