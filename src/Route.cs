@@ -11,8 +11,8 @@ namespace Ixtezo.Sycle
   class Route
   {
     /// <summary>
-    /// Statistics are taken once here from the whole file; ChangeRoute rebuilds the segments but
-    /// not these statistics.
+    /// Segments and statistics are taken here from the whole file; ChangeRoute rebuilds both for
+    /// the trimmed ride.
     /// </summary>
     public Route(string fileName)
     {
@@ -465,9 +465,9 @@ namespace Ixtezo.Sycle
 
       List<GMap.NET.PointLatLng> points = new List<GMap.NET.PointLatLng>();
       List<ProgressDataPoint> ridePoints = new List<ProgressDataPoint>();
-      // Distances are rebased so the trimmed ride starts at 0. The end point itself is left out.
+      // Distances are rebased so the trimmed ride starts at 0. The end point is kept.
       float offset = this.mReferenceDataPoints[start].Distance;
-      for (i = start; i < end; i++)
+      for (i = start; i <= end; i++)
       {
         points.Add(
           new GMap.NET.PointLatLng(
@@ -481,6 +481,7 @@ namespace Ixtezo.Sycle
       this.mRideDataPoints = new ProgressDataPoints(ridePoints.ToArray());
       this.GenerateGradeSegments();
       this.ApplySpline();
+      this.CalculateRideStatistics();
       return points;
     }
 
