@@ -1,16 +1,17 @@
 using System;
-using System.Runtime.InteropServices;
+using System.Reflection;
 using Xunit;
 
 namespace Ixtezo.Sycle.Tests
 {
 	public class StravaSettingsAndSplineTests
 	{
-		[DllImport("Ixtezo.Sycle.Kiki.dll", CharSet = CharSet.Auto, SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-		static extern void SetSplineData(double[] x, double[] y, int length, bool cubic);
+		// Route's own declarations of the native spline.
+		static void SetSplineData(double[] x, double[] y, int length, bool cubic) =>
+			typeof(Route).GetMethod("SetSplineData", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { x, y, length, cubic });
 
-		[DllImport("Ixtezo.Sycle.Kiki.dll", CharSet = CharSet.Auto, SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-		static extern double GetSplineAt(double x);
+		static double GetSplineAt(double x) =>
+			(double)typeof(Route).GetMethod("GetSplineAt", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { x });
 
 		[Fact]
 		public void CubicSplineGoesThroughItsPointsAndIsSmoothBetween()

@@ -1,0 +1,100 @@
+using System;
+using System.IO;
+using System.Linq;
+using Ixtezo.Components.SycleLib;
+using Xunit;
+
+namespace Ixtezo.Sycle.Tests
+{
+	public class RouteTests : IDisposable
+	{
+		readonly string mFile = Path.Combine(Path.GetTempPath(), "SycleRoute" + Guid.NewGuid().ToString("N") + ".fit");
+
+		/// <summary>
+		/// A FIT ride of 161 points, 10 m and 1 s apart, heading north from 100 m altitude: 900 m up at
+		/// 6 % (cadence 80, heart rate 150, 250 W), then 700 m down at -4 % (100, 130, 100 W).
+		/// </summary>
+		public RouteTests()
+		{
+			Settings.Reset();
+			DateTime t0 = new DateTime(2021, 5, 1, 10, 0, 0, DateTimeKind.Utc);
+			FitFileData data = new FitFileData();
+			for (int i = 0; i <= 160; i++)
+			{
+				bool climb = i <= 90;
+				data.AddRecord(t0.AddSeconds(i), new PositionHelper.Position(PositionHelper.FromDegreesToSemiCircle(52 + i * 10 / 111195.0), PositionHelper.FromDegreesToSemiCircle(5)),
+					10 * i, 10, (byte)(climb ? 80 : 100), (byte)(climb ? 150 : 130), (ushort)(climb ? 250 : 100), 100 + 0.6f * Math.Min(i, 90) - 0.4f * Math.Max(i - 90, 0));
+			}
+			data.SaveActivity(mFile, t0, t0.AddSeconds(160));
+		}
+
+		public void Dispose()
+		{
+			File.Delete(mFile);
+		}
+
+		static float[] Grades(Route route) => route.mGradeSegments.AsReadOnly().Select(s => s.Grade).ToArray();
+
+		/// <summary>
+		/// Segments close at the first point past each 300 m (310, 610, ...); the spline goes through
+		/// their grades at 0, 300, 600 ... m, and 20 m pieces cover the whole ride.
+		/// </summary>
+		[Fact]
+		public void RouteOfAClimbAndADescent()
+		{
+			Route route = new Route(mFile);
+			float[] grades = Grades(route);
+
+			Assert.Equal(1600, route.TotalDistance);
+			Assert.Equal(80, grades.Length);
+			Assert.All(route.mGradeSegments.AsReadOnly(), s => Assert.Equal(20, s.Distance));
+			Assert.Equal(new[] { 6, 6, 5.667f, -4, -4 }, new[] { 0, 15, 30, 45, 60 }.Select(i => (float)Math.Round(grades[i], 3)));
+
+			Route.RideStatistics stats = route.RideStats;
+			Assert.Equal(1600, stats.mDistance);
+			Assert.Equal(grades.Where(g => g > 0).Sum(g => g * 20 / 100), stats.mTotalClimb, 3);
+			Assert.InRange(stats.mTotalClimb, 40, 54);
+			Assert.Equal(TimeSpan.FromSeconds(160), stats.mRideTime);
+			// Sums over the ride time in seconds: 91 points on the climb, 70 on the descent.
+			Assert.Equal(new[] { (91 * 80 + 70 * 100) / 160f, 100, (91 * 150 + 70 * 130) / 160f, 150, (91 * 250 + 70 * 100) / 160f, 250 },
+				new[] { stats.mCadenceAvg, stats.mCadenceMax, stats.mHeartRateAvg, stats.mHeartRateMax, stats.mPowerAvg, stats.mPowerMax });
+			Assert.Equal(new[] { grades.Min(), grades.Max() }, new[] { stats.mGradeMin, stats.mGradeMax });
+		}
+
+		/// <summary>
+		/// As the map gives them: the ride between two of the recorded points, then back to the whole.
+		/// </summary>
+		[Fact]
+		public void ChangeRouteTrimsTheRideAndResets()
+		{
+			Route route = new Route(mFile);
+			ProgressDataPoint start = route.mReferenceDataPoints[31], end = route.mReferenceDataPoints[131];
+
+			var points = route.ChangeRoute(RouteChangeType.RouteStart, new RoutePosition { mDataPoint = start }, new RoutePosition { mDataPoint = end });
+			Assert.Equal(101, points.Count);
+			Assert.Equal(PositionHelper.FromSemiCircleToDegrees(end.Latitude), points[100].Lat);
+			Assert.Equal(new[] { 0f, 1000 }, new[] { route.mRideDataPoints[0].Distance, route.mRideDataPoints[100].Distance });
+			Assert.Equal(1000, route.TotalDistance);
+			Assert.Equal(1000, route.mGradeSegments.AsReadOnly().Sum(s => s.Distance), 3);
+			// 310-610 m climbs, 610-910 m reaches the top at 900 m, 910-1210 m descends.
+			Assert.Equal(new[] { 6, 5.333f }, new[] { 0, 15 }.Select(i => (float)Math.Round(Grades(route)[i], 3)));
+			Assert.Equal(1000, route.RideStats.mDistance);
+			Assert.Equal(TimeSpan.FromSeconds(100), route.RideStats.mRideTime);
+
+			points = route.ChangeRoute(RouteChangeType.RouteReset, null, null);
+			Assert.Equal(161, points.Count);
+			Assert.Equal(161, route.mRideDataPoints.Count);
+			Assert.Equal(1600, route.TotalDistance);
+			Assert.Equal(1600, route.RideStats.mDistance);
+		}
+
+		[Fact]
+		public void GradesOutsideTheConfiguredLimitsAreReplaced()
+		{
+			UserConfiguration.GetConfiguration().mMaximumGrade = 5;
+			float[] grades = Grades(new Route(mFile));
+			Assert.All(new[] { 0, 15, 30 }, i => Assert.InRange(grades[i], -20, 5));
+			Assert.Equal(-4, grades[45], 3);
+		}
+	}
+}
