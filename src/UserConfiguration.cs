@@ -134,6 +134,14 @@ namespace Ixtezo.Sycle
                 if (node != null) {
                     mWheelCircumference = float.Parse(node.InnerText);
                 }
+                node = user.SelectSingleNode("MinimumGrade");
+                if (node != null) {
+                    mMinimumGrade = float.Parse(node.InnerText);
+                }
+                node = user.SelectSingleNode("MaximumGrade");
+                if (node != null) {
+                    mMaximumGrade = float.Parse(node.InnerText);
+                }
             }
             catch (XmlException) {
                 mValidAtCreation = false;
@@ -186,6 +194,12 @@ namespace Ixtezo.Sycle
             element = xmlDoc.CreateElement("WheelCircumference");
             user.AppendChild(element);
             element.InnerText = mWheelCircumference.ToString("0.00");
+            element = xmlDoc.CreateElement("MinimumGrade");
+            user.AppendChild(element);
+            element.InnerText = mMinimumGrade.ToString("0.00");
+            element = xmlDoc.CreateElement("MaximumGrade");
+            user.AppendChild(element);
+            element.InnerText = mMaximumGrade.ToString("0.00");
 
             xmlDoc.Save(Configuration.FileName);
         }
