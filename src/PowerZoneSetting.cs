@@ -15,7 +15,7 @@ namespace Ixtezo.Sycle
 
 		internal void SetZone(ZoneDefinition zone1, ZoneDefinition zone2, bool power)
 		{
-			mText.Text = zone1.mZone.ToString();
+			mText.Text = zone2.mZone.ToString();
 			mPercent.Value = (decimal)zone1.mMaximumPercent;
 			// The last zone, passed as the same object twice, uses its own color, while a range
 			// shows the color of zone2.
