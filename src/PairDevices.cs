@@ -114,9 +114,9 @@ namespace Ixtezo.Sycle
         //===============================
         protected override void OnClosing(CancelEventArgs e)
         {
-            // Closing also runs CloseAnt. Each step there checks for null, so calling it again
-            // after OK or Cancel does nothing.
-            CloseAnt();
+            // Closing also stops the scan and runs CloseAnt, as Cancel does (Mono closes a dialog before
+            // the OK or Cancel click handler runs). Each step checks its state, so running it again does nothing.
+            OnCancel(this, e);
 
             base.OnClosing(e);
         }
@@ -419,7 +419,7 @@ namespace Ixtezo.Sycle
                 foreach (DeviceScanDetails deviceDetails in mDeviceDetails)
                 {
                     // Simulated sensors replay their test data instead of scanning.
-                    deviceDetails.ProcessTestData();
+                    deviceDetails?.ProcessTestData();
                 }
             }
             else
@@ -438,7 +438,7 @@ namespace Ixtezo.Sycle
             // wait on mStopped know the channels are closed.
             foreach (DeviceScanDetails deviceDetails in mDeviceDetails)
             {
-                deviceDetails.Close();
+                deviceDetails?.Close();
             }
 
             // Callers block on this event before CloseAnt drops the sensors and shuts the device.
@@ -534,14 +534,15 @@ namespace Ixtezo.Sycle
         //===============================
         private void SetAntDetails(string details)
         {
-            if (this.InvokeRequired)
+            if (mAntDeviceDetails.InvokeRequired)
             {
                 SetAntDetailsDelegate d = new SetAntDetailsDelegate(SetAntDetails);
-                this.Invoke(d, new object[] { details });
+                mAntDeviceDetails.Invoke(d, new object[] { details });
             }
             else
             {
-                mAntDeviceDetails.Text = details;
+                // Built from the fields here: the reply threads may reach the UI thread in any order.
+                mAntDeviceDetails.Text = mAntVersion + "\r\n" + mSerialNumber + "\r\n" + mCapabilities;
             }
         }
 

@@ -1,0 +1,161 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Ixtezo.Sycle.Tests
+{
+    /// <summary>
+    /// The Pair dialog against the ANT stick stand-in (stubs/ANT_Managed_Library), driven through its
+    /// buttons while it is shown as a dialog.
+    /// </summary>
+    public class PairingTests : IDisposable
+    {
+        public PairingTests()
+        {
+            Settings.Reset();
+            PairDevices.ReadPairingData();
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("ANT_STANDIN_STICKS", null);
+            Environment.SetEnvironmentVariable("ANT_STANDIN_SENSORS", null);
+            Utils.Simulation = false;
+        }
+
+        [Fact]
+        public void FindsTheStickAndAllThreeSensorsAndOkSavesThePairing()
+        {
+            ShowDialog(form =>
+            {
+                Assert.True(WaitFor(() => Text(form, "mStatus").Count(c => c == '!') == 3 && Text(form, "mHrmLbl") != "0 BPM"
+                    && Text(form, "mPowerLbl") != "0 Watts" && Text(form, "mCadenceLbl") != "0 RPM"));
+                Assert.Equal("Cadence Sensor: Found @ 0x2B17/0x01!\r\nHeart Rate Monitor: Found @ 0x0F3E/0x01!\r\n"
+                    + "Fitness Equipment: Found @ 0x1C2D/0x05!", Text(form, "mStatus"));
+                Assert.Equal("Ant Version: SIMUSB1.00\r\nSerial Number: 3870000\r\nMax Channels: 8\r\nMax Networks: 3\r\n", Text(form, "mAntDeviceDetails"));
+                Assert.Equal("200 Watts", Text(form, "mPowerLbl"));
+                Assert.Equal("90 RPM", Text(form, "mCadenceLbl"));
+                Assert.InRange(double.Parse(Text(form, "mSpeedLbl").Split(' ')[0]), 10, 40);
+                Click(form, "mOkBtn");
+            });
+
+            PairDevices.mCadencePairingInfo = PairDevices.mHrmPairingInfo = PairDevices.mFitnessEquipPairingInfo = null;
+            Assert.True(PairDevices.ReadPairingData());
+            Assert.Equal(0x2B17, PairDevices.mCadencePairingInfo.DeviceNumber);
+            Assert.Equal(1, PairDevices.mCadencePairingInfo.TransmissionType);
+            Assert.Equal(0x0F3E, PairDevices.mHrmPairingInfo.DeviceNumber);
+            Assert.Equal(1, PairDevices.mHrmPairingInfo.TransmissionType);
+            Assert.Equal(0x1C2D, PairDevices.mFitnessEquipPairingInfo.DeviceNumber);
+            Assert.Equal(5, PairDevices.mFitnessEquipPairingInfo.TransmissionType);
+        }
+
+        [Fact]
+        public void SimulationPairsTheCadenceSensorOfTheTestDataFile()
+        {
+            Utils.Simulation = true;
+            ShowDialog(form =>
+            {
+                // The file's event time and revolution count both roll over within its first pages.
+                var cadences = new List<string>();
+                WaitFor(() => { cadences.Add(Text(form, "mCadenceLbl")); return false; }, 2500);
+                Assert.StartsWith("Cadence Sensor: Found @ 0x1234/0x01!", Text(form, "mStatus"));
+                Assert.Contains(cadences, c => c != "0 RPM");
+                Assert.All(cadences.Where(c => c != "0 RPM"), c => Assert.InRange(double.Parse(c.Split(' ')[0]), 80, 96));
+                Click(form, "mOkBtn");
+            });
+
+            Assert.False(PairDevices.ReadPairingData());
+            Assert.Equal(4660, PairDevices.mCadencePairingInfo.DeviceNumber);
+            Assert.Equal(1, PairDevices.mCadencePairingInfo.TransmissionType);
+        }
+
+        [Fact]
+        public void WithoutAStickTheDialogSaysNoDeviceWasFound()
+        {
+            Environment.SetEnvironmentVariable("ANT_STANDIN_STICKS", "0");
+            ShowDialog(form =>
+            {
+                Assert.StartsWith("No ANT+ devices found.", Text(form, "mStatus"));
+                Click(form, "mCancelBtn");
+            });
+        }
+
+        [Fact]
+        public void ASensorOutOfRangeIsNotFoundAndCancelSavesNothing()
+        {
+            Environment.SetEnvironmentVariable("ANT_STANDIN_SENSORS", "trainer,hrm");
+            ShowDialog(form =>
+            {
+                Assert.True(WaitFor(() => Text(form, "mStatus").Count(c => c == '!') == 2));
+                WaitFor(() => false, 1000);
+                Assert.StartsWith("Cadence Sensor: \r\nHeart Rate Monitor: Found", Text(form, "mStatus"));
+                Click(form, "mCancelBtn");
+            });
+
+            Assert.False(PairDevices.ReadPairingData());
+            Assert.Equal(0, PairDevices.mHrmPairingInfo.DeviceNumber);
+            Assert.Equal(0, PairDevices.mFitnessEquipPairingInfo.DeviceNumber);
+        }
+
+        /// <summary>
+        /// Shows a new Pair dialog and runs script once it is shown; the script ends with a button click.
+        /// </summary>
+        static void ShowDialog(Action<Form> script)
+        {
+            using (var form = new PairDevices())
+            {
+                Exception failure = null;
+                form.Shown += (sender, e) =>
+                {
+                    try
+                    {
+                        script(form);
+                    }
+                    catch (Exception exception)
+                    {
+                        failure = exception;
+                        form.Close();
+                    }
+                };
+                form.ShowDialog();
+                if (failure != null)
+                {
+                    ExceptionDispatchInfo.Capture(failure).Throw();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Handles the dialog's messages until condition holds or milliseconds have passed.
+        /// </summary>
+        static bool WaitFor(Func<bool> condition, int milliseconds = 10000)
+        {
+            var watch = Stopwatch.StartNew();
+            while (watch.ElapsedMilliseconds < milliseconds)
+            {
+                Application.DoEvents();
+                if (condition())
+                {
+                    return true;
+                }
+                Thread.Sleep(10);
+            }
+            return false;
+        }
+
+        static string Text(Form form, string control)
+        {
+            return form.Controls.Find(control, true)[0].Text;
+        }
+
+        static void Click(Form form, string button)
+        {
+            ((Button)form.Controls.Find(button, true)[0]).PerformClick();
+        }
+    }
+}
