@@ -39,9 +39,6 @@ namespace Ixtezo.Sycle
 
         public GradeDisplay()
         {
-            // This call is required by the Windows Form Designer.
-            this.InitializeComponent();
-
             this.mMenu = new ContextMenu();
             this.mMenu.MenuItems.Add("Edit", new System.EventHandler(this.OnEdit));
             this.mMenu.MenuItems.Add("Delete", new System.EventHandler(this.OnDelete));
@@ -54,6 +51,10 @@ namespace Ixtezo.Sycle
             this.mTotalDistance = 0;
 
             this.mGrade = new List<PointF>();
+
+            // This call is required by the Windows Form Designer. It comes last, because its
+            // ResumeLayout may autoscale the control, and the size handler reads the lists above.
+            this.InitializeComponent();
         }
 
 		protected override void OnSizeChanged(System.EventArgs e)

@@ -65,8 +65,6 @@ namespace Ixtezo.Sycle
 
         public IntervalDisplay()
         {
-            InitializeComponent();
-
             // create our context menu
             mMenu = new ContextMenu();
             // Edit must stay the first item and Delete the second, because the popup handler
@@ -84,6 +82,10 @@ namespace Ixtezo.Sycle
 
             mLowerHeartRatePoints = new List<PointF>();
             mUpperHeartRatePoints = new List<PointF>();
+
+            // Last, because its ResumeLayout may autoscale the control, and the size handler
+            // reads the lists above.
+            InitializeComponent();
         }
 
 		internal override void SetPlotScaling ()
