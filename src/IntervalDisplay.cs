@@ -551,9 +551,10 @@ namespace Ixtezo.Sycle
             string powerLowPercent = node.Attributes["PowerLow"].Value;
             string powerHighPercent = node.Attributes["PowerHigh"].Value;
 
-            // Fraction to percent, truncated: 0.755 becomes 75.
-            ushort lowPercent = (ushort)(double.Parse(powerLowPercent) * 100);
-            ushort highPercent = (ushort)(double.Parse(powerHighPercent) * 100);
+            // Fraction to percent, truncated: 0.755 becomes 75. Decimal keeps 1.15 at 115, where
+            // double arithmetic gives 114.99... and so 114.
+            ushort lowPercent = (ushort)(decimal.Parse(powerLowPercent) * 100);
+            ushort highPercent = (ushort)(decimal.Parse(powerHighPercent) * 100);
 
             if (highPercent < lowPercent)
             {
@@ -581,7 +582,7 @@ namespace Ixtezo.Sycle
             string time = node.Attributes["Duration"].Value;
             string powerPercent = node.Attributes["Power"].Value;
 
-            IntervalSegment interval = IntervalSegment.Create((ushort)(double.Parse(powerPercent) * 100), ushort.Parse(time));
+            IntervalSegment interval = IntervalSegment.Create((ushort)(decimal.Parse(powerPercent) * 100), ushort.Parse(time));
             AddInterval(interval);
         }
 
@@ -600,11 +601,11 @@ namespace Ixtezo.Sycle
             for (int i = 0; i < repeat; i++)
             {
                 // do the on interval
-                IntervalSegment interval = IntervalSegment.Create((ushort)(double.Parse(onPower) * 100), ushort.Parse(onTime));
+                IntervalSegment interval = IntervalSegment.Create((ushort)(decimal.Parse(onPower) * 100), ushort.Parse(onTime));
                 AddInterval(interval);
 
                 // do the off interval
-                interval = IntervalSegment.Create((ushort)(double.Parse(offPower) * 100), ushort.Parse(offTime));
+                interval = IntervalSegment.Create((ushort)(decimal.Parse(offPower) * 100), ushort.Parse(offTime));
                 AddInterval(interval);
             }
         }
