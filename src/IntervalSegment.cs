@@ -138,7 +138,8 @@ namespace Ixtezo.Sycle
                             heartConfig.GetZoneRange(start, out begin, out end);
                         }
 
-                        if (end > this.mPercentEnd)
+                        // The open top zone has no upper bound (0), so it runs to the ramp's end.
+                        if (end > this.mPercentEnd || end < start)
                         {
                             end = this.mPercentEnd;
                         }
@@ -180,8 +181,9 @@ namespace Ixtezo.Sycle
                         curTime += subTime;
                         this.mSubIntervals.Add(IntervalSegment.Create(begin, start, subTime));
 
-                        // The next zone down starts one percent below this zone's lower bound.
-                        start = (ushort)(begin - 1);
+                        // The next zone down starts one percent below this zone's lower bound; a
+                        // ramp down to 0 ends here.
+                        start = begin > 0 ? (ushort)(begin - 1) : begin;
                     }
                 }
 
