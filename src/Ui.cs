@@ -38,7 +38,7 @@ namespace Ixtezo.Sycle
 		public static Brush mCursorBrush = new SolidBrush(Color.FromArgb(96, Color.White));
 		public static Brush mCountDownBrush = new SolidBrush(Color.FromArgb(160, Color.Black));
 		public static Brush mCountDownNumberBrush = new SolidBrush(Color.White);
-		public static Brush mTimeBrush = new SolidBrush(Color.White);
+		public static Brush mTimeBrush = new SolidBrush(Color.FromArgb(96, Color.White));
 		public static Brush mHighlightBrush = new SolidBrush(Color.FromArgb(96, Color.Yellow));
 		public static Brush mSegmentFontBrush = new SolidBrush(Color.White);
 		public static Brush mFileNameFontBrush = new SolidBrush(Color.LightGray);
