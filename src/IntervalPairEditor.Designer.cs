@@ -98,7 +98,7 @@ namespace Ixtezo.Sycle
             this.mFirstIntervalTime.DecimalPlaces = 1;
             this.mFirstIntervalTime.Location = new System.Drawing.Point(125, 35);
             this.mFirstIntervalTime.Maximum = new decimal(new int[] {
-            3600,
+            65535,
             0,
             0,
             0});
@@ -172,7 +172,7 @@ namespace Ixtezo.Sycle
             this.mSecondIntervalTime.DecimalPlaces = 1;
             this.mSecondIntervalTime.Location = new System.Drawing.Point(125, 87);
             this.mSecondIntervalTime.Maximum = new decimal(new int[] {
-            3600,
+            65535,
             0,
             0,
             0});

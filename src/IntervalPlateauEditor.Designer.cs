@@ -87,7 +87,7 @@ namespace Ixtezo.Sycle
             this.mPlateauTime.DecimalPlaces = 1;
             this.mPlateauTime.Location = new System.Drawing.Point(125, 35);
             this.mPlateauTime.Maximum = new decimal(new int[] {
-            3600,
+            65535,
             0,
             0,
             0});

@@ -126,7 +126,7 @@ namespace Ixtezo.Sycle
             this.mRampTime.DecimalPlaces = 1;
             this.mRampTime.Location = new System.Drawing.Point(125, 61);
             this.mRampTime.Maximum = new decimal(new int[] {
-            3600,
+            65535,
             0,
             0,
             0});
