@@ -21,22 +21,16 @@ namespace Ixtezo.Components.SycleLib.Pairing
         }
 
         /// <summary>
-        /// Bytes 4-5: time of the last crank revolution in 1/1024 s, bytes 6-7: revolution count,
-        /// both rolling over at 65536.
+        /// The rpm from event time and revolution count (DataPages.Cadence), rounded.
         /// </summary>
         protected override SensorDataEventArgs Decode(byte[] previous, byte[] page)
         {
-            if (previous == null)
+            double? cadence = previous == null ? null : DataPages.Cadence(previous, page);
+            if (cadence == null)
             {
                 return null;
             }
-            int time = (ushort)((page[4] | page[5] << 8) - (previous[4] | previous[5] << 8));
-            int revolutions = (ushort)((page[6] | page[7] << 8) - (previous[6] | previous[7] << 8));
-            if (time == 0)
-            {
-                return null;
-            }
-            return new SensorDataEventArgs(System.Math.Round(60.0 * 1024 * revolutions / time), 0);
+            return new SensorDataEventArgs(System.Math.Round(cadence.Value), 0);
         }
     }
 }

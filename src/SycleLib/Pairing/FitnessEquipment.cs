@@ -20,18 +20,17 @@ namespace Ixtezo.Components.SycleLib.Pairing
         }
 
         /// <summary>
-        /// Page 16 (general FE data): speed in bytes 4-5, 0.001 m/s. Page 25 (trainer data):
-        /// instantaneous power in byte 5 and the low 4 bits of byte 6, W.
+        /// Page 16 (general FE data) brings the speed, page 25 (trainer data) the power.
         /// </summary>
         protected override SensorDataEventArgs Decode(byte[] previous, byte[] page)
         {
             if (page[0] == 0x10)
             {
-                mSpeed = (page[4] | page[5] << 8) * 0.001;
+                mSpeed = DataPages.Speed(page);
             }
             else if (page[0] == 0x19)
             {
-                mPower = page[5] | (page[6] & 0x0F) << 8;
+                mPower = DataPages.Power(page);
             }
             else
             {

@@ -16,11 +16,11 @@ namespace Ixtezo.Components.SycleLib.Pairing
         }
 
         /// <summary>
-        /// Every page carries the computed heart rate in byte 7.
+        /// Every page carries the computed heart rate.
         /// </summary>
         protected override SensorDataEventArgs Decode(byte[] previous, byte[] page)
         {
-            return new SensorDataEventArgs(page[7], 0);
+            return new SensorDataEventArgs(DataPages.HeartRate(page), 0);
         }
     }
 }
