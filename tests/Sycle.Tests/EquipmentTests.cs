@@ -136,6 +136,37 @@ namespace Ixtezo.Sycle.Tests
 		}
 
 		[Fact]
+		public void TheCalibrationDialogShowsTheTrainersResult()
+		{
+			Connect();
+			Assert.True(WaitFor(() => mEquipment.TrainerPresent));
+			using (var form = new Calibration(mEquipment))
+			{
+				Exception failure = null;
+				form.Shown += (sender, e) =>
+				{
+					try
+					{
+						((Button)form.Controls.Find("mCalibrateBtn", true)[0]).PerformClick();
+						Label result = (Label)form.Controls.Find("mResult", true)[0];
+						Assert.True(WaitFor(() => result.Text.StartsWith("Zero offset")));
+						Assert.Equal("Zero offset: 2036\r\nSpin-down time: 5120 ms\r\nTemperature: 68.0 F", result.Text);
+					}
+					catch (Exception exception)
+					{
+						failure = exception;
+					}
+					form.Close();
+				};
+				form.ShowDialog();
+				if (failure != null)
+				{
+					ExceptionDispatchInfo.Capture(failure).Throw();
+				}
+			}
+		}
+
+		[Fact]
 		public void ASavedLogReplaysInSimulationWithTheSameValuesAtItsPaceTimesTheSpeed()
 		{
 			var times = new List<long>();
