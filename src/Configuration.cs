@@ -84,14 +84,14 @@ namespace Ixtezo.Sycle
 			mWheelUnits.Text = mShownMetric ? "mm" : "in";
 		}
 
-		private decimal Shown(NumericUpDown box, float value, decimal factor)
+		private decimal ShownValue(NumericUpDown box, float value, decimal factor)
 		{
 			return Math.Round(mShownMetric ? (decimal)value : (decimal)value / factor, box.DecimalPlaces);
 		}
 
 		private void ToPage(NumericUpDown box, float value, decimal factor)
 		{
-			box.Value = Shown(box, value, factor);
+			box.Value = ShownValue(box, value, factor);
 			box.Tag = value;
 		}
 
@@ -101,7 +101,7 @@ namespace Ixtezo.Sycle
 		/// </summary>
 		private float FromPage(NumericUpDown box, decimal factor)
 		{
-			if (box.Value == Shown(box, (float)box.Tag, factor))
+			if (box.Value == ShownValue(box, (float)box.Tag, factor))
 			{
 				return (float)box.Tag;
 			}

@@ -144,8 +144,12 @@ namespace Ixtezo.Sycle {
             mReRide.SaveRecoveredFile();
             mTraining.SaveRecoveredFile();
 
-            if (SystemInformation.PowerStatus.PowerLineStatus == PowerLineStatus.Offline) {
-                MessageBox.Show("Running on batteries.", "Sycle", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            try {
+                if (SystemInformation.PowerStatus.PowerLineStatus == PowerLineStatus.Offline) {
+                    MessageBox.Show("Running on batteries.", "Sycle", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                }
+            } catch (NotImplementedException) {
+                // Mono has no power status.
             }
 
             // The configuration dialog opens on first show whenever the stored user settings are
@@ -721,7 +725,7 @@ namespace Ixtezo.Sycle {
                 // The seed uses the low 32 bits of the clock ticks, and the random number becomes
                 // the upload's external id so that repeated uploads are distinguishable.
                 Random rd = new Random((int)(DateTime.Now.Ticks & 0xffffffff));
-                var uploadApi = new Strava.NET.Api.UploadsApi();
+                var uploadApi = new global::Strava.NET.Api.UploadsApi();
                 // The data type is the file extension in lower case without the dot. For example,
                 // "Ride.GPX" becomes "gpx".
                 var upload = uploadApi.CreateUpload(fs, Path.GetFileNameWithoutExtension(fileName), "", "0", "0", Path.GetExtension(fileName).ToLower().Replace(".", ""), uploadType, rd.Next().ToString());
@@ -766,8 +770,8 @@ namespace Ixtezo.Sycle {
             }
 
             if (!authenticated) {
-                Strava.NET.Client.Configuration.ApiKey.Add("access_token", sc.mAccessToken);
-                Strava.NET.Client.Configuration.ApiKey.Add("refresh_token", sc.mRefreshToken);
+                global::Strava.NET.Client.Configuration.ApiKey.Add("access_token", sc.mAccessToken);
+                global::Strava.NET.Client.Configuration.ApiKey.Add("refresh_token", sc.mRefreshToken);
             }
 
             return authenticated;
