@@ -9,6 +9,22 @@ namespace Ixtezo.Sycle.Tests
 	/// </summary>
 	static class Settings
 	{
+		/// <summary>
+		/// The test assembly is a program of its own only so that it can be made the entry assembly,
+		/// as the program's windows keep their files beside the entry assembly.
+		/// </summary>
+		static void Main()
+		{
+		}
+
+		static Settings()
+		{
+			if (System.Reflection.Assembly.GetEntryAssembly() == null)
+			{
+				System.AppDomain.CurrentDomain.ExecuteAssembly(typeof(Settings).Assembly.Location);
+			}
+		}
+
 		internal static void Reset(bool keepFile = false)
 		{
 			if (!keepFile)

@@ -1,0 +1,101 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Ixtezo.Sycle.Tests
+{
+	public class MainWindowTests : IDisposable
+	{
+		public MainWindowTests()
+		{
+			// A rider who has been through the Configuration dialog, and the stand-in's devices paired.
+			Settings.Reset();
+			File.WriteAllText(Configuration.FileName, "<Sycle.Configuration><Devices>"
+				+ "<HeartRateMonitor><DeviceNumber>3902</DeviceNumber><TransmissionType>1</TransmissionType></HeartRateMonitor>"
+				+ "<Cadence><DeviceNumber>11031</DeviceNumber><TransmissionType>1</TransmissionType></Cadence>"
+				+ "<Trainer><DeviceNumber>7213</DeviceNumber><TransmissionType>5</TransmissionType></Trainer>"
+				+ "</Devices><UserConfiguration /></Sycle.Configuration>");
+		}
+
+		public void Dispose()
+		{
+			Environment.SetEnvironmentVariable("ANT_STANDIN_STICKS", null);
+		}
+
+		[Fact]
+		public void WithoutAStickThePanelSaysSoAndPairAndConnectStayDisabled()
+		{
+			Environment.SetEnvironmentVariable("ANT_STANDIN_STICKS", "0");
+			using (var form = new Form1())
+			{
+				form.Show();
+				Assert.Equal("Sycle - V" + Application.ProductVersion, form.Text);
+				var panel = Field<Panel>(form, "mPanel");
+				Assert.True(Wait.For(() => panel.Controls.Count == 1 && panel.Controls[0] is Label));
+				Assert.StartsWith("No ANT+ dongle detected.", panel.Controls[0].Text);
+				Assert.False(Field<Button>(form, "mPairBtn").Enabled);
+				Assert.False(Field<Button>(form, "mConnectBtn").Enabled);
+				Close(form);
+			}
+		}
+
+		[Fact]
+		public void ConnectReachesTheTrainerAndCloseEndsTheConnection()
+		{
+			using (var form = new Form1())
+			{
+				form.Show();
+				var connect = Field<Button>(form, "mConnectBtn");
+				Assert.True(Wait.For(() => connect.Enabled));
+				connect.PerformClick();
+				Assert.Equal("Close", connect.Text);
+				Assert.True(Wait.For(() => Field<Button>(form, "mCalibrate").Enabled));
+				Assert.True(Form1.CanStart());
+
+				connect.PerformClick();
+				Assert.Equal("Connect", connect.Text);
+				Assert.True(Field<Button>(form, "mPairBtn").Enabled);
+				Close(form);
+			}
+		}
+
+		static T Field<T>(Form1 form, string name)
+		{
+			return (T)typeof(Form1).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(form);
+		}
+
+		/// <summary>
+		/// Closes the window as a user would; it closes once the ANT detection thread has ended.
+		/// </summary>
+		static void Close(Form1 form)
+		{
+			form.Close();
+			Assert.True(Wait.For(() => form.IsDisposed || !form.Visible));
+		}
+	}
+
+	static class Wait
+	{
+		/// <summary>
+		/// Handles the thread's messages until condition holds or milliseconds have passed.
+		/// </summary>
+		internal static bool For(Func<bool> condition, int milliseconds = 10000)
+		{
+			var watch = Stopwatch.StartNew();
+			while (watch.ElapsedMilliseconds < milliseconds)
+			{
+				Application.DoEvents();
+				if (condition())
+				{
+					return true;
+				}
+				Thread.Sleep(20);
+			}
+			return false;
+		}
+	}
+}
