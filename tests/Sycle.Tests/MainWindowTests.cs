@@ -24,6 +24,7 @@ namespace Ixtezo.Sycle.Tests
 		public void Dispose()
 		{
 			Environment.SetEnvironmentVariable("ANT_STANDIN_STICKS", null);
+			Environment.SetEnvironmentVariable("ANT_STANDIN_SENSORS", null);
 		}
 
 		[Fact]
@@ -44,8 +45,9 @@ namespace Ixtezo.Sycle.Tests
 		}
 
 		[Fact]
-		public void ConnectReachesTheTrainerAndCloseEndsTheConnection()
+		public void ConnectReachesTheTrainerMarksADroppedSensorAndCloseEndsTheConnection()
 		{
+			Environment.SetEnvironmentVariable("ANT_STANDIN_SENSORS", "trainer,cadence,hrm:2");
 			using (var form = new Form1())
 			{
 				form.Show();
@@ -55,6 +57,8 @@ namespace Ixtezo.Sycle.Tests
 				Assert.Equal("Close", connect.Text);
 				Assert.True(Wait.For(() => Field<Button>(form, "mCalibrate").Enabled));
 				Assert.True(Form1.CanStart());
+				Assert.True(Wait.For(() => Field<bool>(form, "mHeartRateMonitorCommunicationDropped")));
+				Assert.False(Field<bool>(form, "mCadenceSensorCommunicationDropped"));
 
 				connect.PerformClick();
 				Assert.Equal("Connect", connect.Text);
