@@ -162,7 +162,8 @@ namespace Ixtezo.Sycle
                 return name;
             }
             char[] invalid = System.IO.Path.GetInvalidFileNameChars();
-            return new string(name.Select(c => invalid.Contains(c) ? '_' : c).ToArray());
+            // '\\' as well where the system's list lacks it (Mono), as the paths take it as a folder separator.
+            return new string(name.Select(c => invalid.Contains(c) || c == '\\' ? '_' : c).ToArray());
         }
 
         public bool Ride { get => mRide; }

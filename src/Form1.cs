@@ -770,8 +770,8 @@ namespace Ixtezo.Sycle {
             }
 
             if (!authenticated) {
-                global::Strava.NET.Client.Configuration.ApiKey.Add("access_token", sc.mAccessToken);
-                global::Strava.NET.Client.Configuration.ApiKey.Add("refresh_token", sc.mRefreshToken);
+                global::Strava.NET.Client.Configuration.ApiKey["access_token"] = sc.mAccessToken;
+                global::Strava.NET.Client.Configuration.ApiKey["refresh_token"] = sc.mRefreshToken;
             }
 
             return authenticated;
@@ -811,13 +811,15 @@ namespace Ixtezo.Sycle {
                     case '}':
                         if (--lookingFor == 0) {    // Found the matching '}' for the '{' at beginIndex
                             markup.Add(json.Substring(beginIndex, index - beginIndex + 1));
-                            beginIndex = index;
+                            beginIndex = json.IndexOf('{', index);  // Start of the next activity element
                         }
                         break;
-                    // A quoted string is skipped by jumping to the next '"', so braces inside
-                    // names or descriptions do not change the depth.
+                    // A quoted string is skipped up to its closing '"' (an escaped character is
+                    // stepped over), so braces and quotes inside names or descriptions do not change the depth.
                     case '"':                       //Ignore stuff between double quotes
-                        curly = json.IndexOf('"', index + 1);
+                        for (curly = index + 1; json[curly] != '"'; curly++) {
+                            if (json[curly] == '\\') curly++;
+                        }
                         index = curly;
                         break;
                 }
