@@ -588,7 +588,12 @@ namespace Ixtezo.Sycle {
         private void OnSearchZwiftWorkouts(object sender, EventArgs e) {
             Process p = new Process();
             p.StartInfo = new ProcessStartInfo("https://whatsonzwift.com/workouts");
-            p.Start();
+            try {
+                p.Start();
+            } catch (Win32Exception) {
+                // Mono on Linux finds the desktop's URL opener for a URL but doesn't run it: it is run by name.
+                Process.Start("xdg-open", p.StartInfo.FileName);
+            }
         }
 
         private void OnLoadLogFile(object sender, EventArgs e) {
