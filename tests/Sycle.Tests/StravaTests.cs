@@ -131,7 +131,7 @@ namespace Ixtezo.Sycle.Tests
 			SignedIn(mFolder, 0);
 			var types = new[] { StravaConfiguration.Type.ReRideActivity, StravaConfiguration.Type.SimulatedGradeActivity, StravaConfiguration.Type.Workout, StravaConfiguration.Type.Ride };
 			var upload = typeof(Form1).GetMethod("UploadToStrava", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-			using (var form = MainWindow.Create())
+			using (var form = new Form1())
 			{
 				// As the menu entries, Training and ReRide call it after a ride is saved.
 				for (int i = 0; i < types.Length; i++)
@@ -163,7 +163,7 @@ namespace Ixtezo.Sycle.Tests
 			// A file of that name is there already: it is kept.
 			Directory.CreateDirectory(Path.Combine(store, "TrainerRides", "2021", "06 Jun"));
 			File.WriteAllText(Path.Combine(store, "TrainerRides", "2021", "06 Jun", "2021-06-03 - Trainer.fit"), "");
-			using (var form = MainWindow.Create())
+			using (var form = new Form1())
 			{
 				form.OnGetLatestActivities(null, EventArgs.Empty);
 				form.OnGetLatestActivities(null, EventArgs.Empty);
@@ -183,7 +183,7 @@ namespace Ixtezo.Sycle.Tests
 			var list = new JArray(names.Select((n, i) => new JObject { ["resource_state"] = 2, ["name"] = n, ["athlete"] = new JObject { ["id"] = 7 },
 				["type"] = i == 2 ? "Workout" : "VirtualRide", ["id"] = i + 1, ["start_date_local"] = "2021-03-02T17:00:00Z", ["trainer"] = true }));
 			string[] elements;
-			using (var form = MainWindow.Create())
+			using (var form = new Form1())
 			{
 				elements = form.SplitJsonText(list.ToString(Newtonsoft.Json.Formatting.None));
 			}
