@@ -612,6 +612,7 @@ namespace Ixtezo.Sycle {
             int speed = (int)mi.Tag;
             mEquipmentCollection.SetSimulationSpeed(speed);
             mTraining.SetSimulationSpeed(speed);
+            mReRide.SetSimulationSpeed(speed);
         }
 
         #endregion
