@@ -617,6 +617,7 @@ namespace Ixtezo.Sycle {
             int speed = (int)mi.Tag;
             mEquipmentCollection.SetSimulationSpeed(speed);
             mTraining.SetSimulationSpeed(speed);
+            mReRide.SetSimulationSpeed(speed);
         }
 
         #endregion
