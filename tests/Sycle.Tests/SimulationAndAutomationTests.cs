@@ -5,7 +5,6 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Reflection.Emit;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
@@ -21,26 +20,6 @@ namespace Ixtezo.Sycle.Tests
 	public class SimulationAndAutomationTests : IDisposable
 	{
 		readonly string mDir = Path.Combine(Path.GetTempPath(), "SycleSimulation" + Guid.NewGuid().ToString("N"));
-
-		/// <summary>
-		/// The views keep their files beside the program's entry assembly, which xunit's AppDomain lacks: the domain runs a
-		/// do-nothing program from the test folder first, as Mono then takes it for the domain's entry assembly.
-		/// </summary>
-		static SimulationAndAutomationTests()
-		{
-			if (Assembly.GetEntryAssembly() == null)
-			{
-				string name = "Sycle.Tests.Entry.exe";
-				var assembly = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("Sycle.Tests.Entry"), AssemblyBuilderAccess.Save, AppDomain.CurrentDomain.BaseDirectory);
-				TypeBuilder type = assembly.DefineDynamicModule(name, name).DefineType("Entry");
-				MethodBuilder main = type.DefineMethod("Main", MethodAttributes.Public | MethodAttributes.Static, typeof(void), Type.EmptyTypes);
-				main.GetILGenerator().Emit(OpCodes.Ret);
-				type.CreateType();
-				assembly.SetEntryPoint(main);
-				assembly.Save(name);
-				AppDomain.CurrentDomain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name));
-			}
-		}
 
 		public SimulationAndAutomationTests()
 		{
