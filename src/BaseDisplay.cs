@@ -97,9 +97,15 @@ namespace Ixtezo.Sycle
         protected void RecalculateStatusRectangle()
         {
             // Sizes the status box so that the widest expected text plus the speedometer icon
-            // fits. The box is 5.5 icons high and sits against the right edge.
-            SizeF dims = CreateGraphics().MeasureString("0.0(0.0)%", Ui.mStatusDisplayFont);
+            // fits. The box is 5.5 icons high and sits against the right edge. The text is measured
+            // without the control's window, which would otherwise be made before the control has a
+            // parent (Mono then leaves a display hidden at first outside its parent).
             Bitmap bitmap = Resources.Speedometer;
+            SizeF dims;
+            using (Graphics dc = Graphics.FromImage(new Bitmap(1, 1)))
+            {
+                dims = dc.MeasureString("0.0(0.0)%", Ui.mStatusDisplayFont);
+            }
             int width = (int)(dims.Width * 1.2f + bitmap.Width);
             mStatusRectangle = new Rectangle(this.Width - width, 0, width, (int)(bitmap.Height * 5.5f));
         }
