@@ -960,6 +960,15 @@ namespace Ixtezo.Sycle
 
                 if (gradeSegment != null)
                 {
+                    SegmentEditor editor = new SegmentEditor(SegmentButton.SegmentType.Level, gradeSegment, mTrainingType);
+                    if (editor.ShowDialog() == DialogResult.OK)
+                    {
+                        gradeSegment.Grade = editor.mGradeParameters.mGrade;
+                        gradeSegment.Distance = (float)(UserConfiguration.FromSelectedUnitsToToKilometers(editor.mGradeParameters.mDistance) * 1000);
+                        this.UpdateElevations();
+                        this.UpdateMaximumElevation();
+                        this.CalculateTotalElevationGain();
+                    }
                     this.OnSizeChanged(args);
                 }
             }

@@ -610,7 +610,7 @@ namespace Ixtezo.Sycle {
                         this.mGradeEditor.mDistance.Value = 1.0M;
                     } else {
                         this.mGradeEditor.mGrade.Value = (Decimal)gradeSegment.Grade;
-                        this.mGradeEditor.mDistance.Value = (Decimal)gradeSegment.Distance;
+                        this.mGradeEditor.mDistance.Value = (Decimal)UserConfiguration.Distance(gradeSegment.Distance);
                     }
                     this.Controls.Add(mGradeEditor);
                     break;
