@@ -1094,13 +1094,15 @@ namespace Ixtezo.Sycle
 			}
 
 			// The lock covers the reset so that the sensor callbacks, which write mCurrentData
-			// under the same lock, don't interleave with it.
+			// under the same lock, don't interleave with it. The distance the trainer reported
+			// before the reset goes with it, or the first segments would count as ridden.
 			lock (this.mCurrentData)
 			{
 				// 
 				// Reset the current state.
 				// 
 				this.mEquipmentCollection.ResetCurrentData();
+				this.mCurrentData.mDistance = 0;
 			}
 
 			//
