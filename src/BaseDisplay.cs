@@ -102,7 +102,8 @@ namespace Ixtezo.Sycle
             // parent (Mono then leaves a display hidden at first outside its parent).
             Bitmap bitmap = Resources.Speedometer;
             SizeF dims;
-            using (Graphics dc = Graphics.FromImage(new Bitmap(1, 1)))
+            using (Bitmap image = new Bitmap(1, 1))
+            using (Graphics dc = Graphics.FromImage(image))
             {
                 dims = dc.MeasureString("0.0(0.0)%", Ui.mStatusDisplayFont);
             }

@@ -35,7 +35,6 @@ namespace Ixtezo.Sycle.Tests
 				+ "<UserConfiguration><Metric>True</Metric><Ftp>200</Ftp><MaxHeartRate>190</MaxHeartRate></UserConfiguration></Sycle.Configuration>");
 			Directory.CreateDirectory(mDir);
 			Utils.SetLastSavedLogFileLocation(mDir);
-			RunTheProgramOnce();
 		}
 
 		public void Dispose()
@@ -52,24 +51,6 @@ namespace Ixtezo.Sycle.Tests
 			}
 			Environment.SetEnvironmentVariable("ANT_STANDIN_SENSORS", null);
 			Directory.Delete(mDir, true);
-		}
-
-		/// <summary>
-		/// Under the test runner there is no entry assembly, beside which Training and ReRide keep their temp
-		/// files. The program's Main, run once with its window closed as soon as it shows, makes Sycle.exe the
-		/// entry assembly, as a real start does.
-		/// </summary>
-		static void RunTheProgramOnce()
-		{
-			if (Assembly.GetEntryAssembly() == null)
-			{
-				using (var timer = new Timer { Interval = 100 })
-				{
-					timer.Tick += (s, e) => Application.OpenForms.Cast<Form>().ToList().ForEach(f => f.Close());
-					timer.Start();
-					AppDomain.CurrentDomain.ExecuteAssembly(typeof(Form1).Assembly.Location);
-				}
-			}
 		}
 
 		static T Get<T>(object o, string field) => (T)o.GetType().GetField(field, Any).GetValue(o);
