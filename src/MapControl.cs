@@ -199,8 +199,8 @@ namespace Ixtezo.Sycle
     public void ShowRoute()
     {
       // Clears existing markers and route points first, so calling ShowRoute again does not
-      // duplicate the route. It requires at least one ride data point, since it indexes the first
-      // and last points.
+      // duplicate the route. The route is the whole recording, as the positions on it are paired
+      // with its reference points; it requires at least one point.
       Reset();
       PointLatLng point;
       PointLatLng prevPoint = new PointLatLng();
@@ -209,15 +209,15 @@ namespace Ixtezo.Sycle
         mBikeRouteOverLay.Markers.Clear();
 
         prevPoint = new PointLatLng(
-        PositionHelper.FromSemiCircleToDegrees(mReRide.mRideDataPoints[0].Latitude),
-        PositionHelper.FromSemiCircleToDegrees(mReRide.mRideDataPoints[0].Longitude));
+        PositionHelper.FromSemiCircleToDegrees(mReRide.mReferenceDataPoints[0].Latitude),
+        PositionHelper.FromSemiCircleToDegrees(mReRide.mReferenceDataPoints[0].Longitude));
 
         mRouteBegin = prevPoint;
         mRouteEnd = new PointLatLng(
-        PositionHelper.FromSemiCircleToDegrees(mReRide.mRideDataPoints[
-         mReRide.mRideDataPoints.Count - 1].Latitude),
-        PositionHelper.FromSemiCircleToDegrees(mReRide.mRideDataPoints[
-         mReRide.mRideDataPoints.Count - 1].Longitude));
+        PositionHelper.FromSemiCircleToDegrees(mReRide.mReferenceDataPoints[
+         mReRide.mReferenceDataPoints.Count - 1].Latitude),
+        PositionHelper.FromSemiCircleToDegrees(mReRide.mReferenceDataPoints[
+         mReRide.mReferenceDataPoints.Count - 1].Longitude));
 
         mBikeRouteOverLay.Markers.Add(new GMarkerGoogle(mRouteBegin,
                                      GMarkerGoogleType.green_dot));
@@ -225,7 +225,7 @@ namespace Ixtezo.Sycle
         mBikeRouteOverLay.Markers.Add(new GMarkerGoogle(mRouteEnd,
         GMarkerGoogleType.red_big_stop));
       }
-      foreach (ProgressDataPoint pointData in mReRide.mRideDataPoints)
+      foreach (ProgressDataPoint pointData in mReRide.mReferenceDataPoints)
       {
         double lat = PositionHelper.FromSemiCircleToDegrees(pointData.Latitude);
         double lon = PositionHelper.FromSemiCircleToDegrees(pointData.Longitude);
@@ -239,12 +239,12 @@ namespace Ixtezo.Sycle
       // distance zero.
       mRideStartPosition = new RoutePosition();
       mRideStartPosition.mDistanceFromRoute = 0;
-      mRideStartPosition.mDataPoint = mReRide.mRideDataPoints[0];
+      mRideStartPosition.mDataPoint = mReRide.mReferenceDataPoints[0];
       mRideStartPosition.mRoutePosition = mRoute.Points[0];
       mRideEndPosition = new RoutePosition();
       mRideEndPosition.mDistanceFromRoute = 0;
-      mRideEndPosition.mDataPoint = mReRide.mRideDataPoints[
-                                    mReRide.mRideDataPoints.Count - 1];
+      mRideEndPosition.mDataPoint = mReRide.mReferenceDataPoints[
+                                    mReRide.mReferenceDataPoints.Count - 1];
       mRideEndPosition.mRoutePosition = mRoute.Points[mRoute.Points.Count - 1];
     }
 
@@ -633,9 +633,8 @@ namespace Ixtezo.Sycle
 
     /// <summary>
     /// Finds the route vertex nearest to the given point by a linear scan over every point of the
-    /// drawn route. Route point i is paired with reference data point i+1 (the counter is
-    /// incremented before use), and the last route point reuses the final reference point so the
-    /// index stays in range. The scan stops once the reference list is exhausted, so route points
+    /// drawn route. Route point i is paired with reference data point i. The scan stops once the
+    /// reference list is exhausted, so route points
     /// beyond its length are never considered. If the route is empty, the result keeps
     /// mDistanceFromRoute at double.MaxValue and a null data point.
     /// </summary>
@@ -655,16 +654,8 @@ namespace Ixtezo.Sycle
         }
         if (distance < position.mDistanceFromRoute)
         {
-          if (pointdataindex == mReRide.mReferenceDataPoints.Count)
-          {
-            position.mDataPoint =
-              mReRide.mReferenceDataPoints[pointdataindex - 1];
-          }
-          else
-          {
-            position.mDataPoint =
-            mReRide.mReferenceDataPoints[pointdataindex];
-          }
+          position.mDataPoint =
+            mReRide.mReferenceDataPoints[pointdataindex - 1];
           position.mDistanceFromRoute = distance;
           position.mRoutePosition = routePoint;
           if (pointdataindex == mReRide.mReferenceDataPoints.Count)
@@ -714,8 +705,7 @@ namespace Ixtezo.Sycle
     {
       RouteChangeEventArgs args = new RouteChangeEventArgs();
       args.mEventType = RouteChangeType.RouteStart;
-      args.mStartPosition = mRideStartPosition =
-        mCurrentPositionCached;
+      args.mStartPosition = mCurrentPositionCached;
       args.mEndPosition = mRideEndPosition;
       RouteChanged?.Invoke(this, args);
     }
@@ -725,7 +715,7 @@ namespace Ixtezo.Sycle
       RouteChangeEventArgs args = new RouteChangeEventArgs();
       args.mEventType = RouteChangeType.RouteEnd;
       args.mStartPosition = mRideStartPosition;
-      args.mEndPosition = mRideEndPosition = mCurrentPositionCached;
+      args.mEndPosition = mCurrentPositionCached;
       RouteChanged?.Invoke(this, args);
       args.mStartPosition = null;
       args.mEndPosition = null;

@@ -24,6 +24,21 @@ namespace Ixtezo.Sycle
 		/// </summary>
 		private System.ComponentModel.Container components = null;
 
+		/// <summary>
+		/// The panel follows the cursor over the chart and map. As a pop-up window it never takes the
+		/// activation from the main window (under X11 it is not managed by the window manager), whose
+		/// deactivation would close the map's context menu when it opens over the route.
+		/// </summary>
+		protected override System.Windows.Forms.CreateParams CreateParams
+		{
+			get
+			{
+				System.Windows.Forms.CreateParams cp = base.CreateParams;
+				cp.Style |= unchecked((int)0x80000000);  // WS_POPUP
+				return cp;
+			}
+		}
+
 		public ProfileStatus()
 		{
 			//

@@ -192,14 +192,16 @@ namespace Ixtezo.Sycle {
             ConfigureReRideGradeZoom();
         }
         private void OnRouteClick(object sender, MapControl.RouteClickEventArgs e) {
-            // If no active segment has the clicked name, sel stays null when it is passed to the
-            // tracker.
+            // A click on a route that is no active segment (the ride's fragment) lists nothing.
             SegmentTracker.Segment sel = null;
             foreach (SegmentTracker.Segment segment in mSegmentTracker.mActiveSegments) {
                 if (segment.mName == e.mName) {
                     sel = segment;
                     break;
                 }
+            }
+            if (sel == null) {
+                return;
             }
             List<ListViewItem> list = mSegmentTracker.GetListOfRides(sel);
             mSegmentStatus.Items.Clear();
@@ -245,7 +247,7 @@ namespace Ixtezo.Sycle {
         /// <summary>
         /// The pause button caption decides the new state. While paused, the trainer keeps
         /// reporting distance, so the distance covered between pause and resume is added up and
-        /// later subtracted in the ride loop. Sensor handlers are detached during the pause.
+        /// later subtracted in the ride loop.
         /// </summary>
         internal void OnPause(object sender, EventArgs e) {
             mPaused = mReRideControls.mPauseBtn.Text == "Pause";
@@ -261,11 +263,6 @@ namespace Ixtezo.Sycle {
             }
             if (!mPaused) {
                 Resumed?.Invoke(this, new EventArgs());
-            }
-            if (mPaused) {
-                mEquipmentCollection.RemoveEventHandlers(OnCurrentStateUpdate, OnCurrentStateUpdate, OnCurrentStateUpdate);
-            } else {
-                mEquipmentCollection.AddEventHandlers(OnCurrentStateUpdate, OnCurrentStateUpdate, OnCurrentStateUpdate);
             }
         }
 
@@ -340,6 +337,10 @@ namespace Ixtezo.Sycle {
         internal void OnZoomMap100Percent(object sender, EventArgs e) {
             if (mReferenceDataPoints.Count > 0) {
                 mMapControl.ShowRoute();
+                // The route shown again is the whole recording; a trimmed ride is its fragment.
+                if (mRideDataPoints.Count != mReferenceDataPoints.Count) {
+                    mMapControl.AddRouteFragment(mRideDataPoints.ConvertAll(p => new PointLatLng(PositionHelper.FromSemiCircleToDegrees(p.Latitude), PositionHelper.FromSemiCircleToDegrees(p.Longitude))));
+                }
                 // Fitting the map to the route also sets the zoom baseline that the grade chart
                 // width is measured against.
                 mReRideControls.mZoomLevel.Value = mZoom100 = (int)mMapControl.Zoom;
@@ -360,6 +361,8 @@ namespace Ixtezo.Sycle {
             mTotalDistance = mRoute.TotalDistance;
             mMapControl.TotalDistance = mTotalDistance;
             mReRideGrade.CreateGradeChartData();
+            // The chart sits two split panels down, below what Mono's Refresh repaints.
+            mReRideGrade.Invalidate();
             Refresh();
         }
 

@@ -432,9 +432,10 @@ namespace Ixtezo.Sycle
     }
 
     /// <summary>
-    /// Trims the ride to the stretch between two reference points, matched exactly on latitude,
-    /// longitude and distance. An unmatched start leaves 0 and an unmatched end leaves the last
-    /// point; a reset keeps the whole route.
+    /// Trims the ride to the stretch between two recorded points, matched exactly on latitude,
+    /// longitude and time, so that points of a trimmed ride (distances rebased) find theirs too. An
+    /// unmatched start leaves 0 and an unmatched end leaves the last point; a reset keeps the whole
+    /// route.
     /// </summary>
     internal List<GMap.NET.PointLatLng> ChangeRoute(RouteChangeType eventType, RoutePosition startPosition, RoutePosition endPosition)
     {
@@ -445,7 +446,7 @@ namespace Ixtezo.Sycle
       {
         if (startPosition.mDataPoint.Latitude == this.mReferenceDataPoints[i].Latitude &&
             startPosition.mDataPoint.Longitude == this.mReferenceDataPoints[i].Longitude &&
-            startPosition.mDataPoint.Distance == this.mReferenceDataPoints[i].Distance)
+            startPosition.mDataPoint.Time == this.mReferenceDataPoints[i].Time)
         {
           start = i;
           break;
@@ -456,7 +457,7 @@ namespace Ixtezo.Sycle
       {
         if (endPosition.mDataPoint.Latitude == this.mReferenceDataPoints[i].Latitude &&
             endPosition.mDataPoint.Longitude == this.mReferenceDataPoints[i].Longitude &&
-            endPosition.mDataPoint.Distance == this.mReferenceDataPoints[i].Distance)
+            endPosition.mDataPoint.Time == this.mReferenceDataPoints[i].Time)
         {
           end = i;
           break;
