@@ -19,6 +19,8 @@ namespace Ixtezo.Sycle.Tests
 
 		static Settings()
 		{
+			// Mono's file dialogs open on the desktop folder when given no other, and stop on a message box where it is missing.
+			Directory.CreateDirectory(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop, System.Environment.SpecialFolderOption.DoNotVerify));
 			if (System.Reflection.Assembly.GetEntryAssembly() == null)
 			{
 				System.AppDomain.CurrentDomain.ExecuteAssembly(typeof(Settings).Assembly.Location);
