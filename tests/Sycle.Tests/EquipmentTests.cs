@@ -84,7 +84,7 @@ namespace Ixtezo.Sycle.Tests
 			Assert.False(mEquipment.TrainerPresent);
 			Connect();
 
-			Assert.True(WaitFor(() => mEquipment.TrainerPresent && Last(mTrainer)?.Power == 200 && Last(mCadence)?.Cadence > 0
+			Assert.True(Wait.For(() => mEquipment.TrainerPresent && Last(mTrainer)?.Power == 200 && Last(mCadence)?.Cadence > 0
 				&& Last(mHeartRate)?.RRInterval > 0 && Last(mTrainer).DistanceTraveled > 10));
 			Assert.Equal(new[] { "cadence", "hrm", "trainer" }, Copy(mEvents).OrderBy(e => e));
 			Assert.InRange(Last(mTrainer).Speed, 7, 12);
@@ -98,14 +98,14 @@ namespace Ixtezo.Sycle.Tests
 			// The distance and the elapsed time start again from 0.
 			mEquipment.ResetCurrentData();
 			int count = Copy(mTrainer).Count;
-			Assert.True(WaitFor(() => Copy(mTrainer).Count > count + 4));
+			Assert.True(Wait.For(() => Copy(mTrainer).Count > count + 4));
 			Assert.InRange(Last(mTrainer).DistanceTraveled, 1, 25);
 			Assert.InRange(Last(mTrainer).ElapsedTime, 0.25, 2.5);
 
 			mEquipment.RemoveEventHandlers(trainer, cadence, heartRate);
 			count = Copy(added).Count;
 			int total = Copy(mTrainer).Count;
-			Assert.True(WaitFor(() => Copy(mTrainer).Count > total + 4));
+			Assert.True(Wait.For(() => Copy(mTrainer).Count > total + 4));
 			Assert.InRange(Copy(added).Count, count, count + 1);
 
 			mEquipment.Close();
@@ -116,30 +116,30 @@ namespace Ixtezo.Sycle.Tests
 		public void TheTrainerFollowsTheTargetPower()
 		{
 			Connect();
-			Assert.True(WaitFor(() => Last(mTrainer)?.Power == 200));
+			Assert.True(Wait.For(() => Last(mTrainer)?.Power == 200));
 			mEquipment.SendTargetPower(150);
-			Assert.True(WaitFor(() => Last(mTrainer).Power == 150));
+			Assert.True(Wait.For(() => Last(mTrainer).Power == 150));
 		}
 
 		[Fact]
 		public void AGradeSlowsTheRiderOfTheWeightSentAtStartAndStopLevelsTheTrainer()
 		{
 			Connect();
-			Assert.True(WaitFor(() => Last(mTrainer)?.Speed > 7));
+			Assert.True(Wait.For(() => Last(mTrainer)?.Speed > 7));
 			// 200 W on 8 %: 159 kg ride at about 1.5 m/s; the trainer's default 85 kg would ride at 2.8 m/s.
 			mEquipment.Start();
 			mEquipment.SendTargetGrade(8);
-			Assert.True(WaitFor(() => Last(mTrainer).Speed < 2));
+			Assert.True(Wait.For(() => Last(mTrainer).Speed < 2));
 			Assert.InRange(Last(mTrainer).Speed, 1.3, 1.7);
 			mEquipment.Stop();
-			Assert.True(WaitFor(() => Last(mTrainer).Speed > 7));
+			Assert.True(Wait.For(() => Last(mTrainer).Speed > 7));
 		}
 
 		[Fact]
 		public void TheCalibrationDialogShowsTheTrainersResult()
 		{
 			Connect();
-			Assert.True(WaitFor(() => mEquipment.TrainerPresent));
+			Assert.True(Wait.For(() => mEquipment.TrainerPresent));
 			using (var form = new Calibration(mEquipment))
 			{
 				Exception failure = null;
@@ -149,7 +149,7 @@ namespace Ixtezo.Sycle.Tests
 					{
 						((Button)form.Controls.Find("mCalibrateBtn", true)[0]).PerformClick();
 						Label result = (Label)form.Controls.Find("mResult", true)[0];
-						Assert.True(WaitFor(() => result.Text.StartsWith("Zero offset")));
+						Assert.True(Wait.For(() => result.Text.StartsWith("Zero offset")));
 						Assert.Equal("Zero offset: 2036\r\nSpin-down time: 5120 ms\r\nTemperature: 68.0 F", result.Text);
 					}
 					catch (Exception exception)
@@ -172,7 +172,7 @@ namespace Ixtezo.Sycle.Tests
 			var times = new List<long>();
 			var watch = Stopwatch.StartNew();
 			mEquipment.Connect((s, e) => { Add(mTrainer, e); Add(times, watch.ElapsedMilliseconds); }, (s, e) => Add(mCadence, e), OnHeartRate);
-			Assert.True(WaitFor(() => Copy(mTrainer).Count >= 12 && Copy(mCadence).Count >= 10 && Copy(mHeartRate).Count >= 10));
+			Assert.True(Wait.For(() => Copy(mTrainer).Count >= 12 && Copy(mCadence).Count >= 10 && Copy(mHeartRate).Count >= 10));
 			mEquipment.Close();
 			AntLogger.GetLogger().Save();
 			string log = Directory.GetFiles(mLogFolder, "*.log").Single();
@@ -191,8 +191,8 @@ namespace Ixtezo.Sycle.Tests
 			watch.Restart();
 			mEquipment.Connect((s, e) => { Add(mTrainer, e); Add(times, watch.ElapsedMilliseconds); }, (s, e) => Add(mCadence, e), OnHeartRate);
 			Func<List<string>[]> replayed = () => new[] { Trainer(mTrainer), Cadence(mCadence), HeartRate(mHeartRate) };
-			Assert.True(WaitFor(() => Enumerable.Range(0, 3).All(i => replayed()[i].Count >= live[i].Count - 1)));
-			WaitFor(() => false, 300);
+			Assert.True(Wait.For(() => Enumerable.Range(0, 3).All(i => replayed()[i].Count >= live[i].Count - 1)));
+			Wait.For(() => false, 300);
 
 			// A message being handled as the channels close may be missing from the log.
 			for (int i = 0; i < 3; i++)
@@ -228,7 +228,7 @@ namespace Ixtezo.Sycle.Tests
 			mEquipment.SetLogFile(log);
 			Connect();
 
-			Assert.True(WaitFor(() => Copy(mCadence).Count == 14));
+			Assert.True(Wait.For(() => Copy(mCadence).Count == 14));
 			Assert.Equal(new[] { "0 10 0 0", "0 10 100 5", "250 10 100 5", "250 10 146 6" }, Trainer(mTrainer));
 			Assert.Equal(new[] { "60 1000", "61 875" }, HeartRate(mHeartRate));
 			Assert.Equal(new[] { "0", "120" }.Concat(Enumerable.Repeat("120", 11)).Concat(new[] { "0" }), Cadence(mCadence));
@@ -239,16 +239,16 @@ namespace Ixtezo.Sycle.Tests
 		{
 			Environment.SetEnvironmentVariable("ANT_STANDIN_SENSORS", "trainer,hrm:1,cadence:1");
 			Connect();
-			Assert.True(WaitFor(() => Copy(mEvents).Contains("hrm dropped") && Copy(mEvents).Contains("cadence dropped")));
+			Assert.True(Wait.For(() => Copy(mEvents).Contains("hrm dropped") && Copy(mEvents).Contains("cadence dropped")));
 			Assert.True(mEquipment.TrainerPresent);
 
 			// Back in range once their channels gave up searching (10 s): only Reconnect reopens them,
 			// and only the one given a handler.
-			Assert.False(WaitFor(() => Copy(mEvents).Count > 5, 11000));
+			Assert.False(Wait.For(() => Copy(mEvents).Count > 5, 11000));
 			Environment.SetEnvironmentVariable("ANT_STANDIN_SENSORS", "trainer,hrm,cadence");
 			int count = Copy(mHeartRate).Count;
 			mEquipment.Reconnect(null, OnHeartRate);
-			Assert.True(WaitFor(() => Copy(mHeartRate).Count > count + 2));
+			Assert.True(Wait.For(() => Copy(mHeartRate).Count > count + 2));
 			Assert.Equal(new[] { "cadence", "cadence dropped", "hrm", "hrm", "hrm dropped", "trainer" }, Copy(mEvents).OrderBy(e => e));
 			Assert.Equal("hrm", Copy(mEvents).Last());
 		}
@@ -292,24 +292,6 @@ namespace Ixtezo.Sycle.Tests
 		static long Last(List<long> list)
 		{
 			return Copy(list).Last();
-		}
-
-		/// <summary>
-		/// Handles the messages of the thread until condition holds or milliseconds have passed.
-		/// </summary>
-		static bool WaitFor(Func<bool> condition, int milliseconds = 10000)
-		{
-			var watch = Stopwatch.StartNew();
-			while (watch.ElapsedMilliseconds < milliseconds)
-			{
-				Application.DoEvents();
-				if (condition())
-				{
-					return true;
-				}
-				Thread.Sleep(20);
-			}
-			return false;
 		}
 	}
 }

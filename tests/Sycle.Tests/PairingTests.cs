@@ -33,7 +33,7 @@ namespace Ixtezo.Sycle.Tests
         {
             ShowDialog(form =>
             {
-                Assert.True(WaitFor(() => Text(form, "mStatus").Count(c => c == '!') == 3 && Text(form, "mHrmLbl") != "0 BPM"
+                Assert.True(Wait.For(() => Text(form, "mStatus").Count(c => c == '!') == 3 && Text(form, "mHrmLbl") != "0 BPM"
                     && Text(form, "mPowerLbl") != "0 Watts" && Text(form, "mCadenceLbl") != "0 RPM"));
                 Assert.Equal("Cadence Sensor: Found @ 0x2B17/0x01!\r\nHeart Rate Monitor: Found @ 0x0F3E/0x01!\r\n"
                     + "Fitness Equipment: Found @ 0x1C2D/0x05!", Text(form, "mStatus"));
@@ -62,7 +62,7 @@ namespace Ixtezo.Sycle.Tests
             {
                 // The file's event time and revolution count both roll over within its first pages.
                 var cadences = new List<string>();
-                WaitFor(() => { cadences.Add(Text(form, "mCadenceLbl")); return false; }, 2500);
+                Wait.For(() => { cadences.Add(Text(form, "mCadenceLbl")); return false; }, 2500);
                 Assert.StartsWith("Cadence Sensor: Found @ 0x1234/0x01!", Text(form, "mStatus"));
                 Assert.Contains(cadences, c => c != "0 RPM");
                 Assert.All(cadences.Where(c => c != "0 RPM"), c => Assert.InRange(double.Parse(c.Split(' ')[0]), 80, 96));
@@ -91,8 +91,8 @@ namespace Ixtezo.Sycle.Tests
             Environment.SetEnvironmentVariable("ANT_STANDIN_SENSORS", "trainer,hrm");
             ShowDialog(form =>
             {
-                Assert.True(WaitFor(() => Text(form, "mStatus").Count(c => c == '!') == 2));
-                WaitFor(() => false, 1000);
+                Assert.True(Wait.For(() => Text(form, "mStatus").Count(c => c == '!') == 2));
+                Wait.For(() => false, 1000);
                 Assert.StartsWith("Cadence Sensor: \r\nHeart Rate Monitor: Found", Text(form, "mStatus"));
                 Click(form, "mCancelBtn");
             });
@@ -128,24 +128,6 @@ namespace Ixtezo.Sycle.Tests
                     ExceptionDispatchInfo.Capture(failure).Throw();
                 }
             }
-        }
-
-        /// <summary>
-        /// Handles the dialog's messages until condition holds or milliseconds have passed.
-        /// </summary>
-        static bool WaitFor(Func<bool> condition, int milliseconds = 10000)
-        {
-            var watch = Stopwatch.StartNew();
-            while (watch.ElapsedMilliseconds < milliseconds)
-            {
-                Application.DoEvents();
-                if (condition())
-                {
-                    return true;
-                }
-                Thread.Sleep(10);
-            }
-            return false;
         }
 
         static string Text(Form form, string control)

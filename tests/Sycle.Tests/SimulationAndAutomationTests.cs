@@ -58,10 +58,10 @@ namespace Ixtezo.Sycle.Tests
 			{
 				form.Show();
 				var connect = Field<Button>(form, "mConnectBtn");
-				Assert.True(WaitFor(() => connect.Enabled));
+				Assert.True(Wait.For(() => connect.Enabled));
 				connect.PerformClick();
-				Assert.True(WaitFor(() => Field<Button>(form, "mCalibrate").Enabled));
-				WaitFor(() => false, 6000);
+				Assert.True(Wait.For(() => Field<Button>(form, "mCalibrate").Enabled));
+				Wait.For(() => false, 6000);
 				connect.PerformClick();
 				Close(form);
 			}
@@ -81,10 +81,10 @@ namespace Ixtezo.Sycle.Tests
 				Assert.EndsWith(" - SIMULATION", form.Text);
 				var menu = Field<SplitButton>(form, "mMenuButton");
 				var connect = Field<Button>(form, "mConnectBtn");
-				Assert.True(WaitFor(() => connect.Enabled));
+				Assert.True(Wait.For(() => connect.Enabled));
 				AnswerFileDialog(log, () => Menu(menu, "Load Log File...").PerformClick());
 				connect.PerformClick();
-				Assert.True(WaitFor(() => Field<Button>(form, "mCalibrate").Enabled));
+				Assert.True(Wait.For(() => Field<Button>(form, "mCalibrate").Enabled));
 				Field<Button>(form, "mWorkoutBtn").PerformClick();
 				var controls = Field<Training>(form, "mTraining").GetTrainingControls();
 				AnswerFileDialog(F("plan.sytrn"), () => Menu(controls.mLoadBtn, "Load Interval Training...").PerformClick());
@@ -93,7 +93,7 @@ namespace Ixtezo.Sycle.Tests
 
 				var watch = Stopwatch.StartNew();
 				controls.mStartBtn.PerformClick();
-				Assert.True(WaitFor(() => controls.mLoadBtn.Enabled && controls.mStartBtn.Text == "Start"));
+				Assert.True(Wait.For(() => controls.mLoadBtn.Enabled && controls.mStartBtn.Text == "Start"));
 				Assert.InRange(watch.Elapsed.TotalSeconds, 1.5, 5);
 				AnswerFileDialog(F("ride.fit"), () => Menu(controls.mSaveBtn, "Save Ride Results...").PerformClick());
 				connect.PerformClick();
@@ -151,7 +151,7 @@ namespace Ixtezo.Sycle.Tests
 				};
 				watch.Start();
 				form.Show();
-				Assert.True(WaitFor(() => Field<Button>(form, "mConnectBtn").Enabled));
+				Assert.True(Wait.For(() => Field<Button>(form, "mConnectBtn").Enabled));
 
 				Automate(form, SycleTestInterface.AutomationSubCommand.ConvertFitToGpx, F("ride.fit"), F("ride.gpx"));
 				Automate(form, SycleTestInterface.AutomationSubCommand.ConvertFitToKml, F("ride.fit"), F("ride.kml"));
@@ -160,7 +160,7 @@ namespace Ixtezo.Sycle.Tests
 				Automate(form, SycleTestInterface.AutomationSubCommand.CombineFitFiles, F("later.fit"), F("ride.fit"), F("both.fit"));
 				Automate(form, SycleTestInterface.AutomationSubCommand.ReverseRoute, F("ride.fit"), F("reverse.fit"));
 				Automate(form, SycleTestInterface.AutomationSubCommand.ShowOptionsDialog);
-				Assert.True(WaitFor(() => configuration));
+				Assert.True(Wait.For(() => configuration));
 				Close(form);
 			}
 			Assert.Empty(unexpected);
@@ -194,7 +194,7 @@ namespace Ixtezo.Sycle.Tests
 				null, new[] { typeof(IntPtr), msg, typeof(IntPtr), typeof(IntPtr) }, null);
 			Assert.True((bool)post.Invoke(null, new object[] { form.Handle, Enum.ToObject(msg, Form1.WM_SYCLE_AUTOMATION),
 				(IntPtr)(int)SycleTestInterface.AutomationCommand.MainForm, (IntPtr)(int)subCommand }));
-			Assert.True(paths.Length == 0 || WaitFor(() => File.Exists(paths.Last())));
+			Assert.True(paths.Length == 0 || Wait.For(() => File.Exists(paths.Last())));
 		}
 
 		/// <summary>
@@ -245,25 +245,7 @@ namespace Ixtezo.Sycle.Tests
 		static void Close(Form1 form)
 		{
 			form.Close();
-			Assert.True(WaitFor(() => form.IsDisposed || !form.Visible));
-		}
-
-		/// <summary>
-		/// Handles the messages of the thread until condition holds or milliseconds have passed.
-		/// </summary>
-		static bool WaitFor(Func<bool> condition, int milliseconds = 10000)
-		{
-			var watch = Stopwatch.StartNew();
-			while (watch.ElapsedMilliseconds < milliseconds)
-			{
-				Application.DoEvents();
-				if (condition())
-				{
-					return true;
-				}
-				Thread.Sleep(10);
-			}
-			return false;
+			Assert.True(Wait.For(() => form.IsDisposed || !form.Visible));
 		}
 	}
 }

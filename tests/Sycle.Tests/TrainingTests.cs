@@ -65,13 +65,7 @@ namespace Ixtezo.Sycle.Tests
 
 		static void Pump(Func<bool> done, int milliseconds = 30000)
 		{
-			var end = DateTime.Now.AddMilliseconds(milliseconds);
-			while (!done() && DateTime.Now < end)
-			{
-				Application.DoEvents();
-				Thread.Sleep(10);
-			}
-			Assert.True(done(), "timed out");
+			Assert.True(Wait.For(done, milliseconds), "timed out");
 		}
 
 		/// <summary>
