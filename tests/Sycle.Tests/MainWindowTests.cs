@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
+using static Ixtezo.Sycle.Tests.Window;
 
 namespace Ixtezo.Sycle.Tests
 {
@@ -35,11 +36,11 @@ namespace Ixtezo.Sycle.Tests
 			{
 				form.Show();
 				Assert.Equal("Sycle - V" + Application.ProductVersion, form.Text);
-				var panel = Field<Panel>(form, "mPanel");
+				var panel = Get<Panel>(form, "mPanel");
 				Assert.True(Wait.For(() => panel.Controls.Count == 1 && panel.Controls[0] is Label));
 				Assert.StartsWith("No ANT+ dongle detected.", panel.Controls[0].Text);
-				Assert.False(Field<Button>(form, "mPairBtn").Enabled);
-				Assert.False(Field<Button>(form, "mConnectBtn").Enabled);
+				Assert.False(Get<Button>(form, "mPairBtn").Enabled);
+				Assert.False(Get<Button>(form, "mConnectBtn").Enabled);
 				Close(form);
 			}
 		}
@@ -51,55 +52,20 @@ namespace Ixtezo.Sycle.Tests
 			using (var form = new Form1())
 			{
 				form.Show();
-				var connect = Field<Button>(form, "mConnectBtn");
+				var connect = Get<Button>(form, "mConnectBtn");
 				Assert.True(Wait.For(() => connect.Enabled));
 				connect.PerformClick();
 				Assert.Equal("Close", connect.Text);
-				Assert.True(Wait.For(() => Field<Button>(form, "mCalibrate").Enabled));
+				Assert.True(Wait.For(() => Get<Button>(form, "mCalibrate").Enabled));
 				Assert.True(Form1.CanStart());
-				Assert.True(Wait.For(() => Field<bool>(form, "mHeartRateMonitorCommunicationDropped")));
-				Assert.False(Field<bool>(form, "mCadenceSensorCommunicationDropped"));
+				Assert.True(Wait.For(() => Get<bool>(form, "mHeartRateMonitorCommunicationDropped")));
+				Assert.False(Get<bool>(form, "mCadenceSensorCommunicationDropped"));
 
 				connect.PerformClick();
 				Assert.Equal("Connect", connect.Text);
-				Assert.True(Field<Button>(form, "mPairBtn").Enabled);
+				Assert.True(Get<Button>(form, "mPairBtn").Enabled);
 				Close(form);
 			}
-		}
-
-		static T Field<T>(Form1 form, string name)
-		{
-			return (T)typeof(Form1).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(form);
-		}
-
-		/// <summary>
-		/// Closes the window as a user would; it closes once the ANT detection thread has ended.
-		/// </summary>
-		static void Close(Form1 form)
-		{
-			form.Close();
-			Assert.True(Wait.For(() => form.IsDisposed || !form.Visible));
-		}
-	}
-
-	static class Wait
-	{
-		/// <summary>
-		/// Handles the thread's messages until condition holds or milliseconds have passed.
-		/// </summary>
-		internal static bool For(Func<bool> condition, int milliseconds = 10000)
-		{
-			var watch = Stopwatch.StartNew();
-			while (watch.ElapsedMilliseconds < milliseconds)
-			{
-				Application.DoEvents();
-				if (condition())
-				{
-					return true;
-				}
-				Thread.Sleep(20);
-			}
-			return false;
 		}
 	}
 }

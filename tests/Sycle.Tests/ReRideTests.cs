@@ -9,6 +9,7 @@ using GMap.NET;
 using GMap.NET.WindowsForms;
 using Ixtezo.Components.SycleLib;
 using Xunit;
+using static Ixtezo.Sycle.Tests.Window;
 
 namespace Ixtezo.Sycle.Tests
 {
@@ -334,17 +335,6 @@ namespace Ixtezo.Sycle.Tests
 
 		static IEnumerable<Control> All(Control control) =>
 			control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
-
-		static T Get<T>(object o, string name)
-		{
-			for (Type type = o.GetType(); type != null; type = type.BaseType)
-			{
-				FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-				if (field != null)
-					return (T)field.GetValue(o);
-			}
-			throw new MissingFieldException(o.GetType().Name, name);
-		}
 
 		static void Invoke(object o, string method, params object[] args) =>
 			o.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(o, args);

@@ -10,6 +10,7 @@ using System.Windows.Forms;
 using System.Xml;
 using Ixtezo.Components.SycleLib;
 using Xunit;
+using static Ixtezo.Sycle.Tests.Window;
 
 namespace Ixtezo.Sycle.Tests
 {
@@ -57,10 +58,10 @@ namespace Ixtezo.Sycle.Tests
 			using (var form = new Form1())
 			{
 				form.Show();
-				var connect = Field<Button>(form, "mConnectBtn");
+				var connect = Get<Button>(form, "mConnectBtn");
 				Assert.True(Wait.For(() => connect.Enabled));
 				connect.PerformClick();
-				Assert.True(Wait.For(() => Field<Button>(form, "mCalibrate").Enabled));
+				Assert.True(Wait.For(() => Get<Button>(form, "mCalibrate").Enabled));
 				Wait.For(() => false, 6000);
 				connect.PerformClick();
 				Close(form);
@@ -79,14 +80,14 @@ namespace Ixtezo.Sycle.Tests
 				form.Show();
 				Assert.Equal(Color.Cyan, form.BackColor);
 				Assert.EndsWith(" - SIMULATION", form.Text);
-				var menu = Field<SplitButton>(form, "mMenuButton");
-				var connect = Field<Button>(form, "mConnectBtn");
+				var menu = Get<SplitButton>(form, "mMenuButton");
+				var connect = Get<Button>(form, "mConnectBtn");
 				Assert.True(Wait.For(() => connect.Enabled));
 				AnswerFileDialog(log, () => Menu(menu, "Load Log File...").PerformClick());
 				connect.PerformClick();
-				Assert.True(Wait.For(() => Field<Button>(form, "mCalibrate").Enabled));
-				Field<Button>(form, "mWorkoutBtn").PerformClick();
-				var controls = Field<Training>(form, "mTraining").GetTrainingControls();
+				Assert.True(Wait.For(() => Get<Button>(form, "mCalibrate").Enabled));
+				Get<Button>(form, "mWorkoutBtn").PerformClick();
+				var controls = Get<Training>(form, "mTraining").GetTrainingControls();
 				AnswerFileDialog(F("plan.sytrn"), () => Menu(controls.mLoadBtn, "Load Interval Training...").PerformClick());
 				Menu(menu, "10x").PerformClick();
 				Assert.Equal(new[] { "10x" }, new[] { "1x", "3x", "5x", "10x", "30x" }.Where(x => Menu(menu, x).Checked));
@@ -151,7 +152,7 @@ namespace Ixtezo.Sycle.Tests
 				};
 				watch.Start();
 				form.Show();
-				Assert.True(Wait.For(() => Field<Button>(form, "mConnectBtn").Enabled));
+				Assert.True(Wait.For(() => Get<Button>(form, "mConnectBtn").Enabled));
 
 				Automate(form, SycleTestInterface.AutomationSubCommand.ConvertFitToGpx, F("ride.fit"), F("ride.gpx"));
 				Automate(form, SycleTestInterface.AutomationSubCommand.ConvertFitToKml, F("ride.fit"), F("ride.kml"));
@@ -226,26 +227,6 @@ namespace Ixtezo.Sycle.Tests
 				timer.Start();
 				open();
 			}
-		}
-
-		static MenuItem Menu(SplitButton button, string text)
-		{
-			var menu = (ContextMenu)typeof(SplitButton).GetField("mMenu", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(button);
-			return menu.MenuItems.Cast<MenuItem>().Single(m => m.Text == text);
-		}
-
-		static T Field<T>(Form1 form, string name)
-		{
-			return (T)typeof(Form1).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(form);
-		}
-
-		/// <summary>
-		/// Closes the window as a user would; it closes once the ANT detection thread has ended.
-		/// </summary>
-		static void Close(Form1 form)
-		{
-			form.Close();
-			Assert.True(Wait.For(() => form.IsDisposed || !form.Visible));
 		}
 	}
 }

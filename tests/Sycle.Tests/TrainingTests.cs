@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using Ixtezo.Components.SycleLib;
 using Xunit;
 using Timer = System.Windows.Forms.Timer;
+using static Ixtezo.Sycle.Tests.Window;
 
 namespace Ixtezo.Sycle.Tests
 {
@@ -52,8 +53,6 @@ namespace Ixtezo.Sycle.Tests
 			Environment.SetEnvironmentVariable("ANT_STANDIN_SENSORS", null);
 			Directory.Delete(mDir, true);
 		}
-
-		static T Get<T>(object o, string field) => (T)o.GetType().GetField(field, Any).GetValue(o);
 
 		static string F(string dir, string name, string text = null)
 		{
@@ -108,9 +107,6 @@ namespace Ixtezo.Sycle.Tests
 			Click(dialog, dialog.Text == "Open" ? "Open" : "Save");
 		};
 
-		static void Menu(SplitButton button, string text) =>
-			Get<ContextMenu>(button, "mMenu").MenuItems.Cast<MenuItem>().First(m => m.Text == text).PerformClick();
-
 		/// <summary>
 		/// The main window shown as the program starts it, in the Workout view; connected, once the trainer is heard.
 		/// </summary>
@@ -145,7 +141,7 @@ namespace Ixtezo.Sycle.Tests
 		/// </summary>
 		ProgressDataPoints SaveRide(string name)
 		{
-			Answer(() => Menu(mControls.mSaveBtn, "Save Ride Results..."), Choose(F(mDir, name)));
+			Answer(() => Menu(mControls.mSaveBtn, "Save Ride Results...").PerformClick(), Choose(F(mDir, name)));
 			return FitFileDataReader.ProcessFileRaw(F(mDir, name));
 		}
 
@@ -161,16 +157,16 @@ namespace Ixtezo.Sycle.Tests
 			var grades = Get<GradeDisplay>(mTraining, "mGradeDisplay");
 
 			// The segment source stands beside the display while the new plan is made, and goes when it is saved.
-			Menu(mControls.mNewBtn, "New Power Interval Training");
+			Menu(mControls.mNewBtn, "New Power Interval Training").PerformClick();
 			var source = Get<SegmentSource>(mTraining, "mPowerIntervalSegmentSource");
 			Assert.Equal(new[] { source.Width + 10, 0 }, new[] { intervals.Left, source.Left });
 			intervals.AddInterval(IntervalSegment.Create(50, 100, 60));
 			intervals.AddInterval(IntervalSegment.Create(120, 30));
-			Answer(() => Menu(mControls.mSaveBtn, "Save Training..."), Choose(F(mDir, "short")));
+			Answer(() => Menu(mControls.mSaveBtn, "Save Training...").PerformClick(), Choose(F(mDir, "short")));
 			Assert.False(mTraining.Controls.Contains(source));
 			Assert.Equal(0, intervals.Left);
 
-			Menu(mControls.mNewBtn, "New Grade Training");
+			Menu(mControls.mNewBtn, "New Grade Training").PerformClick();
 			Assert.True(grades.Visible && !intervals.Visible && mTraining.Controls.Contains(Get<SegmentSource>(mTraining, "mGradeSegmentSource")));
 			grades.AddGradeSegment(GradeSegment.Create(4, 300));
 			grades.AddGradeSegment(GradeSegment.Create(0, 100));
@@ -185,18 +181,18 @@ namespace Ixtezo.Sycle.Tests
 			});
 			// The grade display, hidden until now, shows inside the Workout view (its window within the view's).
 			Assert.Equal(mTraining.PointToScreen(grades.Location), grades.PointToScreen(Point.Empty));
-			Answer(() => Menu(mControls.mSaveBtn, "Save Training..."), Choose(F(mDir, "hills")));
+			Answer(() => Menu(mControls.mSaveBtn, "Save Training...").PerformClick(), Choose(F(mDir, "hills")));
 
 			// Each loads back under its name, and a Zwift workout loads as the intervals it describes.
-			Answer(() => Menu(mControls.mLoadBtn, "Load Interval Training..."), Choose(F(mDir, "short.sytrn")));
+			Answer(() => Menu(mControls.mLoadBtn, "Load Interval Training...").PerformClick(), Choose(F(mDir, "short.sytrn")));
 			Assert.Equal("50-100/60 120-120/30", Plan(intervals));
 			Assert.EndsWith(" - short", mForm.Text);
 			Assert.True(intervals.Visible && !grades.Visible);
-			Answer(() => Menu(mControls.mLoadBtn, "Load Interval Training..."), Choose(F(mDir, "w.zwo", "<workout_file><workout>"
+			Answer(() => Menu(mControls.mLoadBtn, "Load Interval Training...").PerformClick(), Choose(F(mDir, "w.zwo", "<workout_file><workout>"
 				+ "<Warmup Duration=\"300\" PowerLow=\"0.4\" PowerHigh=\"0.8\"/><SteadyState Duration=\"120\" Power=\"0.95\"/></workout></workout_file>")));
 			Assert.Equal("40-80/300 95-95/120", Plan(intervals));
 			Assert.EndsWith(" - w", mForm.Text);
-			Answer(() => Menu(mControls.mLoadBtn, "Load Grade Training..."), Choose(F(mDir, "hills.gssytrn")));
+			Answer(() => Menu(mControls.mLoadBtn, "Load Grade Training...").PerformClick(), Choose(F(mDir, "hills.gssytrn")));
 			Assert.Equal("4%/300 -3%/200", Plan(grades));
 			Assert.EndsWith(" - hills", mForm.Text);
 			Assert.True(grades.Visible && !intervals.Visible);
@@ -206,7 +202,7 @@ namespace Ixtezo.Sycle.Tests
 		public void PowerPlanRiddenFastSendsEachTargetWithTheOffsetAndRecordsIt()
 		{
 			Start(true);
-			Answer(() => Menu(mControls.mLoadBtn, "Load Interval Training..."), Choose(F(mDir, "p.sytrn", "<Sycle.Training version=\"1.0\">"
+			Answer(() => Menu(mControls.mLoadBtn, "Load Interval Training...").PerformClick(), Choose(F(mDir, "p.sytrn", "<Sycle.Training version=\"1.0\">"
 				+ "<Type>PowerInterval</Type><Intervals><Interval target=\"100\" time=\"30\"/><Interval target=\"150\" time=\"30\"/></Intervals></Sycle.Training>")));
 			mControls.mPowerOffset.Value = 10;
 			var start = DateTime.Now;
@@ -237,7 +233,7 @@ namespace Ixtezo.Sycle.Tests
 		public void HeartRatePlanRaisesThePowerByTheControllersLimitTowardTheTarget()
 		{
 			Start(true);
-			Answer(() => Menu(mControls.mLoadBtn, "Load Interval Training..."), Choose(F(mDir, "hr.sytrn", "<Sycle.Training version=\"1.0\">"
+			Answer(() => Menu(mControls.mLoadBtn, "Load Interval Training...").PerformClick(), Choose(F(mDir, "hr.sytrn", "<Sycle.Training version=\"1.0\">"
 				+ "<Type>HeartRateInterval</Type><Intervals><Interval target=\"95\" time=\"120\"/></Intervals></Sycle.Training>")));
 			Ride(10);
 
@@ -250,7 +246,7 @@ namespace Ixtezo.Sycle.Tests
 		public void GradePlanSendsEachGradeAndRecordsElevationAndTrack()
 		{
 			Start(true);
-			Answer(() => Menu(mControls.mLoadBtn, "Load Grade Training..."), Choose(F(mDir, "g.gssytrn", "<Sycle.Training version=\"1.0\"><GradeSegments>"
+			Answer(() => Menu(mControls.mLoadBtn, "Load Grade Training...").PerformClick(), Choose(F(mDir, "g.gssytrn", "<Sycle.Training version=\"1.0\"><GradeSegments>"
 				+ "<GradeSegment distance=\"30\" grade=\"8.0\"/><GradeSegment distance=\"40\" grade=\"-4.0\"/></GradeSegments></Sycle.Training>")));
 			Ride(10);
 			var ride = SaveRide("g.fit");
@@ -288,7 +284,7 @@ namespace Ixtezo.Sycle.Tests
 		{
 			Environment.SetEnvironmentVariable("ANT_STANDIN_SENSORS", "trainer:10,hrm,cadence");
 			Start(true);
-			Menu(mControls.mLoadBtn, "Measure Heart Rate Maximum");
+			Menu(mControls.mLoadBtn, "Measure Heart Rate Maximum").PerformClick();
 			Assert.Equal("Sycle - V" + Application.ProductVersion + " - Heart Rate Measurement...", mForm.Text);
 			string[] buttons = null;
 			string text = null;
