@@ -83,12 +83,12 @@ namespace Ixtezo.Sycle.Tests
 				var menu = Get<SplitButton>(form, "mMenuButton");
 				var connect = Get<Button>(form, "mConnectBtn");
 				Assert.True(Wait.For(() => connect.Enabled));
-				AnswerFileDialog(log, () => Menu(menu, "Load Log File...").PerformClick());
+				Answer(() => Menu(menu, "Load Log File...").PerformClick(), Choose(log));
 				connect.PerformClick();
 				Assert.True(Wait.For(() => Get<Button>(form, "mCalibrate").Enabled));
 				Get<Button>(form, "mWorkoutBtn").PerformClick();
 				var controls = Get<Training>(form, "mTraining").GetTrainingControls();
-				AnswerFileDialog(F("plan.sytrn"), () => Menu(controls.mLoadBtn, "Load Interval Training...").PerformClick());
+				Answer(() => Menu(controls.mLoadBtn, "Load Interval Training...").PerformClick(), Choose(F("plan.sytrn")));
 				Menu(menu, "10x").PerformClick();
 				Assert.Equal(new[] { "10x" }, new[] { "1x", "3x", "5x", "10x", "30x" }.Where(x => Menu(menu, x).Checked));
 
@@ -96,7 +96,7 @@ namespace Ixtezo.Sycle.Tests
 				controls.mStartBtn.PerformClick();
 				Assert.True(Wait.For(() => controls.mLoadBtn.Enabled && controls.mStartBtn.Text == "Start"));
 				Assert.InRange(watch.Elapsed.TotalSeconds, 1.5, 5);
-				AnswerFileDialog(F("ride.fit"), () => Menu(controls.mSaveBtn, "Save Ride Results...").PerformClick());
+				Answer(() => Menu(controls.mSaveBtn, "Save Ride Results...").PerformClick(), Choose(F("ride.fit")));
 				connect.PerformClick();
 				Close(form);
 			}
@@ -205,28 +205,6 @@ namespace Ixtezo.Sycle.Tests
 		{
 			return File.ReadAllLines(log).Select(l => l.Split(' ')).Where(f => f.Length == 12 && f[1] == "C" && f[2] == "4E" && f[3] == channel)
 				.Select(f => f.Skip(4).Select(b => Convert.ToByte(b, 16)).ToArray());
-		}
-
-		/// <summary>
-		/// Runs open, which shows a file dialog; the dialog gets path as its file name and is confirmed.
-		/// </summary>
-		static void AnswerFileDialog(string path, Action open)
-		{
-			using (var timer = new System.Windows.Forms.Timer { Interval = 50 })
-			{
-				timer.Tick += (s, e) =>
-				{
-					Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "DialogForm");
-					if (dialog != null)
-					{
-						timer.Stop();
-						dialog.Controls.OfType<ComboBox>().Where(c => c.GetType() == typeof(ComboBox)).OrderBy(c => c.Top).First().Text = path;
-						dialog.Controls.OfType<Button>().First(b => b.Text == "Open" || b.Text == "Save").PerformClick();
-					}
-				};
-				timer.Start();
-				open();
-			}
 		}
 	}
 }

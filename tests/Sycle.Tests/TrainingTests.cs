@@ -8,7 +8,6 @@ using System.Threading;
 using System.Windows.Forms;
 using Ixtezo.Components.SycleLib;
 using Xunit;
-using Timer = System.Windows.Forms.Timer;
 using static Ixtezo.Sycle.Tests.Window;
 
 namespace Ixtezo.Sycle.Tests
@@ -66,46 +65,6 @@ namespace Ixtezo.Sycle.Tests
 		{
 			Assert.True(Wait.For(done, milliseconds), "timed out");
 		}
-
-		/// <summary>
-		/// Runs open while a timer hands each form that shows up next (file dialog, message box, also one of a
-		/// worker thread) to the next answer, until all have been given.
-		/// </summary>
-		static void Answer(Action open, params Action<Form>[] answers)
-		{
-			var seen = Application.OpenForms.Cast<Form>().ToList();
-			int next = 0;
-			Exception failure = null;
-			using (var timer = new Timer { Interval = 50 })
-			{
-				timer.Tick += (s, e) =>
-				{
-					var form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && !seen.Contains(f) && !(f is Form1));
-					if (form != null && next < answers.Length)
-					{
-						seen.Add(form);
-						try { answers[next++](form); } catch (Exception x) { failure = failure ?? x; Click(form, "Cancel"); }
-					}
-				};
-				timer.Start();
-				open();
-				Pump(() => next == answers.Length || failure != null);
-			}
-			if (failure != null)
-				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(failure).Throw();
-		}
-
-		static void Click(Form form, string text) =>
-			form.Invoke(new Action(() => form.Controls.OfType<Button>().First(b => b.Text.Replace("&", "") == text).PerformClick()));
-
-		/// <summary>
-		/// The file dialog's answer: the file name typed, then Open or Save.
-		/// </summary>
-		static Action<Form> Choose(string fileName) => dialog =>
-		{
-			dialog.Controls.OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = fileName;
-			Click(dialog, dialog.Text == "Open" ? "Open" : "Save");
-		};
 
 		/// <summary>
 		/// The main window shown as the program starts it, in the Workout view; connected, once the trainer is heard.
