@@ -132,19 +132,18 @@ namespace Ixtezo.Sycle
         this.mRideStatistics.mPowerAvg += pdp.Power;
         this.mRideStatistics.mPowerMax = this.mRideStatistics.mPowerMax > pdp.Power ? this.mRideStatistics.mPowerMax : pdp.Power;
       }
-      // Averages divide sums by elapsed seconds, not by the point count, so they match a mean only
-      // at one point per second. Zero ride time leaves the raw sums.
+      // Averages divide sums by the point count. Zero ride time leaves the raw sums.
       if (this.mRideStatistics.mRideTime.TotalSeconds > 0)
       {
-        this.mRideStatistics.mCadenceAvg = (float)(this.mRideStatistics.mCadenceAvg / this.mRideStatistics.mRideTime.TotalSeconds);
+        this.mRideStatistics.mCadenceAvg = (float)(this.mRideStatistics.mCadenceAvg / this.mRideDataPoints.Count);
       }
       if (this.mRideStatistics.mRideTime.TotalSeconds > 0)
       {
-        this.mRideStatistics.mHeartRateAvg = (float)(this.mRideStatistics.mHeartRateAvg / this.mRideStatistics.mRideTime.TotalSeconds);
+        this.mRideStatistics.mHeartRateAvg = (float)(this.mRideStatistics.mHeartRateAvg / this.mRideDataPoints.Count);
       }
       if (this.mRideStatistics.mRideTime.TotalSeconds > 0)
       {
-        this.mRideStatistics.mPowerAvg = (float)(this.mRideStatistics.mPowerAvg / this.mRideStatistics.mRideTime.TotalSeconds);
+        this.mRideStatistics.mPowerAvg = (float)(this.mRideStatistics.mPowerAvg / this.mRideDataPoints.Count);
       }
     }
 

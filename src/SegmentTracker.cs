@@ -203,6 +203,7 @@ namespace Ixtezo.Sycle
 								closest	= segment.mPoints[segmentPointIndexLast + 1];
 								if (MapControl.DistanceInMeters(referenceCoord1, closest) >= 30.0)
 								{
+									segmentPointIndexLast++;
 									break;
 								}
 							}

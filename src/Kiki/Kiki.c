@@ -52,7 +52,7 @@ KIKI_EXPORT void SetSplineData(const double *x, const double *y, int length, int
 	}
 }
 
-/* The spline at x; the first and last pieces carry on beyond the ends. */
+/* The spline at x, held within the first and last knot. */
 KIKI_EXPORT double GetSplineAt(double x)
 {
 	int i = 0;
@@ -62,6 +62,12 @@ KIKI_EXPORT double GetSplineAt(double x)
 	}
 	if (sLength == 1) {
 		return sY[0];
+	}
+	if (x < sX[0]) {
+		x = sX[0];
+	}
+	if (x > sX[sLength - 1]) {
+		x = sX[sLength - 1];
 	}
 	while (i < sLength - 2 && x > sX[i + 1]) {
 		i++;

@@ -31,6 +31,7 @@ namespace Ixtezo.Sycle.Tests
 		public void Dispose()
 		{
 			File.Delete(mFile);
+			File.Delete("Ixtezo.Sycle.Segments.xml");
 		}
 
 		static float[] Grades(Route route) => route.mGradeSegments.AsReadOnly().Select(s => s.Grade).ToArray();
@@ -49,14 +50,16 @@ namespace Ixtezo.Sycle.Tests
 			Assert.Equal(80, grades.Length);
 			Assert.All(route.mGradeSegments.AsReadOnly(), s => Assert.Equal(20, s.Distance));
 			Assert.Equal(new[] { 6, 6, 5.667f, -4, -4 }, new[] { 0, 15, 30, 45, 60 }.Select(i => (float)Math.Round(grades[i], 3)));
+			// Past the last knot (1200 m) the spline holds the last segment's grade.
+			Assert.All(grades.Skip(60), g => Assert.Equal(-4, g, 3));
 
 			Route.RideStatistics stats = route.RideStats;
 			Assert.Equal(1600, stats.mDistance);
 			Assert.Equal(grades.Where(g => g > 0).Sum(g => g * 20 / 100), stats.mTotalClimb, 3);
 			Assert.InRange(stats.mTotalClimb, 40, 54);
 			Assert.Equal(TimeSpan.FromSeconds(160), stats.mRideTime);
-			// Sums over the ride time in seconds: 91 points on the climb, 70 on the descent.
-			Assert.Equal(new[] { (91 * 80 + 70 * 100) / 160f, 100, (91 * 150 + 70 * 130) / 160f, 150, (91 * 250 + 70 * 100) / 160f, 250 },
+			// Means of the 161 points: 91 on the climb, 70 on the descent.
+			Assert.Equal(new[] { (91 * 80 + 70 * 100) / 161f, 100, (91 * 150 + 70 * 130) / 161f, 150, (91 * 250 + 70 * 100) / 161f, 250 },
 				new[] { stats.mCadenceAvg, stats.mCadenceMax, stats.mHeartRateAvg, stats.mHeartRateMax, stats.mPowerAvg, stats.mPowerMax });
 			Assert.Equal(new[] { grades.Min(), grades.Max() }, new[] { stats.mGradeMin, stats.mGradeMax });
 		}
@@ -86,6 +89,32 @@ namespace Ixtezo.Sycle.Tests
 			Assert.Equal(161, route.mRideDataPoints.Count);
 			Assert.Equal(1600, route.TotalDistance);
 			Assert.Equal(1600, route.RideStats.mDistance);
+		}
+
+		/// <summary>
+		/// As the Re-Ride view names a segment on an opened route and finds it when the route is opened again, on a route
+		/// whose points lie 50 m and 15 s apart.
+		/// </summary>
+		[Fact]
+		public void ASegmentIsFoundOnARouteOfSparsePoints()
+		{
+			File.Delete("Ixtezo.Sycle.Segments.xml");
+			DateTime t0 = new DateTime(2021, 5, 2, 10, 0, 0, DateTimeKind.Utc);
+			FitFileData data = new FitFileData();
+			for (int i = 0; i <= 40; i++)
+			{
+				data.AddRecord(t0.AddSeconds(15 * i), new PositionHelper.Position(PositionHelper.FromDegreesToSemiCircle(52 + i * 50 / 111195.0), PositionHelper.FromDegreesToSemiCircle(5)),
+					50 * i, 3.3f, 85, 140, 200, 100 + 2.5f * i);
+			}
+			data.SaveActivity(mFile, t0, t0.AddSeconds(600));
+			ProgressDataPoints points = new Route(mFile).mReferenceDataPoints;
+			SegmentTracker tracker = new SegmentTracker();
+			tracker.SetCurrentRide(points);
+			tracker.AddSegment(points[10], points[30], "Climb");
+
+			tracker = new SegmentTracker();
+			tracker.SetCurrentRide(new Route(mFile).mReferenceDataPoints);
+			Assert.Equal("Climb", tracker.mActiveSegments.Single().mName);
 		}
 
 		[Fact]
