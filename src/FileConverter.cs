@@ -134,7 +134,7 @@ namespace Ixtezo.Sycle
 		{
 			ProgressDataPoint currentPoint = ReadTrackPointNode(trkPoint);
 
-            double d = PositionHelper.DistanceInMeters(PositionHelper.FromSemiCircleToDegrees(previousPoint.Latitude, previousPoint.Longitude), PositionHelper.FromSemiCircleToDegrees(currentPoint.Latitude, currentPoint.Longitude));
+            double d = PositionHelper.DistanceInMeters(previousPoint.Latitude, previousPoint.Longitude, currentPoint.Latitude, currentPoint.Longitude);
 
 			double s = d / (currentPoint.Time - previousPoint.Time).TotalSeconds;
 			// Leaves speed at zero when the point has not moved, even if both points share a
@@ -366,7 +366,7 @@ namespace Ixtezo.Sycle
 		{
 			ProgressDataPoint currentPoint = ReadKmlData(kmlData);
 
-			double d = PositionHelper.DistanceInMeters(PositionHelper.FromSemiCircleToDegrees(previousPoint.Latitude, previousPoint.Longitude), PositionHelper.FromSemiCircleToDegrees(currentPoint.Latitude, currentPoint.Longitude));
+			double d = PositionHelper.DistanceInMeters(previousPoint.Latitude, previousPoint.Longitude, currentPoint.Latitude, currentPoint.Longitude);
 
 			// Time deltas here are near zero, so any non-zero distance gives a very large or
 			// infinite speed.

@@ -634,9 +634,8 @@ namespace Ixtezo.Sycle
     /// <summary>
     /// Finds the route vertex nearest to the given point by a linear scan over every point of the
     /// drawn route. Route point i is paired with reference data point i. The scan stops once the
-    /// reference list is exhausted, so route points
-    /// beyond its length are never considered. If the route is empty, the result keeps
-    /// mDistanceFromRoute at double.MaxValue and a null data point.
+    /// reference list is exhausted, so route points beyond its length are never considered. If the
+    /// route is empty, the result keeps mDistanceFromRoute at double.MaxValue and a null data point.
     /// </summary>
     private RoutePosition GetNearestDistanceFromAnyPointOnRoute(
       PointLatLng point)

@@ -1,6 +1,4 @@
-using System;
 using System.IO;
-using System.Security;
 using System.Windows.Forms;
 using Microsoft.Win32;
 
@@ -28,31 +26,13 @@ namespace Ixtezo.Sycle
 		}
 
 		/// <summary>
-		/// Sets the emulation of the installed Internet Explorer (11 when none is found), e.g. 11000
-		/// for IE 11. Returns false when the key may not be written.
+		/// Sets the emulation of Internet Explorer 11 (11000).
 		/// </summary>
-		public static bool SetBrowserEmulationVersion()
+		public static void SetBrowserEmulationVersion()
 		{
-			int version = 11;
-			using (RegistryKey ie = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Internet Explorer"))
+			using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Key))
 			{
-				string installed = ie == null ? null : (string)(ie.GetValue("svcVersion") ?? ie.GetValue("Version"));
-				if (installed != null)
-				{
-					version = int.Parse(installed.Split('.')[0]);
-				}
-			}
-			try
-			{
-				using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Key))
-				{
-					key.SetValue(ProgramName, version * 1000, RegistryValueKind.DWord);
-				}
-				return true;
-			}
-			catch (Exception ex) when (ex is SecurityException || ex is UnauthorizedAccessException)
-			{
-				return false;
+				key.SetValue(ProgramName, 11000, RegistryValueKind.DWord);
 			}
 		}
 	}

@@ -3,22 +3,20 @@ using System;
 namespace Ixtezo.Components.SycleLib
 {
     /// <summary>
-    /// The ANT+ trainer (FE-C). Page 16 (general FE data) brings elapsed time, distance and speed,
-    /// page 25 (trainer data) the power; each raises Updated with the trainer's current state.
-    /// Elapsed time (0.25 s) and distance (m) are single bytes that roll over: their increments
-    /// are added up from the first page 16 or from ResetCurrentData. A page 1 is the trainer's
-    /// calibration result.
+    /// The ANT+ trainer (FE-C). Page 16 (general FE data) brings distance and speed, page 25
+    /// (trainer data) the power; each raises Updated with the trainer's current state. Distance
+    /// (m) is a single byte that rolls over: its increments are added up from the first page 16
+    /// or from ResetCurrentData. A page 1 is the trainer's calibration result.
     /// </summary>
     public class FitnessEquipment : AntSensor
     {
         public class CurrentState : EventArgs
         {
-            internal CurrentState(double power, double speed, double distanceTraveled, double elapsedTime)
+            internal CurrentState(double power, double speed, double distanceTraveled)
             {
                 Power = power;
                 Speed = speed;
                 DistanceTraveled = distanceTraveled;
-                ElapsedTime = elapsedTime;
             }
 
             /// <summary>
@@ -35,11 +33,6 @@ namespace Ixtezo.Components.SycleLib
             /// m, since Connect or ResetCurrentData.
             /// </summary>
             public double DistanceTraveled { get; private set; }
-
-            /// <summary>
-            /// s, since Connect or ResetCurrentData.
-            /// </summary>
-            public double ElapsedTime { get; private set; }
         }
 
         /// <summary>
@@ -85,7 +78,6 @@ namespace Ixtezo.Components.SycleLib
         private double mPower;
         private double mSpeed;
         private double mDistance;
-        private double mElapsedTime;
         private byte[] mLastGeneralPage;
 
         internal FitnessEquipment(byte channelNumber)
@@ -98,7 +90,6 @@ namespace Ixtezo.Components.SycleLib
             lock (mLock)
             {
                 mDistance = 0;
-                mElapsedTime = 0;
             }
         }
 
@@ -117,7 +108,6 @@ namespace Ixtezo.Components.SycleLib
                 case 0x10:
                     if (mLastGeneralPage != null)
                     {
-                        mElapsedTime += (byte)(page[2] - mLastGeneralPage[2]) * 0.25;
                         mDistance += (byte)(page[3] - mLastGeneralPage[3]);
                     }
                     mLastGeneralPage = page;
@@ -129,7 +119,7 @@ namespace Ixtezo.Components.SycleLib
                 default:
                     return;
                 }
-                state = new CurrentState(mPower, mSpeed, mDistance, mElapsedTime);
+                state = new CurrentState(mPower, mSpeed, mDistance);
             }
             Updated?.Invoke(this, state);
         }

@@ -1,9 +1,8 @@
 // Stand-in for ANT_Managed_Library (the ANT USB stick's managed library): one channel of the simulated
 // stick, a slave (receive) channel. Opened, it searches for a sensor in range that matches its channel
 // ID (0 = wildcard) on its frequency, on a network with a key set; found, it receives the sensor's
-// broadcast page each channel period and sends it the data given to sendBroadcastData or
-// sendAcknowledgedData. When the sensor stops, it gets the events a real stick gives: RX fail, go to
-// search, search timeout and closed.
+// broadcast page each channel period and sends it the data given to sendAcknowledgedData. When the
+// sensor stops, it gets the events a real stick gives: RX fail, go to search, search timeout and closed.
 using System;
 
 namespace ANT_Managed_Library
@@ -32,7 +31,6 @@ namespace ANT_Managed_Library
         private DateTime mSearchStart;
         private DateTime mNext;
         private byte[] mToSend;
-        private bool mAcknowledged;
 
         internal ANT_Channel(ANT_Device device, byte number)
         {
@@ -122,30 +120,17 @@ namespace ANT_Managed_Library
         }
 
         /// <summary>
-        /// Sends 8 data bytes to the device found in the next channel period. False if the channel isn't open.
-        /// </summary>
-        public bool sendBroadcastData(byte[] data)
-        {
-            return Send(data, false);
-        }
-
-        /// <summary>
-        /// As sendBroadcastData, but the channel answers with the event EVENT_TRANSFER_TX_COMPLETED_0x05 once
-        /// the device took the data, EVENT_TRANSFER_TX_FAILED_0x06 if no device is heard. Does not wait.
+        /// Sends 8 data bytes to the device found in the next channel period; the channel answers with the event
+        /// EVENT_TRANSFER_TX_COMPLETED_0x05 once the device took the data, EVENT_TRANSFER_TX_FAILED_0x06 if no device
+        /// is heard. Does not wait. False if the channel isn't open.
         /// </summary>
         public bool sendAcknowledgedData(byte[] data, uint ackWaitTime)
-        {
-            return Send(data, true);
-        }
-
-        private bool Send(byte[] data, bool acknowledged)
         {
             lock (mDevice.mLock)
             {
                 if (mOpen)
                 {
                     mToSend = (byte[])data.Clone();
-                    mAcknowledged = acknowledged;
                 }
                 return mOpen;
             }
@@ -217,10 +202,7 @@ namespace ANT_Managed_Library
             }
             if (mToSend != null && !mTracking)
             {
-                if (mAcknowledged)
-                {
-                    Event(ANT_ReferenceLibrary.ANTEventID.EVENT_TRANSFER_TX_FAILED_0x06);
-                }
+                Event(ANT_ReferenceLibrary.ANTEventID.EVENT_TRANSFER_TX_FAILED_0x06);
                 mToSend = null;
             }
             return mOpen ? mNext - now : TimeSpan.MaxValue;
@@ -238,10 +220,7 @@ namespace ANT_Managed_Library
             if (mToSend != null)
             {
                 mFound.Take(mDevice.mSensors, mToSend);
-                if (mAcknowledged)
-                {
-                    Event(ANT_ReferenceLibrary.ANTEventID.EVENT_TRANSFER_TX_COMPLETED_0x05);
-                }
+                Event(ANT_ReferenceLibrary.ANTEventID.EVENT_TRANSFER_TX_COMPLETED_0x05);
                 mToSend = null;
             }
         }

@@ -20,7 +20,7 @@ namespace Strava.NET.Api
 		/// <summary>Keeps the file; the service makes the activity from it while the upload is processed.</summary>
 		public Upload CreateUpload(Stream file, string name, string description, string trainer, string commute, string dataType, string activityType, string externalId)
 		{
-			return ToUpload(mClient.Call("CreateUpload").AddUpload(file, name, description, trainer, commute, dataType, activityType, externalId));
+			return ToUpload(mClient.Call("CreateUpload").AddUpload(file, name, trainer, dataType, activityType));
 		}
 
 		public Upload GetUploadById(long? uploadId)

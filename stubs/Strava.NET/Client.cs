@@ -36,20 +36,17 @@ namespace Strava.NET.Client
 			string token;
 			if (!Configuration.ApiKey.TryGetValue("access_token", out token) || string.IsNullOrEmpty(token))
 			{
-				throw new ApiException(401, "Error calling " + operation + ": Authorization Error");
+				throw new ApiException("Error calling " + operation + ": Authorization Error");
 			}
 			return new Account(mFolder);
 		}
 	}
 
-	/// <summary>A call the service refused, with the service's HTTP status code.</summary>
+	/// <summary>A call the service refused.</summary>
 	public class ApiException : Exception
 	{
-		public int ErrorCode { get; }
-
-		public ApiException(int errorCode, string message) : base(message)
+		public ApiException(string message) : base(message)
 		{
-			ErrorCode = errorCode;
 		}
 	}
 }

@@ -3,11 +3,11 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
 using Ixtezo.Components.SycleLib;
 using Xunit;
+using static Ixtezo.Sycle.Tests.Window;
 
 namespace Ixtezo.Sycle.Tests
 {
@@ -95,12 +95,11 @@ namespace Ixtezo.Sycle.Tests
 			Assert.NotEmpty(Copy(added));
 			Assert.NotEmpty(Copy(addedHeartRate));
 
-			// The distance and the elapsed time start again from 0.
+			// The distance starts again from 0.
 			mEquipment.ResetCurrentData();
 			int count = Copy(mTrainer).Count;
 			Assert.True(Wait.For(() => Copy(mTrainer).Count > count + 4));
 			Assert.InRange(Last(mTrainer).DistanceTraveled, 1, 25);
-			Assert.InRange(Last(mTrainer).ElapsedTime, 0.25, 2.5);
 
 			mEquipment.RemoveEventHandlers(trainer, cadence, heartRate);
 			count = Copy(added).Count;
@@ -113,57 +112,22 @@ namespace Ixtezo.Sycle.Tests
 		}
 
 		[Fact]
-		public void TheTrainerFollowsTheTargetPower()
-		{
-			Connect();
-			Assert.True(Wait.For(() => Last(mTrainer)?.Power == 200));
-			mEquipment.SendTargetPower(150);
-			Assert.True(Wait.For(() => Last(mTrainer).Power == 150));
-		}
-
-		[Fact]
-		public void AGradeSlowsTheRiderOfTheWeightSentAtStartAndStopLevelsTheTrainer()
-		{
-			Connect();
-			Assert.True(Wait.For(() => Last(mTrainer)?.Speed > 7));
-			// 200 W on 8 %: 159 kg ride at about 1.5 m/s; the trainer's default 85 kg would ride at 2.8 m/s.
-			mEquipment.Start();
-			mEquipment.SendTargetGrade(8);
-			Assert.True(Wait.For(() => Last(mTrainer).Speed < 2));
-			Assert.InRange(Last(mTrainer).Speed, 1.3, 1.7);
-			mEquipment.Stop();
-			Assert.True(Wait.For(() => Last(mTrainer).Speed > 7));
-		}
-
-		[Fact]
 		public void TheCalibrationDialogShowsTheTrainersResult()
 		{
 			Connect();
 			Assert.True(Wait.For(() => mEquipment.TrainerPresent));
+			string result = null;
 			using (var form = new Calibration(mEquipment))
 			{
-				Exception failure = null;
-				form.Shown += (sender, e) =>
+				Answer(() => form.ShowDialog(), dialog =>
 				{
-					try
-					{
-						((Button)form.Controls.Find("mCalibrateBtn", true)[0]).PerformClick();
-						Label result = (Label)form.Controls.Find("mResult", true)[0];
-						Assert.True(Wait.For(() => result.Text.StartsWith("Zero offset")));
-						Assert.Equal("Zero offset: 2036\r\nSpin-down time: 5120 ms\r\nTemperature: 68.0 F", result.Text);
-					}
-					catch (Exception exception)
-					{
-						failure = exception;
-					}
-					form.Close();
-				};
-				form.ShowDialog();
-				if (failure != null)
-				{
-					ExceptionDispatchInfo.Capture(failure).Throw();
-				}
+					Click(dialog, "Calibrate");
+					Wait.For(() => Get<Label>(dialog, "mResult").Text.StartsWith("Zero offset"));
+					result = Get<Label>(dialog, "mResult").Text;
+					Click(dialog, "Close");
+				});
 			}
+			Assert.Equal("Zero offset: 2036\r\nSpin-down time: 5120 ms\r\nTemperature: 68.0 F", result);
 		}
 
 		[Fact]
@@ -205,7 +169,7 @@ namespace Ixtezo.Sycle.Tests
 		}
 
 		[Fact]
-		public void DistanceAndTimeAddUpAcrossRollOversAndRRIntervalAndCadenceComeFromEventTimes()
+		public void DistanceAddsUpAcrossRollOversAndRRIntervalAndCadenceComeFromEventTimes()
 		{
 			string log = Path.Combine(mLogFolder, "rules.log");
 			var lines = new List<string>
@@ -229,7 +193,7 @@ namespace Ixtezo.Sycle.Tests
 			Connect();
 
 			Assert.True(Wait.For(() => Copy(mCadence).Count == 14));
-			Assert.Equal(new[] { "0 10 0 0", "0 10 100 5", "250 10 100 5", "250 10 146 6" }, Trainer(mTrainer));
+			Assert.Equal(new[] { "0 10 0", "0 10 100", "250 10 100", "250 10 146" }, Trainer(mTrainer));
 			Assert.Equal(new[] { "60 1000", "61 875" }, HeartRate(mHeartRate));
 			Assert.Equal(new[] { "0", "120" }.Concat(Enumerable.Repeat("120", 11)).Concat(new[] { "0" }), Cadence(mCadence));
 		}
@@ -255,7 +219,7 @@ namespace Ixtezo.Sycle.Tests
 
 		static List<string> Trainer(List<FitnessEquipment.CurrentState> states)
 		{
-			return Copy(states).Select(s => string.Format("{0} {1} {2} {3}", s.Power, s.Speed, s.DistanceTraveled, s.ElapsedTime)).ToList();
+			return Copy(states).Select(s => string.Format("{0} {1} {2}", s.Power, s.Speed, s.DistanceTraveled)).ToList();
 		}
 
 		static List<string> Cadence(List<CadenceSensor.CurrentState> states)

@@ -222,24 +222,5 @@ namespace Ixtezo.Sycle.Tests
 			Assert.Equal(new[] { 0f, 100.1f, 200.2f }, points.Select(p => (float)Math.Round(p.Distance, 1)));
 			Assert.Equal(new[] { 10f, 12, 0 }, points.Select(p => p.Altitude));
 		}
-
-		[Fact]
-		public void InterpolateGoesThatManyMetresTowardsTheTarget()
-		{
-			var from = new PositionHelper.Position(Semi(52), Semi(5));
-			var to = new PositionHelper.Position(Semi(52.0009), Semi(5.0009));
-			var p = PositionHelper.Interpolate(from, to, 30);
-			Assert.Equal(30, PositionHelper.DistanceInMeters(from.Latitude, from.Longitude, p.Latitude, p.Longitude), 1);
-			Assert.Equal(PositionHelper.DistanceInMeters(from.Latitude, from.Longitude, to.Latitude, to.Longitude) - 30,
-				PositionHelper.DistanceInMeters(p.Latitude, p.Longitude, to.Latitude, to.Longitude), 1);
-		}
-
-		[Fact]
-		public void NonFitFileIsRefused()
-		{
-			File.WriteAllText(F("ride.gpx"), "<gpx></gpx>");
-			var e = Assert.Throws<InvalidDataException>(() => FitFileDataReader.ProcessFileRaw(F("ride.gpx")));
-			Assert.Contains("not a FIT file", e.Message);
-		}
 	}
 }

@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
+using static Ixtezo.Sycle.Tests.Window;
 
 namespace Ixtezo.Sycle.Tests
 {
@@ -41,7 +41,7 @@ namespace Ixtezo.Sycle.Tests
                 Assert.Equal("200 Watts", Text(form, "mPowerLbl"));
                 Assert.Equal("90 RPM", Text(form, "mCadenceLbl"));
                 Assert.InRange(double.Parse(Text(form, "mSpeedLbl").Split(' ')[0]), 10, 40);
-                Click(form, "mOkBtn");
+                Click(form, "OK");
             });
 
             PairDevices.mCadencePairingInfo = PairDevices.mHrmPairingInfo = PairDevices.mFitnessEquipPairingInfo = null;
@@ -66,7 +66,7 @@ namespace Ixtezo.Sycle.Tests
                 Assert.StartsWith("Cadence Sensor: Found @ 0x1234/0x01!", Text(form, "mStatus"));
                 Assert.Contains(cadences, c => c != "0 RPM");
                 Assert.All(cadences.Where(c => c != "0 RPM"), c => Assert.InRange(double.Parse(c.Split(' ')[0]), 80, 96));
-                Click(form, "mOkBtn");
+                Click(form, "OK");
             });
 
             Assert.False(PairDevices.ReadPairingData());
@@ -81,7 +81,7 @@ namespace Ixtezo.Sycle.Tests
             ShowDialog(form =>
             {
                 Assert.StartsWith("No ANT+ devices found.", Text(form, "mStatus"));
-                Click(form, "mCancelBtn");
+                Click(form, "Cancel");
             });
         }
 
@@ -94,7 +94,7 @@ namespace Ixtezo.Sycle.Tests
                 Assert.True(Wait.For(() => Text(form, "mStatus").Count(c => c == '!') == 2));
                 Wait.For(() => false, 1000);
                 Assert.StartsWith("Cadence Sensor: \r\nHeart Rate Monitor: Found", Text(form, "mStatus"));
-                Click(form, "mCancelBtn");
+                Click(form, "Cancel");
             });
 
             Assert.False(PairDevices.ReadPairingData());
@@ -109,35 +109,13 @@ namespace Ixtezo.Sycle.Tests
         {
             using (var form = new PairDevices())
             {
-                Exception failure = null;
-                form.Shown += (sender, e) =>
-                {
-                    try
-                    {
-                        script(form);
-                    }
-                    catch (Exception exception)
-                    {
-                        failure = exception;
-                        form.Close();
-                    }
-                };
-                form.ShowDialog();
-                if (failure != null)
-                {
-                    ExceptionDispatchInfo.Capture(failure).Throw();
-                }
+                Answer(() => form.ShowDialog(), script);
             }
         }
 
         static string Text(Form form, string control)
         {
             return form.Controls.Find(control, true)[0].Text;
-        }
-
-        static void Click(Form form, string button)
-        {
-            ((Button)form.Controls.Find(button, true)[0]).PerformClick();
         }
     }
 }

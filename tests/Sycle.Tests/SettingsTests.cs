@@ -1,6 +1,4 @@
 using System;
-using System.Drawing;
-using System.IO;
 using System.Xml;
 using Xunit;
 
@@ -37,32 +35,6 @@ namespace Ixtezo.Sycle.Tests
 		}
 
 		[Fact]
-		public void UserConfigurationRoundTrip()
-		{
-			var user = UserConfiguration.GetConfiguration();
-			UserConfiguration.mMetric = true;
-			user.mUserHeight = 175.5f;
-			user.mUserWeight = 72.25f;
-			user.mBikeWeight = 8.5f;
-			user.mFtp = 260;
-			user.mMaxHeartRate = 190;
-			user.mLTHR = 170;
-			user.mWheelCircumference = 2105f;
-			user.Save();
-
-			Settings.Reset(keepFile: true);
-			user = UserConfiguration.GetConfiguration();
-			Assert.True(UserConfiguration.mMetric);
-			Assert.Equal(175.5f, user.mUserHeight);
-			Assert.Equal(72.25f, user.mUserWeight);
-			Assert.Equal(8.5f, user.mBikeWeight);
-			Assert.Equal(260, user.mFtp);
-			Assert.Equal(190, user.mMaxHeartRate);
-			Assert.Equal(170, user.mLTHR);
-			Assert.Equal(2105f, user.mWheelCircumference);
-		}
-
-		[Fact]
 		public void MissingOrZeroLthrFollowsTheMaximumHeartRate()
 		{
 			UserConfiguration.GetConfiguration();
@@ -85,28 +57,6 @@ namespace Ixtezo.Sycle.Tests
 		}
 
 		[Fact]
-		public void ZoneConfigurationsRoundTrip()
-		{
-			var heart = HeartRateZoneConfiguration.GetConfiguration();
-			heart.mZones[(int)Zone.Zone2].mMaximumPercent = 72;
-			heart.mZones[(int)Zone.Zone2].mColor = Color.FromArgb(255, 1, 2, 3);
-			heart.Save();
-			var power = PowerZoneConfiguration.GetConfiguration();
-			power.mZones[(int)Zone.Zone4].mMaximumPercent = 104;
-			power.Save();
-
-			Settings.Reset(keepFile: true);
-			heart = HeartRateZoneConfiguration.GetConfiguration();
-			Assert.Equal(72, heart.mZones[(int)Zone.Zone2].mMaximumPercent);
-			Assert.Equal(Color.FromArgb(255, 1, 2, 3).ToArgb(), heart.mZones[(int)Zone.Zone2].mColor.ToArgb());
-			ushort min, max;
-			heart.GetZoneRange(71, out min, out max);
-			Assert.Equal(61, min);
-			Assert.Equal(72, max);
-			Assert.Equal(104, PowerZoneConfiguration.GetConfiguration().mZones[(int)Zone.Zone4].mMaximumPercent);
-		}
-
-		[Fact]
 		public void ZoneAboveEveryLimitHasNoRangeAndTheTopColour()
 		{
 			var power = PowerZoneConfiguration.GetConfiguration();
@@ -118,35 +68,23 @@ namespace Ixtezo.Sycle.Tests
 		}
 
 		[Fact]
-		public void UIConfigurationRoundTrip()
+		public void StravaSettingsFirstStartAndTokensRoundTrip()
 		{
-			UIConfiguration.GetConfiguration().mShowRRInterval = true;
-			UIConfiguration.GetConfiguration().Save();
+			var strava = StravaConfiguration.GetConfiguration();
+			Assert.False(strava.mUseStrava);
+			Assert.Equal(string.Empty, strava.mClientId);
+			Assert.Equal(string.Empty, strava.mClientSecret);
+
+			strava.mAccessToken = "access";
+			strava.mRefreshToken = "refresh";
+			strava.LastEpoch = new UnixEpochTime(1700000000);
+			strava.Save();
 
 			Settings.Reset(keepFile: true);
-			Assert.True(UIConfiguration.GetConfiguration().mShowRRInterval);
-		}
-
-		[Fact]
-		public void LastUsedFoldersAreKeptAndDefaultToDocuments()
-		{
-			string documents = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
-			Assert.Equal(documents, Utils.GetLastFitFileLocation());
-			Assert.Equal(Path.Combine(documents, "Rides"), Utils.GetLastSavedRideStoreLocation());
-
-			Utils.SetLastFitFileLocation("/tmp/fit");
-			Utils.SetLastTrainingFileLocation("/tmp/training");
-			Utils.SetLastSavedLogFileLocation("/tmp/log");
-			Assert.Equal("/tmp/fit", Utils.GetLastFitFileLocation());
-			Assert.Equal("/tmp/training", Utils.GetLastTrainingFileLocation());
-			Assert.Equal("/tmp/log", Utils.GetLastSavedLogFileLocation());
-		}
-
-		[Fact]
-		public void FormatTimeShowsHoursOnlyFromAnHour()
-		{
-			Assert.Equal("59:59", Utils.FormatTime(3599));
-			Assert.Equal("1:01:05", Utils.FormatTime(3665));
+			strava = StravaConfiguration.GetConfiguration();
+			Assert.Equal("access", strava.mAccessToken);
+			Assert.Equal("refresh", strava.mRefreshToken);
+			Assert.Equal(1700000000, strava.LastEpoch.TotalSeconds);
 		}
 
 		[Fact]

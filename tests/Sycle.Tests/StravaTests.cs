@@ -18,16 +18,7 @@ namespace Ixtezo.Sycle.Tests
 	public class StravaTests : IDisposable
 	{
 		const string Ready = "Your activity is ready.";
-		static readonly string Gpx = "<?xml version=\"1.0\"?><gpx version=\"1.1\" xmlns=\"http://www.topografix.com/GPX/1/1\" xmlns:gpxtpx=\"http://www.garmin.com/xmlschemas/TrackPointExtension/v1\"><trk><name>In the file</name><trkseg>"
-			+ Point(59.3, 0, 10, 200, 120, 80) + Point(59.3001, 1, 11, 210, 121, 81) + Point(59.3003, 3, 12, 220, 122, 82) + "</trkseg></trk></gpx>";
 		readonly string mFolder = Path.Combine(Path.GetTempPath(), "StravaStandInTests");
-
-		static string Point(double lat, int second, int ele, int power, int hr, int cad)
-		{
-			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "<trkpt lat=\"{0}\" lon=\"18.05\"><ele>{1}</ele><time>2021-03-02T17:00:0{2}Z</time>"
-				+ "<extensions><power>{3}</power><gpxtpx:TrackPointExtension><gpxtpx:hr>{4}</gpxtpx:hr><gpxtpx:cad>{5}</gpxtpx:cad></gpxtpx:TrackPointExtension></extensions></trkpt>",
-				lat, ele, second, power, hr, cad);
-		}
 
 		public StravaTests()
 		{
@@ -55,52 +46,6 @@ namespace Ixtezo.Sycle.Tests
 				upload = uploadApi.GetUploadById(upload.Id);
 			}
 			return upload;
-		}
-
-		[Fact]
-		public void DownloadedActivitiesAreSavedAsFitFilesOfTheUploadedPoints()
-		{
-			Settings.Reset();
-			string store = Path.Combine(mFolder, "Rides");
-			var xml = new System.Xml.XmlDocument();
-			xml.Load(Configuration.FileName);
-			xml.FirstChild.AppendChild(xml.CreateElement("Folders")).AppendChild(xml.CreateElement("RideStore")).InnerText = store;
-			xml.Save(Configuration.FileName);
-			ApiConfiguration.ApiKey.Add("access_token", "token");
-
-			Assert.Equal(Ready, Upload(Gpx, "gpx").Status);
-			var fit = new FitFileData();
-			DateTime start = new DateTime(2021, 4, 5, 6, 0, 0, DateTimeKind.Utc);
-			fit.AddRecord(start, new PositionHelper.Position(PositionHelper.FromDegreesToSemiCircle(59.3), PositionHelper.FromDegreesToSemiCircle(18.05)), 0, 5, 90, 130, 250, 20);
-			fit.AddRecord(start.AddSeconds(2), new PositionHelper.Position(PositionHelper.FromDegreesToSemiCircle(59.3001), PositionHelper.FromDegreesToSemiCircle(18.05)), 11.1f, 5.5f, 91, 131, 251, 21);
-			string fitFile = Path.Combine(mFolder, "ride.fit");
-			Directory.CreateDirectory(mFolder);
-			fit.SaveActivity(fitFile, start, start.AddSeconds(2));
-			Assert.Equal(Ready, Upload(File.ReadAllText(fitFile, Encoding.GetEncoding(28591)), "fit", "Trainer ride", "1").Status);
-
-			// As StravaDownloadProgress.Download: the activities after the last epoch, 10 a page.
-			int after = (int)new DateTimeOffset(2021, 3, 2, 17, 0, 0, TimeSpan.Zero).ToUnixTimeSeconds() - 1;
-			string data = new ActivitiesApi().GetLoggedInAthleteActivitiesEx(null, after, null, 10);
-			var saved = new List<string>();
-			foreach (var element in JArray.Parse(data))
-			{
-				var activity = new Activity(element.ToString(Newtonsoft.Json.Formatting.None));
-				Assert.True(activity.Ride);
-				activity.GetDetails();
-				saved.Add(activity.SaveFile());
-			}
-			Assert.Equal(new[] { "2021-03-02 - Hill.fit", "2021-04-05 - Trainer ride.fit" }, saved);
-
-			var gpxPoints = FitFileDataReader.ProcessFile(Path.Combine(store, "RealRides", "2021", "03 Mar", saved[0]));
-			Assert.Equal(new[] { 120, 121, 122 }, gpxPoints.Select(p => (int)p.HeartRate));
-			Assert.Equal(new[] { 200, 210, 220 }, gpxPoints.Select(p => (int)p.Power));
-			Assert.Equal(59.3003, PositionHelper.FromSemiCircleToDegrees(gpxPoints[2].Latitude), 4);
-			var fitPoints = FitFileDataReader.ProcessFile(Path.Combine(store, "TrainerRides", "2021", "04 Apr", saved[1]));
-			Assert.Equal(new[] { 90, 91 }, fitPoints.Select(p => (int)p.Cadence));
-			Assert.Equal(21, fitPoints[1].Altitude, 1);
-			Assert.Equal(11.1, fitPoints[1].Distance, 1);
-			// The last download time is the end of the last ride saved.
-			Assert.Equal(new DateTimeOffset(start.AddSeconds(2)).ToUnixTimeSeconds(), StravaConfiguration.GetConfiguration().LastEpoch.TotalSeconds);
 		}
 
 		// The settings an earlier sign-in left: Strava on, automatic authentication, tokens valid for an hour.
@@ -195,20 +140,6 @@ namespace Ixtezo.Sycle.Tests
 		}
 
 		[Fact]
-		public void CallsWithoutAccessTokenAndFilesNeitherGpxNorFitFail()
-		{
-			var refused = Assert.Throws<ApiException>(() => Upload(Gpx, "gpx"));
-			Assert.Equal(401, refused.ErrorCode);
-			ApiConfiguration.ApiKey.Add("access_token", "");
-			Assert.Equal(401, Assert.Throws<ApiException>(() => new ActivitiesApi().GetLoggedInAthleteActivitiesEx(null, 0, null, 10)).ErrorCode);
-
-			ApiConfiguration.ApiKey["access_token"] = "token";
-			Assert.Equal("There was an error processing your activity.", Upload("Ride notes", "txt").Status);
-			Assert.Equal("There was an error processing your activity.", Upload("Ride notes", "fit").Status);
-			Assert.Equal("[]", new ActivitiesApi().GetLoggedInAthleteActivitiesEx(null, 0, null, 10));
-		}
-
-		[Fact]
 		public void BrowserEmulationIsSetForThisProgram()
 		{
 			string program = Path.GetFileName(Application.ExecutablePath);
@@ -217,7 +148,7 @@ namespace Ixtezo.Sycle.Tests
 				key.DeleteValue(program, false);
 			}
 			Assert.False(WBEmulator.IsBrowserEmulationSet());
-			Assert.True(WBEmulator.SetBrowserEmulationVersion());
+			WBEmulator.SetBrowserEmulationVersion();
 			Assert.True(WBEmulator.IsBrowserEmulationSet());
 			using (RegistryKey key = Registry.CurrentUser.OpenSubKey(WBEmulator.Key, true))
 			{

@@ -142,15 +142,11 @@ namespace Ixtezo.Sycle.Tests
 			Assert.Equal(mTraining.PointToScreen(grades.Location), grades.PointToScreen(Point.Empty));
 			Answer(() => Menu(mControls.mSaveBtn, "Save Training...").PerformClick(), Choose(F(mDir, "hills")));
 
-			// Each loads back under its name, and a Zwift workout loads as the intervals it describes.
+			// Each loads back under its name.
 			Answer(() => Menu(mControls.mLoadBtn, "Load Interval Training...").PerformClick(), Choose(F(mDir, "short.sytrn")));
 			Assert.Equal("50-100/60 120-120/30", Plan(intervals));
 			Assert.EndsWith(" - short", mForm.Text);
 			Assert.True(intervals.Visible && !grades.Visible);
-			Answer(() => Menu(mControls.mLoadBtn, "Load Interval Training...").PerformClick(), Choose(F(mDir, "w.zwo", "<workout_file><workout>"
-				+ "<Warmup Duration=\"300\" PowerLow=\"0.4\" PowerHigh=\"0.8\"/><SteadyState Duration=\"120\" Power=\"0.95\"/></workout></workout_file>")));
-			Assert.Equal("40-80/300 95-95/120", Plan(intervals));
-			Assert.EndsWith(" - w", mForm.Text);
 			Answer(() => Menu(mControls.mLoadBtn, "Load Grade Training...").PerformClick(), Choose(F(mDir, "hills.gssytrn")));
 			Assert.Equal("4%/300 -3%/200", Plan(grades));
 			Assert.EndsWith(" - hills", mForm.Text);

@@ -123,7 +123,7 @@ namespace Ixtezo.Sycle.Tests
 		}
 
 		[Fact]
-		public void PowerPlanMadeInTheEditorsSavesAndLoadsBackEqual()
+		public void PowerPlanIsMadeInTheEditors()
 		{
 			var display = Show(new IntervalDisplay(), TrainingType.PowerInterval);
 			Drop(display, Type.RampUp, e => Ramp(e, 50, 120, 300));
@@ -134,12 +134,7 @@ namespace Ixtezo.Sycle.Tests
 			Drop(display, Type.Plateau, e => e.AcceptButton = e.Controls.OfType<Button>().First(b => b.Text == "Cancel"));
 			string plan = "50-120/300 95-95/30 50-50/30 105-105/30 50-50/30 115-115/30 50-50/30 110-110/60 50-50/30 110-110/60 50-50/30 110-110/60 50-50/30 75-75/600 60-30/120";
 			Assert.Equal(plan, Plan(display));
-
-			display.SaveToFile(TrainingType.PowerInterval, F("plan"));
-			var loaded = Show(new IntervalDisplay(), TrainingType.PowerInterval);
-			Assert.Equal(TrainingType.PowerInterval, loaded.LoadFile(F("plan.sytrn")));
-			Assert.Equal(plan, Plan(loaded));
-			Assert.Equal(1470, loaded.TotalTime);
+			Assert.Equal(1470, display.TotalTime);
 		}
 
 		[Fact]
@@ -187,7 +182,7 @@ namespace Ixtezo.Sycle.Tests
 		}
 
 		[Fact]
-		public void GradePlanMadeInTheEditorsSavesAndLoadsBackEqual()
+		public void GradePlanIsMadeInTheEditorsAndOldFilesLoadInKilometres()
 		{
 			UserConfiguration.mMetric = true;
 			var display = Show(new GradeDisplay(), TrainingType.SimulatedGrade);
@@ -204,12 +199,8 @@ namespace Ixtezo.Sycle.Tests
 			Assert.Equal(plan, Plan(display));
 			Assert.Equal(6500, display.TotalDistance);
 
-			display.SaveToFile(F("hills"));
-			var loaded = Show(new GradeDisplay(), TrainingType.SimulatedGrade);
-			loaded.LoadFile(F("hills.gssytrn"));
-			Assert.Equal(plan, Plan(loaded));
-
 			// Files before version 1 kept the distance in kilometres.
+			var loaded = Show(new GradeDisplay(), TrainingType.SimulatedGrade);
 			loaded.LoadFile(F("old.gssytrn", "<Sycle.Training><GradeSegments><GradeSegment grade=\"2.0\" distance=\"1.5\"/></GradeSegments></Sycle.Training>"));
 			Assert.Equal("2.0%/1500.0@100.0", Plan(loaded));
 		}

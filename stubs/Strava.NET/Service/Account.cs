@@ -30,7 +30,7 @@ namespace Strava.NET.Service
 			mStreams = Directory.CreateDirectory(Path.Combine(folder, "streams")).FullName;
 		}
 
-		internal JObject AddUpload(Stream file, string name, string description, string trainer, string commute, string dataType, string activityType, string externalId)
+		internal JObject AddUpload(Stream file, string name, string trainer, string dataType, string activityType)
 		{
 			long id = NextId(mUploads);
 			using (FileStream kept = File.Create(Path.Combine(mUploads, id + ".upload")))
@@ -39,9 +39,8 @@ namespace Strava.NET.Service
 			}
 			JObject upload = new JObject
 			{
-				["id"] = id, ["external_id"] = externalId, ["error"] = null, ["status"] = Processing, ["activity_id"] = null,
-				["name"] = name, ["description"] = description, ["trainer"] = trainer, ["commute"] = commute,
-				["data_type"] = dataType, ["activity_type"] = activityType
+				["id"] = id, ["error"] = null, ["status"] = Processing, ["activity_id"] = null,
+				["name"] = name, ["trainer"] = trainer, ["data_type"] = dataType, ["activity_type"] = activityType
 			};
 			File.WriteAllText(Path.Combine(mUploads, id + ".json"), upload.ToString());
 			return upload;
@@ -53,7 +52,7 @@ namespace Strava.NET.Service
 			string path = Path.Combine(mUploads, id + ".json");
 			if (!File.Exists(path))
 			{
-				throw new ApiException(404, "Error calling GetUploadById: Record Not Found");
+				throw new ApiException("Error calling GetUploadById: Record Not Found");
 			}
 			JObject upload = Load(path);
 			if ((string)upload["status"] == Processing)
@@ -106,14 +105,13 @@ namespace Strava.NET.Service
 			string type = Types.FirstOrDefault(t => t.Equals((string)upload["activity_type"], StringComparison.OrdinalIgnoreCase)) ?? "Ride";
 			// An activity without any position was ridden indoors.
 			bool trainer = (string)upload["trainer"] == "1" || (string)upload["trainer"] == "true" || !streams.ContainsKey("latlng");
+			// As the service's, the first field is none that the program reads (Activity takes a field by the text it starts with).
 			JObject activity = new JObject
 			{
-				["resource_state"] = 2, ["name"] = string.IsNullOrEmpty(name) ? track.Name ?? type : name,
-				["distance"] = Math.Round(metres, 1), ["elapsed_time"] = (int)(points[points.Count - 1].Time - start).TotalSeconds,
-				["type"] = type, ["id"] = id, ["external_id"] = upload["external_id"], ["upload_id"] = upload["id"],
 				["start_date"] = start.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture),
+				["name"] = string.IsNullOrEmpty(name) ? track.Name ?? type : name, ["type"] = type, ["id"] = id,
 				["start_date_local"] = start.ToLocalTime().ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture),
-				["trainer"] = trainer, ["commute"] = (string)upload["commute"] == "1" || (string)upload["commute"] == "true"
+				["trainer"] = trainer
 			};
 			File.WriteAllText(Path.Combine(mStreams, id + ".json"), streams.ToString(Formatting.None));
 			File.WriteAllText(Path.Combine(mActivities, id + ".json"), activity.ToString());
@@ -139,7 +137,7 @@ namespace Strava.NET.Service
 			string path = Path.Combine(mStreams, id + ".json");
 			if (!File.Exists(path))
 			{
-				throw new ApiException(404, "Error calling GetActivityStreams: Record Not Found");
+				throw new ApiException("Error calling GetActivityStreams: Record Not Found");
 			}
 			return new JObject(Load(path).Properties().Where(s => keys.Contains(s.Name)));
 		}

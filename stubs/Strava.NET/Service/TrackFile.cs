@@ -66,7 +66,7 @@ namespace Strava.NET.Service
 						Lat = Number((string)point.Attribute("lat")), Lon = Number((string)point.Attribute("lon")),
 						Altitude = Value(point, "ele"),
 						HeartRate = (int?)Value(point, "hr"), Cadence = (int?)Value(point, "cad"),
-						Power = (int?)(Value(point, "power") ?? Value(point, "PowerInWatts"))
+						Power = (int?)Value(point, "power")
 					});
 				}
 			}
