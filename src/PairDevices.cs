@@ -51,12 +51,12 @@ namespace Ixtezo.Sycle
         private string mCapabilities;
 
         /// <summary>
-        /// These are static, so the pairing survives between dialogs. ReadPairingData fills them
-        /// and the detection handlers update them.
+        /// These are static, so the pairing survives between dialogs. They start unpaired, ReadPairingData
+        /// fills them and the detection handlers update them.
         /// </summary>
-        internal static PairingInfo mCadencePairingInfo;
-        internal static PairingInfo mHrmPairingInfo;
-        internal static PairingInfo mFitnessEquipPairingInfo;
+        internal static PairingInfo mCadencePairingInfo = new PairingInfo();
+        internal static PairingInfo mHrmPairingInfo = new PairingInfo();
+        internal static PairingInfo mFitnessEquipPairingInfo = new PairingInfo();
 
         internal PairDevices()
         {
@@ -191,6 +191,9 @@ namespace Ixtezo.Sycle
                     // The handler is attached before the three requests are sent, so none of their
                     // replies are missed.
                     mDevice.deviceResponse += new ANT_Device.dDeviceResponseHandler(OnDeviceResponse);
+                    // A Retry asks again, so the replies of the dongle set up before do not count.
+                    foreach (ManualResetEvent reply in waitHandles)
+                        reply.Reset();
 
                     mDevice.requestMessage(mNetworkNumber, ANT_ReferenceLibrary.RequestMessageID.VERSION_0x3E);
                     mDevice.requestMessage(mNetworkNumber, ANT_ReferenceLibrary.RequestMessageID.CAPABILITIES_0x54);
@@ -294,8 +297,7 @@ namespace Ixtezo.Sycle
             else
             {
                 mCadencePicture.Image = Properties.Resources.Cadence;
-                // This writes into the static pairing info that ReadPairingData created.
-                // ReadPairingData must have run before any detection.
+                // This writes into the static pairing info that OK saves.
                 mCadencePairingInfo.DeviceNumber = mCadenceDetails.DeviceNumber;
                 mCadencePairingInfo.TransmissionType = mCadenceDetails.TransmissionType;
                 // The device number is shown as four hex digits and the transmission type as two.
@@ -479,7 +481,7 @@ namespace Ixtezo.Sycle
                 serialNumber += (response.messageContents[1] << 8);
                 serialNumber += (response.messageContents[2] << 16);
                 serialNumber += (response.messageContents[3] << 24);
-                mSerialNumber = string.Format(@"Serial Number: {0}", serialNumber);
+                mSerialNumber = string.Format(@"Serial Number: {0}", (UInt32)serialNumber);
                 Thread t = new Thread(() => { SetAntDetails(mAntVersion + "\r\n" + mSerialNumber + "\r\n" + mCapabilities); });
                 t.Start();
                 mSerialNumberEvent.Set();

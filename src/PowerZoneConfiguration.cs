@@ -64,7 +64,7 @@ namespace Ixtezo.Sycle
 				// Appends an empty section, saves, then Save fills it, so Save always finds the
 				// node.
 				XmlNode node = xmlDoc.CreateElement("PowerZones");
-				xmlDoc.FirstChild.AppendChild(node);
+				(xmlDoc.FirstChild ?? xmlDoc.AppendChild(xmlDoc.CreateElement("Sycle.Configuration"))).AppendChild(node);
 				xmlDoc.Save(Configuration.FileName);
 				Save();
 			}

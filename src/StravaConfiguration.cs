@@ -131,10 +131,9 @@ namespace Ixtezo.Sycle
 			catch (XmlException)
 			{
 				// The empty node is saved first because Save reloads the file and expects "Strava"
-				// to exist already. If Load itself failed, FirstChild may be null and this throws
-				// out of Read.
+				// to exist already. If Load failed before reading a root, an empty root is made first.
 				System.Xml.XmlNode newNode = xml.CreateElement("Strava");
-				xml.FirstChild.AppendChild(newNode);
+				(xml.FirstChild ?? xml.AppendChild(xml.CreateElement("Sycle.Configuration"))).AppendChild(newNode);
 				xml.Save(Configuration.FileName);
 				Save();
 			}

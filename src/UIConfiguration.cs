@@ -56,7 +56,7 @@ namespace Ixtezo.Sycle
                 // Creating the node and saving before Save() matters, because Save() loads the
                 // file and expects the node to exist.
                 XmlNode node = xmlDoc.CreateElement("UIConfiguration");
-                xmlDoc.FirstChild.AppendChild(node);
+                (xmlDoc.FirstChild ?? xmlDoc.AppendChild(xmlDoc.CreateElement("Sycle.Configuration"))).AppendChild(node);
                 xmlDoc.Save(Configuration.FileName);
                 Save();
             }

@@ -148,7 +148,7 @@ namespace Ixtezo.Sycle
                 XmlNode node = xmlDoc.CreateElement("UserConfiguration");
                 // The node must exist on disk before Save(), which reloads the file and looks it
                 // up.
-                xmlDoc.FirstChild.AppendChild(node);
+                (xmlDoc.FirstChild ?? xmlDoc.AppendChild(xmlDoc.CreateElement("Sycle.Configuration"))).AppendChild(node);
                 xmlDoc.Save(Configuration.FileName);
                 Save();
             }

@@ -79,7 +79,7 @@ namespace Ixtezo.Sycle
 			catch (System.Xml.XmlException)
 			{
 				System.Xml.XmlNode userNode = doc.CreateElement("Workout");
-				doc.FirstChild.AppendChild(userNode);
+				(doc.FirstChild ?? doc.AppendChild(doc.CreateElement("Sycle.Configuration"))).AppendChild(userNode);
 				doc.Save(Configuration.FileName);
 				Save();
 			}

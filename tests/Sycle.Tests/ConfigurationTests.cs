@@ -20,6 +20,7 @@ namespace Ixtezo.Sycle.Tests
 			using (var dialog = new Configuration() { Riding = riding })
 			{
 				dialog.Show();
+				Assert.Equal("Zone6", Window.Get<Label>(dialog.mPowerZones.mZone6, "mText").Text);
 				dialog.mFtp.Value = 280;
 				dialog.mMinimumGrade.Value = -12.5m;
 				dialog.mPowerZones.mZone2.mPercent.Value = 77;

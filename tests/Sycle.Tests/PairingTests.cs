@@ -102,6 +102,19 @@ namespace Ixtezo.Sycle.Tests
             Assert.Equal(0, PairDevices.mFitnessEquipPairingInfo.DeviceNumber);
         }
 
+        [Fact]
+        public void ClosingFromTheTitleBarStopsTheScan()
+        {
+            PairDevices dialog = null;
+            ShowDialog(form =>
+            {
+                dialog = (PairDevices)form;
+                Assert.True(Wait.For(() => Text(form, "mStatus").Contains("!")));
+                form.Close();
+            });
+            Assert.True(Get<ManualResetEvent>(dialog, "mStopped").WaitOne(5000));
+        }
+
         /// <summary>
         /// Shows a new Pair dialog and runs script once it is shown; the script ends with a button click.
         /// </summary>

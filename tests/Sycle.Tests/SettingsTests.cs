@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Xml;
 using Xunit;
 
@@ -32,6 +33,30 @@ namespace Ixtezo.Sycle.Tests
 			Settings.Reset(keepFile: true);
 			Assert.True(UserConfiguration.IsValid());
 			Assert.Equal(128, UserConfiguration.GetConfiguration().mLTHR);
+		}
+
+		[Fact]
+		public void ADamagedFileStartsEachPartOverFromItsDefaults()
+		{
+			const string damaged = "<Sycle.Configuration><UserConfiguration><Ftp>250";
+			foreach (var part in new (string node, Func<object> read)[] { ("Strava", StravaConfiguration.GetConfiguration),
+				("UserConfiguration", UserConfiguration.GetConfiguration), ("UIConfiguration", UIConfiguration.GetConfiguration),
+				("HeartRateZones", HeartRateZoneConfiguration.GetConfiguration), ("PowerZones", PowerZoneConfiguration.GetConfiguration),
+				("Workout", WorkoutConfiguration.GetConfiguration) })
+			{
+				File.WriteAllText(Configuration.FileName, damaged);
+				part.read();
+				var xml = new XmlDocument();
+				xml.Load(Configuration.FileName);
+				Assert.NotNull(xml.FirstChild.SelectSingleNode(part.node));
+			}
+			Assert.Equal(150, UserConfiguration.GetConfiguration().mFtp);
+
+			// Nothing is paired yet, as in a new process.
+			PairDevices.mCadencePairingInfo = PairDevices.mHrmPairingInfo = PairDevices.mFitnessEquipPairingInfo = null;
+			typeof(PairDevices).TypeInitializer?.Invoke(null, null);
+			File.WriteAllText(Configuration.FileName, damaged);
+			Assert.False(PairDevices.ReadPairingData());
 		}
 
 		[Fact]
