@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -109,16 +110,15 @@ namespace Ixtezo.Sycle
 			{
 				powerNode = trackpointExtensions.SelectSingleNode("power");
 				XmlNode trackPointExtensionNode = trackpointExtensions.SelectSingleNode("TrackPointExtension");
-				// When an extensions node exists it must hold TrackPointExtension, or this call
-				// fails on null.
-				hrNode = trackPointExtensionNode.SelectSingleNode("hr");
-				cadenceNode = trackPointExtensionNode.SelectSingleNode("cad");
+				// Extensions may hold power alone, without a TrackPointExtension.
+				hrNode = trackPointExtensionNode?.SelectSingleNode("hr");
+				cadenceNode = trackPointExtensionNode?.SelectSingleNode("cad");
 			}
 
 			return new ProgressDataPoint(dateTime,
-										 PositionHelper.FromDegreesToSemiCircle(float.Parse(latitude.Value)),
-										 PositionHelper.FromDegreesToSemiCircle(float.Parse(longitude.Value)),
-										 float.Parse(elevation.InnerText),
+										 PositionHelper.FromDegreesToSemiCircle(float.Parse(latitude.Value, CultureInfo.InvariantCulture)),
+										 PositionHelper.FromDegreesToSemiCircle(float.Parse(longitude.Value, CultureInfo.InvariantCulture)),
+										 float.Parse(elevation.InnerText, CultureInfo.InvariantCulture),
 										 0,
 										 cadenceNode == null ? (byte)0 : byte.Parse(cadenceNode.InnerText),
 										 hrNode == null ? (byte)0 : byte.Parse(hrNode.InnerText),
@@ -194,13 +194,13 @@ namespace Ixtezo.Sycle
 				XmlAttribute attribute = xmldoc.CreateAttribute("lat");
 				trkPointNode.Attributes.Append(attribute);
 				// Seven decimals give roughly centimetre precision in latitude.
-				attribute.Value = string.Format("{0:0.0000000}", degreesPosition.Latitude);
+				attribute.Value = string.Format(CultureInfo.InvariantCulture, "{0:0.0000000}", degreesPosition.Latitude);
 
 				attribute = xmldoc.CreateAttribute("lon");
 				trkPointNode.Attributes.Append(attribute);
-				attribute.Value = string.Format("{0:0.0000000}", degreesPosition.Longitude);
+				attribute.Value = string.Format(CultureInfo.InvariantCulture, "{0:0.0000000}", degreesPosition.Longitude);
 
-				AddElement(trkPointNode, "ele", trkPoint.Altitude.ToString());
+				AddElement(trkPointNode, "ele", trkPoint.Altitude.ToString(CultureInfo.InvariantCulture));
 
 				AddElement(trkPointNode, "time", GpxFileToUtcTimeString(trkPoint.Time));
 
@@ -317,9 +317,8 @@ namespace Ixtezo.Sycle
 			// The "//" paths search the whole document, so each call after the first ignores the
 			// node it is called on.
 			string coordinates = rootNode.SelectSingleNode("//KML:Document", nsmgr).SelectSingleNode("//KML:Placemark", nsmgr).SelectSingleNode("//KML:LineString", nsmgr).SelectSingleNode("//KML:coordinates", nsmgr).InnerText;
-			// Points are split on newlines after all spaces are removed, so coordinates separated
-			// only by spaces end up joined.
-			string[] points1 = coordinates.Replace(" ", "").Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+			// Points are separated by any white space, on one line or on several.
+			string[] points1 = coordinates.Split(new char[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
 
 			// Read trackpoints
 			DateTime startTime = DateTime.Now;
@@ -352,9 +351,9 @@ namespace Ixtezo.Sycle
 		private static ProgressDataPoint ReadKmlData(string[] kmlData)
 		{
 			return new ProgressDataPoint(DateTime.Now,
-										 PositionHelper.FromDegreesToSemiCircle(float.Parse(kmlData[1])),
-										 PositionHelper.FromDegreesToSemiCircle(float.Parse(kmlData[0])),
-										 float.Parse(kmlData[2]),
+										 PositionHelper.FromDegreesToSemiCircle(float.Parse(kmlData[1], CultureInfo.InvariantCulture)),
+										 PositionHelper.FromDegreesToSemiCircle(float.Parse(kmlData[0], CultureInfo.InvariantCulture)),
+										 kmlData.Length > 2 ? float.Parse(kmlData[2], CultureInfo.InvariantCulture) : 0,
 										 0,
 										 0,
 										 0,
@@ -368,13 +367,14 @@ namespace Ixtezo.Sycle
 
 			double d = PositionHelper.DistanceInMeters(previousPoint.Latitude, previousPoint.Longitude, currentPoint.Latitude, currentPoint.Longitude);
 
-			// Time deltas here are near zero, so any non-zero distance gives a very large or
-			// infinite speed.
-			double s = d / (currentPoint.Time - previousPoint.Time).TotalSeconds;
+			// KmlToFit stamps its records one second apart, so this point is one second after the
+			// previous one.
+			DateTime time = previousPoint.Time.AddSeconds(1);
+			double s = d / (time - previousPoint.Time).TotalSeconds;
 			if (d == 0)
 				s = 0;
 
-			return new ProgressDataPoint(currentPoint.Time,
+			return new ProgressDataPoint(time,
 										 currentPoint.Latitude,
 										 currentPoint.Longitude,
 										 currentPoint.Altitude,
@@ -441,7 +441,7 @@ namespace Ixtezo.Sycle
 				PositionHelper.PositionF degreesPosition = PositionHelper.FromSemiCircleToDegrees(trackPoint.Latitude, trackPoint.Longitude);
 				// Five decimals and whole-metre altitude, one point per line, in longitude-first
 				// order, which KmlToFit reads back.
-				json.AppendLine(string.Format("{0:0.00000},{1:0.00000},{2:0}", degreesPosition.Longitude, degreesPosition.Latitude, trackPoint.Altitude));
+				json.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0:0.00000},{1:0.00000},{2:0}", degreesPosition.Longitude, degreesPosition.Latitude, trackPoint.Altitude));
 			}
 			coordinatesNode.InnerText = json.ToString();
 

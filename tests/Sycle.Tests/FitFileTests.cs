@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
 using Ixtezo.Components.SycleLib;
@@ -32,14 +34,17 @@ namespace Ixtezo.Sycle.Tests
 		static double Deg(int semiCircles) => PositionHelper.FromSemiCircleToDegrees(semiCircles);
 
 		/// <summary>
-		/// As SycleTestInterface does: show the dialog, fill the boxes, click OK.
+		/// As SycleTestInterface does: show the dialog, fill the boxes, click OK, here in a culture
+		/// with decimal commas.
 		/// </summary>
 		static void Run(Form dialog, Button ok, TextBox[] boxes, params string[] files)
 		{
 			dialog.Show();
 			for (int i = 0; i < boxes.Length; i++)
 				boxes[i].Text = files[i];
-			ok.PerformClick();
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+			try { ok.PerformClick(); } finally { Thread.CurrentThread.CurrentCulture = culture; }
 			dialog.Hide();
 		}
 
@@ -64,13 +69,14 @@ namespace Ixtezo.Sycle.Tests
 			File.WriteAllText(F("in.gpx"), "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<gpx creator=\"t\" version=\"1.1\" xmlns=\"http://www.topografix.com/GPX/1/1\" " +
 				"xmlns:gpxtpx=\"http://www.garmin.com/xmlschemas/TrackPointExtension/v1\"><trk><name>t</name><trkseg>" +
 				string.Format(point, "52.0", "10.4", "00", 200, 120, 85) + string.Format(point, "52.0009", "12.6", "10", 210, 125, 90) +
-				"</trkseg></trk></gpx>");
+				"<trkpt lat=\"52.0018\" lon=\"5.0\"><ele>14</ele><time>2021-05-01T10:00:20Z</time><extensions><power>220</power></extensions></trkpt></trkseg></trk></gpx>");
 
 			var dialog = new ConvertGpxToFit(true);
 			Run(dialog, dialog.mOK, new[] { dialog.mFirstFile, dialog.mOutputFile }, F("in.gpx"), F("out.fit"));
 
 			var points = FitFileDataReader.ProcessFile(F("out.fit"));
-			Assert.Equal(2, points.Count);
+			Assert.Equal(3, points.Count);
+			Assert.Equal(220, (int)points[2].Power);
 			Assert.Equal(T0.AddSeconds(10), points[1].Time.ToUniversalTime());
 			Assert.Equal(52.0009, Deg(points[1].Latitude), 5);
 			Assert.Equal(5.0, Deg(points[1].Longitude), 5);
@@ -84,17 +90,18 @@ namespace Ixtezo.Sycle.Tests
 		public void KmlToFit()
 		{
 			File.WriteAllText(F("in.kml"), "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<kml xmlns=\"http://earth.google.com/kml/2.1\"><Document><Placemark>" +
-				"<LineString><coordinates>\n5.0,52.0,10\n5.0,52.0009,12\n5.0,52.0018,14\n</coordinates></LineString></Placemark></Document></kml>");
+				"<LineString><coordinates>\n5.0,52.0,10 5.0,52.0009,12\n5.0,52.0018,14\n5.0,52.0019\n</coordinates></LineString></Placemark></Document></kml>");
 
 			var dialog = new ConvertGpxToFit(false);
 			Run(dialog, dialog.mOK, new[] { dialog.mFirstFile, dialog.mOutputFile }, F("in.kml"), F("out.fit"));
 
 			var points = FitFileDataReader.ProcessFile(F("out.fit"));
-			Assert.Equal(3, points.Count);
+			Assert.Equal(4, points.Count);
 			Assert.Equal(52.0018, Deg(points[2].Latitude), 5);
 			Assert.Equal(14f, points[2].Altitude, 1);
 			Assert.Equal(200.2f, points[2].Distance, 0);
 			Assert.Equal(2.0, (points[2].Time - points[0].Time).TotalSeconds);
+			Assert.Equal(11f, points[3].Speed, 0);
 		}
 
 		[Fact]
