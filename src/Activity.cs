@@ -181,9 +181,8 @@ namespace Ixtezo.Sycle
             types.Add("heartrate");
             types.Add("watts");
             types.Add("altitude");
-            // The stream types requested here are exactly the ones SaveFile reads. Time, distance
-            // and velocity are indexed without a null check, so a ride without them fails in
-            // SaveFile.
+            // The stream types requested here are exactly the ones SaveFile reads. Time is indexed
+            // without a null check, so a ride without it fails in SaveFile.
             mStreamSet = api.GetActivityStreams(mID, types, true);
         }
 
@@ -207,8 +206,8 @@ namespace Ixtezo.Sycle
                 // Stream time values are seconds from the start. After the loop, timeStamp holds
                 // the last sample time, which is used as the end time below.
                 timeStamp = mStartTime.AddSeconds((double)mStreamSet.Time.Data[i].Value);
-                // A missing cadence, heart rate, power or altitude stream is written as zero.
-                data.AddRecord(timeStamp, position, (float)mStreamSet.Distance.Data[i].Value, (float)mStreamSet.VelocitySmooth.Data[i].Value,
+                // A missing distance, speed, cadence, heart rate, power or altitude stream is written as zero.
+                data.AddRecord(timeStamp, position, (float)(mStreamSet.Distance == null ? 0 : mStreamSet.Distance.Data[i]).Value, (float)(mStreamSet.VelocitySmooth == null ? 0 : mStreamSet.VelocitySmooth.Data[i]).Value,
                     (byte)(mStreamSet.Cadence == null ? 0 : mStreamSet.Cadence.Data[i]).Value, (byte)(mStreamSet.Heartrate == null ? 0 : mStreamSet.Heartrate.Data[i]).Value,
                     (ushort)(mStreamSet.Watts == null ? 0 : mStreamSet.Watts.Data[i]).Value, (float)(mStreamSet.Altitude == null ? 0 : mStreamSet.Altitude.Data[i]).Value);
             }

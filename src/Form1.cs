@@ -131,6 +131,8 @@ namespace Ixtezo.Sycle {
                 ANT_Common.getNumDetectedUSBDevices();
                 mDetectAntThread.Start();
             } catch (Exception exception) {
+                // The detection thread never started: closing does not wait for it.
+                mDetectAntThread = null;
                 MessageBox.Show("Error detecting the ANT+ interface:\n\n" + exception.Message + "\n\nSycle will now close.", "Sycle", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 Close();
             }
@@ -447,6 +449,8 @@ namespace Ixtezo.Sycle {
                     mTraining.OnConnected(true);
                     mReRide.OnConnected(true);
                 } catch (Exception ex) {
+                    // Not connected: the indicator thread stops, as at Close.
+                    mActivityThreadTerminate.Set();
                     MessageBox.Show(ex.Message, "FitnessEquipment", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             } else {
@@ -748,8 +752,8 @@ namespace Ixtezo.Sycle {
                     upload = uploadApi.GetUploadById(upload.Id);
                 }
 
-                // The counter reaches the limit only when the ready status was never seen.
-                if (tries == limit) {
+                // The last status fetched is checked as well.
+                if (upload.Status != "Your activity is ready.") {
                     errors = "Timed out.";
                     failed = true;
                 }

@@ -32,8 +32,7 @@ namespace Ixtezo.Sycle
         if (this.mOutputFile.Text.Length == 0)
         {
           string fileName = Path.GetDirectoryName(OpenFile.FileName);
-          // Every ".fit" in the full path is replaced, not just the extension.
-          fileName += "\\" + Path.GetFileName(OpenFile.FileName.Replace(".fit", ".Reverse.fit"));
+          fileName += "\\" + Path.GetFileName(Path.ChangeExtension(OpenFile.FileName, ".Reverse.fit"));
           if (File.Exists(fileName))
           {
             // If the rider declines, the output box stays empty, yet the folder below is still
@@ -69,7 +68,16 @@ namespace Ixtezo.Sycle
     /// </summary>
     private void OnOk(object sender, EventArgs e)
     {
+      // Nothing is done until both files are named and the input holds a record.
+      if (this.mFirstFile.Text.Length == 0 || this.mOutputFile.Text.Length == 0)
+      {
+        return;
+      }
       ProgressDataPoints dataPoints = FitFileDataReader.ProcessFileRaw(this.mFirstFile.Text);
+      if (dataPoints.Count == 0)
+      {
+        return;
+      }
       FitFileData inFile = new FitFileData();
       DateTime startTime = DateTime.Now;
 

@@ -27,7 +27,7 @@ namespace Ixtezo.Sycle
 			base.OnLoad(e);
 			// Script errors on the service's page are not shown as dialogs.
 			webBrowser1.ScriptErrorsSuppressed = true;
-			webBrowser1.Navigate("http://www.strava.com/oauth/authorize?client_id=YOUR_CLIENT_ID&response_type=code&redirect_uri=http://localhost/exchange_token&approval_prompt=force&scope=activity:read_all,activity:write");
+			webBrowser1.Navigate("https://www.strava.com/oauth/authorize?client_id=YOUR_CLIENT_ID&response_type=code&redirect_uri=http://localhost/exchange_token&approval_prompt=force&scope=activity:read_all,activity:write");
 		}
 
 		private void OnNavigated(object sender, WebBrowserNavigatedEventArgs e)

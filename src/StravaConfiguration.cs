@@ -247,7 +247,8 @@ namespace Ixtezo.Sycle
 			IRestResponse response = client.Execute(request);
 
 			JArray a = Newtonsoft.Json.Linq.JArray.Parse("[" + response.Content + "]");
-			string strErrors = string.Empty;
+			// A request that got no reply (a network failure) is an error too; its body is empty.
+			string strErrors = response.ResponseStatus == ResponseStatus.Completed ? string.Empty : response.ResponseStatus + ": " + response.ErrorMessage;
 
 			// Iterate the token response returned from Strava.
 			foreach (JObject jobject in a.Children<JObject>())
@@ -281,8 +282,8 @@ namespace Ixtezo.Sycle
 			{
 				Save();
 			}
-			// An empty string means success. Otherwise the raw "errors" JSON text is returned to
-			// the caller.
+			// An empty string means success. Otherwise the raw "errors" JSON text, or the failed
+			// request's status and message, is returned to the caller.
 			return strErrors;
 		}
 

@@ -70,7 +70,7 @@ namespace Ixtezo.Sycle
 						fitFile.mSecondFile.Text = tempValues[1];
 						fitFile.mOutputFile.Text = tempValues[2];
 						fitFile.mOK.PerformClick();
-						fitFile.Hide();
+						fitFile.Close();
 					}
 					return;
 
@@ -85,7 +85,7 @@ namespace Ixtezo.Sycle
 						gpxFile.mFirstFile.Text = tempValues[0];
 						gpxFile.mOutputFile.Text = tempValues[1];
 						gpxFile.mOK.PerformClick();
-						gpxFile.Hide();
+						gpxFile.Close();
 					}
 					return;
 				case AutomationSubCommand.ConvertGpxToFit:
@@ -99,7 +99,7 @@ namespace Ixtezo.Sycle
 						gpxFile.mFirstFile.Text = tempValues[0];
 						gpxFile.mOutputFile.Text = tempValues[1];
 						gpxFile.mOK.PerformClick();
-						gpxFile.Hide();
+						gpxFile.Close();
 					}
 					return;
 				case AutomationSubCommand.ReverseRoute:
@@ -111,7 +111,7 @@ namespace Ixtezo.Sycle
 						reverseRoute.mFirstFile.Text = tempValues[0];
 						reverseRoute.mOutputFile.Text = tempValues[1];
 						reverseRoute.mOK.PerformClick();
-						reverseRoute.Hide();
+						reverseRoute.Close();
 					}
 					return;
 				case AutomationSubCommand.ShowOptionsDialog:

@@ -162,6 +162,15 @@ namespace Ixtezo.Sycle.Tests
 			Assert.Equal(new[] { 0f, 100, 200 }, points.Select(p => p.Distance));
 			Assert.Equal(new[] { 52.0018, 52.0009, 52.0 }, points.Select(p => Math.Round(Deg(p.Latitude), 6)));
 			Assert.Equal(new[] { 14f, 12, 10 }, points.Select(p => p.Altitude));
+
+			// OK before a file is chosen, with the output box empty, or for a file without records: nothing is written.
+			new FitFileData().SaveActivity(F("empty.fit"), T0, T0);
+			foreach (var files in new[] { new[] { "", F("none.fit") }, new[] { F("ride.fit"), "" }, new[] { F("empty.fit"), F("none.fit") } })
+			{
+				var idle = new ReverseRoute();
+				Run(idle, idle.mOK, new[] { idle.mFirstFile, idle.mOutputFile }, files);
+			}
+			Assert.False(File.Exists(F("none.fit")));
 		}
 
 		[Fact]

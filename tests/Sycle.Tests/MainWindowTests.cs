@@ -29,7 +29,7 @@ namespace Ixtezo.Sycle.Tests
 		}
 
 		[Fact]
-		public void WithoutAStickThePanelSaysSoAndPairAndConnectStayDisabled()
+		public void WithoutAStickThePanelSaysSoAndPairAndConnectStayDisabledAndAFailingProbeCloses()
 		{
 			Environment.SetEnvironmentVariable("ANT_STANDIN_STICKS", "0");
 			using (var form = new Form1())
@@ -43,6 +43,13 @@ namespace Ixtezo.Sycle.Tests
 				Assert.False(Get<Button>(form, "mConnectBtn").Enabled);
 				Close(form);
 			}
+			// The ANT library fails at the start: the window says so and closes.
+			Environment.SetEnvironmentVariable("ANT_STANDIN_STICKS", "x");
+			using (var form = new Form1())
+			{
+				Answer(() => form.Show(), box => Click(box, "OK"));
+				Assert.True(Wait.For(() => form.IsDisposed));
+			}
 		}
 
 		[Fact]
@@ -53,6 +60,12 @@ namespace Ixtezo.Sycle.Tests
 			{
 				form.Show();
 				var connect = Get<Button>(form, "mConnectBtn");
+				Assert.True(Wait.For(() => connect.Enabled));
+				// Connect fails (the stick is gone): the indicator thread ends.
+				Environment.SetEnvironmentVariable("ANT_STANDIN_STICKS", "0");
+				Answer(() => connect.PerformClick(), box => Click(box, "OK"));
+				Assert.True(Wait.For(() => !Get<Thread>(form, "mActivityThread").IsAlive));
+				Environment.SetEnvironmentVariable("ANT_STANDIN_STICKS", null);
 				Assert.True(Wait.For(() => connect.Enabled));
 				connect.PerformClick();
 				Assert.Equal("Close", connect.Text);

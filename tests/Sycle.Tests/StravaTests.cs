@@ -48,12 +48,12 @@ namespace Ixtezo.Sycle.Tests
 		}
 
 		// The settings an earlier sign-in left: Strava on, automatic authentication, tokens valid for an hour.
-		static void SignedIn(string rideStore, long lastEpoch)
+		static void SignedIn(string rideStore, long lastEpoch, int expiresIn = 3600)
 		{
 			Settings.Reset();
 			File.WriteAllText(Configuration.FileName, string.Format("<Sycle.Configuration><Strava><UseStrava>True</UseStrava><AutomaticAuthentication>True</AutomaticAuthentication>"
 				+ "<AccessToken>access</AccessToken><RefreshToken>refresh</RefreshToken><ExpiresIn>3600</ExpiresIn><ExpiresAt>{0}</ExpiresAt><LastEpoch>{1}</LastEpoch></Strava>"
-				+ "<Folders><RideStore>{2}</RideStore></Folders></Sycle.Configuration>", DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600, lastEpoch, rideStore));
+				+ "<Folders><RideStore>{2}</RideStore></Folders></Sycle.Configuration>", DateTimeOffset.UtcNow.ToUnixTimeSeconds() + expiresIn, lastEpoch, rideStore));
 		}
 
 		// A minute's ride saved as the program saves one, outdoors (with positions) or on the trainer.
@@ -103,6 +103,8 @@ namespace Ixtezo.Sycle.Tests
 			DateTime trainerStart = new DateTime(2021, 6, 3, 12, 0, 0, DateTimeKind.Utc);
 			Upload(File.ReadAllText(Ride("before", new DateTime(2021, 5, 31, 12, 0, 0, DateTimeKind.Utc), true), Encoding.GetEncoding(28591)), "fit", "Before");
 			Upload(File.ReadAllText(Ride("hill", new DateTime(2021, 6, 2, 12, 0, 0, DateTimeKind.Utc), true), Encoding.GetEncoding(28591)), "fit", "Hill {repeats}");
+			// Indoors without a speed sensor: the service keeps no distance or speed streams.
+			Upload("<gpx><trk><trkseg><trkpt><time>2021-06-02T18:00:00Z</time><hr>120</hr></trkpt><trkpt><time>2021-06-02T18:01:00Z</time><hr>130</hr></trkpt></trkseg></trk></gpx>", "gpx", "Heart", "1");
 			Upload(File.ReadAllText(Ride("trainer", trainerStart, false), Encoding.GetEncoding(28591)), "fit", "Trainer", "1");
 			// A file of that name is there already: it is kept.
 			Directory.CreateDirectory(Path.Combine(store, "TrainerRides", "2021", "06 Jun"));
@@ -113,10 +115,19 @@ namespace Ixtezo.Sycle.Tests
 				form.OnGetLatestActivities(null, EventArgs.Empty);
 			}
 			var files = Directory.GetFiles(store, "*.fit", SearchOption.AllDirectories).Select(f => f.Substring(store.Length + 1)).OrderBy(f => f);
-			Assert.Equal(new[] { "RealRides/2021/06 Jun/2021-06-02 - Hill {repeats}.fit", "TrainerRides/2021/06 Jun/2021-06-03 - Trainer - Copy (1).fit",
-				"TrainerRides/2021/06 Jun/2021-06-03 - Trainer.fit" }, files);
+			Assert.Equal(new[] { "RealRides/2021/06 Jun/2021-06-02 - Hill {repeats}.fit", "TrainerRides/2021/06 Jun/2021-06-02 - Heart.fit",
+				"TrainerRides/2021/06 Jun/2021-06-03 - Trainer - Copy (1).fit", "TrainerRides/2021/06 Jun/2021-06-03 - Trainer.fit" }, files);
 			Settings.Reset(keepFile: true);
 			Assert.Equal(new DateTimeOffset(trainerStart.AddSeconds(60)).ToUnixTimeSeconds(), StravaConfiguration.GetConfiguration().LastEpoch.TotalSeconds);
+
+			// Tokens expired and the token endpoint out of reach: nothing is fetched with the old token.
+			Upload(File.ReadAllText(Ride("later", trainerStart.AddDays(1), true), Encoding.GetEncoding(28591)), "fit", "Later");
+			SignedIn(store, new DateTimeOffset(trainerStart).ToUnixTimeSeconds(), -3600);
+			using (var form = new Form1())
+			{
+				form.OnGetLatestActivities(null, EventArgs.Empty);
+			}
+			Assert.Equal(4, Directory.GetFiles(store, "*.fit", SearchOption.AllDirectories).Length);
 		}
 
 		[Fact]

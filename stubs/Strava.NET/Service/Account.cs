@@ -90,7 +90,13 @@ namespace Strava.NET.Service
 				distance.Add(Math.Round(metres, 2));
 				velocity.Add(Math.Round(speed, 3));
 			}
-			JObject streams = new JObject { ["time"] = Stream(time), ["distance"] = Stream(distance), ["velocity_smooth"] = Stream(velocity) };
+			JObject streams = new JObject { ["time"] = Stream(time) };
+			// A ride without positions, distance or speed (indoors without a speed sensor) has neither stream.
+			if (points.Any(p => p.Lat.HasValue || p.Distance.HasValue || p.Speed.HasValue))
+			{
+				streams["distance"] = Stream(distance);
+				streams["velocity_smooth"] = Stream(velocity);
+			}
 			if (points.Any(p => p.Lat.HasValue))
 			{
 				streams["latlng"] = Stream(new JArray(Fill(points, p => p.Lat, true).Zip(Fill(points, p => p.Lon, true), (lat, lon) => new JArray(lat, lon))));
