@@ -132,9 +132,9 @@ namespace Ixtezo.Sycle
             float maximumElevation = GradeSegment.mMaximumElevation;
 
             // Elevations are padded by 50 before comparing, so the top of the scale always sits at
-            // least 50 above the highest point. The ushort casts drop any fraction.
-            maximumElevation = maximumElevation > (ushort)(gradeSegment.ElevationBegin + 50) ? maximumElevation : (ushort)(gradeSegment.ElevationBegin + 50);
-            maximumElevation = maximumElevation > (ushort)(gradeSegment.ElevationEnd + 50) ? maximumElevation : (ushort)(gradeSegment.ElevationEnd + 50);
+            // least 50 above the highest point. The int casts drop any fraction.
+            maximumElevation = maximumElevation > (int)(gradeSegment.ElevationBegin + 50) ? maximumElevation : (int)(gradeSegment.ElevationBegin + 50);
+            maximumElevation = maximumElevation > (int)(gradeSegment.ElevationEnd + 50) ? maximumElevation : (int)(gradeSegment.ElevationEnd + 50);
 
             // Rounds the maximum up to the next multiple of 50, for example 237 becomes 250. A
             // value that is already a multiple of 50 stays as it is.
@@ -160,8 +160,8 @@ namespace Ixtezo.Sycle
 
             foreach (GradeSegment gradeSegment in this.mGradeSegments)
             {
-                maximumElevation = maximumElevation > (ushort)(gradeSegment.ElevationBegin + 50) ? maximumElevation : (ushort)(gradeSegment.ElevationBegin + 50);
-                maximumElevation = maximumElevation > (ushort)(gradeSegment.ElevationEnd + 50) ? maximumElevation : (ushort)(gradeSegment.ElevationEnd + 50);
+                maximumElevation = maximumElevation > (int)(gradeSegment.ElevationBegin + 50) ? maximumElevation : (int)(gradeSegment.ElevationBegin + 50);
+                maximumElevation = maximumElevation > (int)(gradeSegment.ElevationEnd + 50) ? maximumElevation : (int)(gradeSegment.ElevationEnd + 50);
 
                 // Rounding inside the loop keeps the running maximum on a multiple of 50. The
                 // comparisons in the next pass then work against the rounded value.
@@ -395,8 +395,15 @@ namespace Ixtezo.Sycle
                 ClearDisplay();
                 Editing = true;
             }
-            catch (Exception)
+            catch (Exception exception)
             {
+                // A damaged file loads no course: the segments read before the fault go, and the
+                // rider is told.
+                this.mGradeSegments.Clear();
+                this.mFileName = String.Empty;
+                this.UpdateSegments();
+                this.CalculateTotalElevationGain();
+                MessageBox.Show("Error loading " + fileName + ":\n\n" + exception.Message, "Sycle", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             this.Refresh();
         }
@@ -584,9 +591,12 @@ namespace Ixtezo.Sycle
                     return;
                 }
 
-                // A copy of the current values is taken under the lock, so drawing uses a
-                // consistent set of numbers.
-                cycleDataCopy = new SycleData(this.mCurrentCycleData);
+                // A copy of the current values is taken under the lock UpdateDisplay holds while it
+                // changes them, so drawing uses a consistent set of numbers.
+                lock (this.mCurrentCycleData)
+                {
+                    cycleDataCopy = new SycleData(this.mCurrentCycleData);
+                }
             }
 
             dc.TextRenderingHint = TextRenderingHint.AntiAlias;
@@ -597,8 +607,8 @@ namespace Ixtezo.Sycle
 
 
             im = Properties.Resources.Speedometer;
-            // The colour of the top-left pixel is made transparent on the shared resource bitmap
-            // on every paint.
+            // Each resource access gives a new bitmap: the colour of its top-left pixel is made
+            // transparent, and it is disposed once drawn.
             im.MakeTransparent(im.GetPixel(0, 0));
             dc.DrawImage(im, new Point(Width - im.Width, Ui.mStatusDisplayFont.Height * statusIndex));
             string text = String.Format("{0:0.00}", UserConfiguration.Speed(cycleDataCopy.mSpeed));
@@ -607,6 +617,7 @@ namespace Ixtezo.Sycle
             dc.DrawString(text, Ui.mStatusDisplayFont, Ui.mSpeedPen.Brush, new Point((int)(Width - sizef.Width - im.Width), Ui.mStatusDisplayFont.Height * statusIndex));
             statusIndex++;
 
+            im.Dispose();
             im = Properties.Resources.Tachometer;
             im.MakeTransparent(im.GetPixel(0, 0));
             dc.DrawImage(im, new Point(Width - im.Width, Ui.mStatusDisplayFont.Height * statusIndex));
@@ -615,6 +626,7 @@ namespace Ixtezo.Sycle
             dc.DrawString(text, Ui.mStatusDisplayFont, Ui.mCadencePen.Brush, new Point((int)(Width - sizef.Width - im.Width), Ui.mStatusDisplayFont.Height * statusIndex));
             statusIndex++;
 
+            im.Dispose();
             im = Properties.Resources.Heart;
             im.MakeTransparent(im.GetPixel(0, 0));
             dc.DrawImage(im, new Point(Width - im.Width, Ui.mStatusDisplayFont.Height * statusIndex));
@@ -623,6 +635,7 @@ namespace Ixtezo.Sycle
             dc.DrawString(text, Ui.mStatusDisplayFont, Ui.mHeartRatePen.Brush, new Point((int)(Width - sizef.Width - im.Width), Ui.mStatusDisplayFont.Height * statusIndex));
             statusIndex++;
 
+            im.Dispose();
             im = Properties.Resources.Lightning;
             im.MakeTransparent(im.GetPixel(0, 0));
             dc.DrawImage(im, new Point(Width - im.Width, Ui.mStatusDisplayFont.Height * statusIndex));
@@ -635,6 +648,7 @@ namespace Ixtezo.Sycle
             if (mCurrentGradeSegment != null)
             {
                 statusIndex++;
+                im.Dispose();
                 im = Properties.Resources.Grade;
                 im.MakeTransparent(im.GetPixel(0, 0));
                 dc.DrawImage(im, new Point(Width - im.Width, Ui.mStatusDisplayFont.Height * statusIndex));
@@ -658,6 +672,7 @@ namespace Ixtezo.Sycle
             sizef = dc.MeasureString(text, Ui.mStatusDisplayFont);
             dc.DrawString(text, Ui.mStatusDisplayFont, Ui.mElevationBrush, new Point(0, Ui.mStatusDisplayFont.Height * rightStatusIndex));
 
+            im.Dispose();
             im = Properties.Resources.Grade;
             im.MakeTransparent(im.GetPixel(0, 0));
             dc.DrawImage(im, new Point((int)sizef.Width, Ui.mStatusDisplayFont.Height * rightStatusIndex));
@@ -667,9 +682,11 @@ namespace Ixtezo.Sycle
             sizef = dc.MeasureString(text, Ui.mStatusDisplayFont);
             dc.DrawString(text, Ui.mStatusDisplayFont, Ui.mElapsedTimeBrush, new Point(0, Ui.mStatusDisplayFont.Height * rightStatusIndex));
 
+            im.Dispose();
             im = Properties.Resources.Clock;
             im.MakeTransparent(im.GetPixel(0, 0));
             dc.DrawImage(im, new Point((int)sizef.Width, Ui.mStatusDisplayFont.Height * rightStatusIndex));
+            im.Dispose();
         }
 
         void DrawRemainingDistance(Graphics dc)
@@ -682,7 +699,10 @@ namespace Ixtezo.Sycle
                     return;
                 }
 
-                cycleDataCopy = new SycleData(this.mCurrentCycleData);
+                lock (this.mCurrentCycleData)
+                {
+                    cycleDataCopy = new SycleData(this.mCurrentCycleData);
+                }
             }
 
             // This x position is where the ridden distance ends. Ridden values are right-aligned
@@ -715,6 +735,7 @@ namespace Ixtezo.Sycle
             text = FormatDistance(UserConfiguration.Distance(this.mElapsedSegmentDistance)) + "";
             sizef = dc.MeasureString(text, Ui.mStatusDisplayFont);
             dc.DrawString(text, Ui.mStatusDisplayFont, Ui.mIntervalTimeBrush, new Point((int)(xValue - sizef.Width), Ui.mStatusDisplayFont.Height * 6));
+            format.Dispose();
         }
 
         string FormatDistance(double distance)
@@ -996,8 +1017,12 @@ namespace Ixtezo.Sycle
 
                 if (deleteLater.Count > 0)
                 {
-                    // The layout is redone through OnSizeChanged, which runs base.OnSizeChanged
-                    // after rebuilding the brushes.
+                    // The later segments close the gap, so elevations, the maximum and the total
+                    // gain are computed again before the layout is redone through OnSizeChanged,
+                    // which runs base.OnSizeChanged after rebuilding the brushes.
+                    this.UpdateElevations();
+                    this.UpdateMaximumElevation();
+                    this.CalculateTotalElevationGain();
                     this.OnSizeChanged(args);
                 }
             }

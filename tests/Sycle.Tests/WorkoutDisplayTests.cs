@@ -199,10 +199,18 @@ namespace Ixtezo.Sycle.Tests
 			Assert.Equal(plan, Plan(display));
 			Assert.Equal(6500, display.TotalDistance);
 
+			// Deleting a middle segment lowers the later ones; a descent far below 0 leaves the scale's top at 50 above the highest point.
+			display.GradeSegments[2].Selected = true;
+			display.ContextMenu.MenuItems[1].PerformClick();
+			Assert.Equal("5.0%/2000.0@100.0 0.0%/1000.0@200.0 0.0%/500.0@200.0 1.0%/500.0@200.0 2.0%/500.0@205.0 3.0%/500.0@215.0", Plan(display));
+			Drop(display, Type.Decend, e => Grade(e, -10, 3));
+			Assert.Equal(300, GradeSegment.mMaximumElevation);
+
 			// Files before version 1 kept the distance in kilometres.
 			var loaded = Show(new GradeDisplay(), TrainingType.SimulatedGrade);
-			loaded.LoadFile(F("old.gssytrn", "<Sycle.Training><GradeSegments><GradeSegment grade=\"2.0\" distance=\"1.5\"/></GradeSegments></Sycle.Training>"));
-			Assert.Equal("2.0%/1500.0@100.0", Plan(loaded));
+			loaded.LoadFile(F("old.gssytrn", "<Sycle.Training><GradeSegments><GradeSegment grade=\"2.0\" distance=\"1.5\"/><GradeSegment grade=\"-10.0\" distance=\"2.5\"/></GradeSegments></Sycle.Training>"));
+			Assert.Equal("2.0%/1500.0@100.0 -10.0%/2500.0@130.0", Plan(loaded));
+			Assert.Equal(200, GradeSegment.mMaximumElevation);
 		}
 
 		[Fact]
@@ -260,14 +268,16 @@ namespace Ixtezo.Sycle.Tests
 		{
 			var intervals = Show(new IntervalDisplay(), TrainingType.PowerInterval);
 			var grades = Show(new GradeDisplay(), TrainingType.SimulatedGrade);
-			foreach (var text in new[] { "not xml", "<Other/>", "<Sycle.Training version=\"1.0\"><Type>Bogus</Type><Intervals><Interval target=\"70\" time=\"300\"/></Intervals></Sycle.Training>" })
+			foreach (var text in new[] { "not xml", "<Other/>", "<Sycle.Training version=\"1.0\"><Type>Bogus</Type><Intervals><Interval target=\"70\" time=\"300\"/></Intervals></Sycle.Training>",
+				"<Sycle.Training version=\"1.0\"><GradeSegments><GradeSegment grade=\"2.0\" distance=\"100\"/><GradeSegment distance=\"100\"/></GradeSegments></Sycle.Training>" })
 			{
 				intervals.AddInterval(IntervalSegment.Create(50, 60));
 				intervals.LoadFile(F("bad.sytrn", text));
 				intervals.AddInterval(IntervalSegment.Create(50, 60));
 				intervals.LoadFile(F("bad.zwo", text));
 				grades.AddGradeSegment(GradeSegment.Create(100, 2, 500));
-				grades.LoadFile(F("bad.gssytrn", text));
+				// The grade display tells the rider.
+				Window.Answer(() => grades.LoadFile(F("bad.gssytrn", text)), box => Window.Click(box, "OK"));
 				Assert.Equal(new[] { 0, 0 }, new[] { intervals.Intervals.Count, grades.GradeSegments.Count });
 				Assert.True(intervals.Editing && grades.Editing);
 			}
