@@ -466,9 +466,14 @@ namespace Ixtezo.Sycle
             mCursorLocation = PointToClient(new Point(e.X, e.Y)).X;
             e.Effect = DragDropEffects.Copy;
             Refresh();
-            // The drag data must be the text name of a SegmentType value. Anything else makes
-            // Enum.Parse throw.
-            string data = e.Data.GetData(DataFormats.Text).ToString();
+            // The drag data must be the text name of a SegmentType value. Text or files dragged
+            // from another program are no segment, and are not taken.
+            string data = e.Data.GetData(DataFormats.Text) as string;
+            if (data == null || !Enum.IsDefined(typeof(SegmentButton.SegmentType), data))
+            {
+                e.Effect = DragDropEffects.None;
+                return;
+            }
             switch ((SegmentButton.SegmentType)Enum.Parse(typeof(SegmentButton.SegmentType), data))
             {
                 case SegmentButton.SegmentType.RampUp:

@@ -955,7 +955,7 @@ namespace Ixtezo.Sycle
             document.Save(fileName);
 
             // now validate that the file we saved is the same as our local list
-            IntervalSegmentList new_intervals = new IntervalSegmentList();
+            List<IntervalSegment> new_intervals = new List<IntervalSegment>();
 
             // The segments must be held before LoadFile, because LoadFile clears mIntervals and
             // rebuilds it from the file.

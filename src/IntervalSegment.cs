@@ -37,6 +37,7 @@ namespace Ixtezo.Sycle
 
         public override void Dispose()
         {
+            this.mSubIntervals.ForEach(segment => segment.Dispose());
             base.Dispose();
         }
 
@@ -318,7 +319,8 @@ namespace Ixtezo.Sycle
             {
                 mPercentBegin = value;
                 // The sub-intervals depend on the begin value, the end value and the time. Any
-                // change to one of them discards the old ones and rebuilds them.
+                // change to one of them disposes of the old ones and rebuilds them.
+                this.mSubIntervals.ForEach(segment => segment.Dispose());
                 this.mSubIntervals.Clear();
                 GenerateSubIntervals();
             }
@@ -333,6 +335,7 @@ namespace Ixtezo.Sycle
             set
             {
                 mPercentEnd = value;
+                this.mSubIntervals.ForEach(segment => segment.Dispose());
                 this.mSubIntervals.Clear();
                 GenerateSubIntervals();
             }
@@ -347,6 +350,7 @@ namespace Ixtezo.Sycle
             set
             {
                 mTime = value;
+                this.mSubIntervals.ForEach(segment => segment.Dispose());
                 this.mSubIntervals.Clear();
                 GenerateSubIntervals();
             }

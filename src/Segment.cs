@@ -37,7 +37,7 @@ namespace Ixtezo.Sycle {
 
         /// <summary>
         /// The link lives on the segment itself, so a segment can sit in only one SegmentList at a
-        /// time. Adding it to a second list relinks the first.
+        /// time. Adding it to a second list cuts the first one after it.
         /// </summary>
         internal Segment mNext;
 
@@ -184,6 +184,8 @@ namespace Ixtezo.Sycle {
         /// </summary>
         /// <param name="segment">The segment to append.</param>
         public void Add(Segment segment) {
+            // A segment removed earlier, or left from Clear, still links to its old successor.
+            segment.mNext = null;
             // When the list is empty, the new segment becomes both head and tail.
             if (mHead == null) {
                 mHead = segment;
@@ -261,7 +263,8 @@ namespace Ixtezo.Sycle {
         }
 
         /// <summary>
-        /// Only drops the references. The segments keep their mNext links and are not disposed.
+        /// Only drops the references. The segments keep their mNext links, which Add resets, and are
+        /// not disposed.
         /// </summary>
         public void Clear() {
             mHead = null;
@@ -289,7 +292,7 @@ namespace Ixtezo.Sycle {
         /// </summary>
         public Segment this[Int32 index] {
             get {
-                if (index > mCount) {
+                if (index < 0 || index > mCount) {
                     throw new ArgumentOutOfRangeException("Index out of range.");
                 }
                 Segment segment = mHead;

@@ -47,6 +47,10 @@ namespace Ixtezo.Sycle
 		/// </summary>
 		internal void SetDimensions(Rectangle rect)
 		{
+			if (mRegion != null)
+			{
+				mRegion.Dispose();
+			}
 			mRegion = new Region(rect);
 		}
 		/// <summary>

@@ -224,6 +224,8 @@ namespace Ixtezo.Sycle {
             mAscendBtn.Dispose();
             mLevelBtn.Dispose();
             mDescendBtn.Dispose();
+            mGradualGradeUp.Dispose();
+            mGradualGradeDn.Dispose();
 
             base.Dispose(disposing);
         }

@@ -79,6 +79,10 @@ namespace Ixtezo.Sycle
 			{
 				components.Dispose();
 			}
+			if (disposing)
+			{
+				mMenu.Dispose();
+			}
 			base.Dispose(disposing);
 		}
 

@@ -469,10 +469,11 @@ namespace Ixtezo.Sycle
 				{
 					this.mGradeDisplay.Visible = false;
 					this.mIntervalDisplay.Visible = true;
-					this.mIntervalDisplay.LoadFile(dialog.FileName);
+					this.mTrainingType = this.mIntervalDisplay.LoadFile(dialog.FileName);
 				}
 				else
 				{
+					this.mTrainingType = TrainingType.SimulatedGrade;
 					this.mGradeDisplay.Visible = true;
 					this.mIntervalDisplay.Visible = false;
 					this.mGradeDisplay.LoadFile(dialog.FileName);
@@ -483,7 +484,7 @@ namespace Ixtezo.Sycle
 				//
 				// Set the name in the title.
 				//
-				mSetTitle(this.mLastFileOpened = dialog.FileName);
+				mSetTitle(this.mLastFileOpened = Path.GetFileNameWithoutExtension(dialog.FileName));
 			}
 		}
 
@@ -698,7 +699,7 @@ namespace Ixtezo.Sycle
 				//
 				// Set the name in the title.
 				//
-				mSetTitle(this.mLastFileOpened = dialog.FileName);
+				mSetTitle(this.mLastFileOpened = Path.GetFileNameWithoutExtension(dialog.FileName));
 			}
 		}
 

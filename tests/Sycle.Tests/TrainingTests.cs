@@ -147,6 +147,9 @@ namespace Ixtezo.Sycle.Tests
 			Assert.Equal("50-100/60 120-120/30", Plan(intervals));
 			Assert.EndsWith(" - short", mForm.Text);
 			Assert.True(intervals.Visible && !grades.Visible);
+			// The open for either kind takes the grade training's type with it.
+			Answer(() => mTraining.OnOpenTraining(null, EventArgs.Empty), Choose(F(mDir, "hills.gssytrn")));
+			Assert.Equal(TrainingType.SimulatedGrade, Get<TrainingType>(mTraining, "mTrainingType"));
 			Answer(() => Menu(mControls.mLoadBtn, "Load Grade Training...").PerformClick(), Choose(F(mDir, "hills.gssytrn")));
 			Assert.Equal("4%/300 -3%/200", Plan(grades));
 			Assert.EndsWith(" - hills", mForm.Text);

@@ -135,6 +135,15 @@ namespace Ixtezo.Sycle.Tests
 			string plan = "50-120/300 95-95/30 50-50/30 105-105/30 50-50/30 115-115/30 50-50/30 110-110/60 50-50/30 110-110/60 50-50/30 110-110/60 50-50/30 75-75/600 60-30/120";
 			Assert.Equal(plan, Plan(display));
 			Assert.Equal(1470, display.TotalTime);
+
+			// Text or files dragged in from another program are not taken.
+			var onDragEnter = typeof(Control).GetMethod("OnDragEnter", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+			foreach (var data in new[] { new DataObject(DataFormats.Text, "hello"), new DataObject(DataFormats.FileDrop, new[] { F("a.fit") }) })
+			{
+				var args = new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.None);
+				onDragEnter.Invoke(display, new object[] { args });
+				Assert.Equal(DragDropEffects.None, args.Effect);
+			}
 		}
 
 		[Fact]
@@ -164,8 +173,13 @@ namespace Ixtezo.Sycle.Tests
 			Assert.Equal(480, display.TotalTime);
 
 			display.Intervals[2].Selected = true;
+			var deleted = display.Intervals[1];
 			menu[1].PerformClick();
 			Assert.Equal("45-85/180", Plan(display));
+
+			// A deleted segment added again comes alone, without the one that followed it.
+			display.AddInterval(deleted);
+			Assert.Equal("45-85/180 95-95/240", Plan(display));
 		}
 
 		[Fact]
