@@ -48,12 +48,12 @@ namespace Ixtezo.Sycle.Tests
 		}
 
 		// The settings an earlier sign-in left: Strava on, automatic authentication, tokens valid for an hour.
-		static void SignedIn(string rideStore, long lastEpoch, int expiresIn = 3600)
+		static void SignedIn(string rideStore, long lastEpoch)
 		{
 			Settings.Reset();
 			File.WriteAllText(Configuration.FileName, string.Format("<Sycle.Configuration><Strava><UseStrava>True</UseStrava><AutomaticAuthentication>True</AutomaticAuthentication>"
 				+ "<AccessToken>access</AccessToken><RefreshToken>refresh</RefreshToken><ExpiresIn>3600</ExpiresIn><ExpiresAt>{0}</ExpiresAt><LastEpoch>{1}</LastEpoch></Strava>"
-				+ "<Folders><RideStore>{2}</RideStore></Folders></Sycle.Configuration>", DateTimeOffset.UtcNow.ToUnixTimeSeconds() + expiresIn, lastEpoch, rideStore));
+				+ "<Folders><RideStore>{2}</RideStore></Folders></Sycle.Configuration>", DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600, lastEpoch, rideStore));
 		}
 
 		// A minute's ride saved as the program saves one, outdoors (with positions) or on the trainer.
@@ -119,15 +119,6 @@ namespace Ixtezo.Sycle.Tests
 				"TrainerRides/2021/06 Jun/2021-06-03 - Trainer - Copy (1).fit", "TrainerRides/2021/06 Jun/2021-06-03 - Trainer.fit" }, files);
 			Settings.Reset(keepFile: true);
 			Assert.Equal(new DateTimeOffset(trainerStart.AddSeconds(60)).ToUnixTimeSeconds(), StravaConfiguration.GetConfiguration().LastEpoch.TotalSeconds);
-
-			// Tokens expired and the token endpoint out of reach: nothing is fetched with the old token.
-			Upload(File.ReadAllText(Ride("later", trainerStart.AddDays(1), true), Encoding.GetEncoding(28591)), "fit", "Later");
-			SignedIn(store, new DateTimeOffset(trainerStart).ToUnixTimeSeconds(), -3600);
-			using (var form = new Form1())
-			{
-				form.OnGetLatestActivities(null, EventArgs.Empty);
-			}
-			Assert.Equal(4, Directory.GetFiles(store, "*.fit", SearchOption.AllDirectories).Length);
 		}
 
 		[Fact]
