@@ -145,14 +145,16 @@ namespace Ixtezo.Sycle
       mCurrentData = currentData;
       mReRideGrade = reRideGrade;
       string rideDistanceString = $"{UserConfiguration.Distance(mCurrentData.mDistance):0.000}";
-      SizeF s = CreateGraphics().MeasureString(
+      Graphics graphics = CreateGraphics();
+      SizeF s = graphics.MeasureString(
         rideDistanceString,
         Ui.mStatusDisplayFont);
       s.Width += 3.0f;
       rideDistanceString =
         $"{UserConfiguration.Distance(mRemainingRideDistance):0.000}";
-      SizeF s2 = CreateGraphics().MeasureString(rideDistanceString,
+      SizeF s2 = graphics.MeasureString(rideDistanceString,
         Ui.mStatusDisplayFont);
+      graphics.Dispose();
       mDistanceAndScaleRect = (int)(s.Width + s2.Width);
     }
 
@@ -448,13 +450,14 @@ namespace Ixtezo.Sycle
             Height - Ui.mStatusDisplayFont.Height * 2));
           // Tries multiples of the chosen unit, counting down, until the bar plus its text fits
           // under the distance label. When only one step is left and it still does not fit, the
-          // next smaller unit is tried. Note that this advances mScaleParameterIndex permanently
-          // until the next zoom change.
+          // next smaller unit is tried with as many steps as fit; past the smallest unit no bar is
+          // drawn. Note that this advances mScaleParameterIndex permanently until the next zoom
+          // change.
           if (mScaleParameters[mScaleParameterIndex] != null)
           {
-            int unitSteps =
+            int unitSteps = Math.Max(1,
               mDistanceAndScaleRect /
-              mScaleParameters[mScaleParameterIndex].mPixelWidth;
+              mScaleParameters[mScaleParameterIndex].mPixelWidth);
             while (mScaleParameterIndex <
               mScaleParameters.Length)
             {
@@ -480,7 +483,12 @@ namespace Ixtezo.Sycle
               }
               else if (unitSteps == 1)
               {
+                if (mScaleParameterIndex == mScaleParameters.Length - 1)
+                {
+                  return;
+                }
                 ++mScaleParameterIndex;
+                unitSteps = Math.Max(1, mDistanceAndScaleRect / mScaleParameters[mScaleParameterIndex].mPixelWidth) + 1;
               }
               --unitSteps;
             }
@@ -843,8 +851,9 @@ namespace Ixtezo.Sycle
       {
         components.Dispose();
       }
-      // This pen belongs to this control and is disposed here.
+      // This pen and the scale font belong to this control and are disposed here.
       mTranslucentYellow.Dispose();
+      mScaleFont.Dispose();
       base.Dispose(disposing);
     }
 

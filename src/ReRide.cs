@@ -229,6 +229,8 @@ namespace Ixtezo.Sycle {
                 // per tick are relative to the start of the route.
                 mCurrentData.mElevation = mRideDataPoints[0].Altitude;
                 mTotalPauseDistance = 0;
+                // A ride stopped while paused leaves the flag set; a new ride starts unpaused.
+                mPaused = false;
                 mStop = new ManualResetEvent(false);
                 mThread = new Thread(ReRideThread);
                 mMapControl.Live = true;

@@ -224,6 +224,11 @@ namespace Ixtezo.Sycle
                         {
                             // Create the ride data chart data
                             float offset2 = ((float) this.Height * 0.9f) / (maxAltitude - minAltitude);
+                            // A flat route would divide by zero; its profile lies on the bottom.
+                            if (maxAltitude == minAltitude)
+                            {
+                                offset2 = 0;
+                            }
 
                             // The first and last points sit on the bottom edge so FillPolygon
                             // fills the area beneath the profile.
@@ -316,7 +321,7 @@ namespace Ixtezo.Sycle
                 }
                 else
                 {
-                    if (gs.Grade > halfMaxGrade)
+                    if (gs.Grade > halfMaxGrade || peakMax.Grade > halfMaxGrade)
                     {
                         if (gs.Grade > peakMax.Grade)
                         {
@@ -542,7 +547,7 @@ namespace Ixtezo.Sycle
             // direction, scaled to the full ride that OnMouseDown set.
             if (this.mMouseDown)
             {
-                float distanceToPixels = this.Width / (this.mReRide.mRideDataPoints[mIndexEnd - 1].Distance - this.mReRide.mRideDataPoints[mIndexStart].Distance);
+                float distanceToPixels = this.Width / (this.mReRide.mRideDataPoints[mIndexEnd].Distance - this.mReRide.mRideDataPoints[mIndexStart].Distance);
                 RectangleF highLightRect = new RectangleF();
                 if (this.mIndexStartTemp < this.mIndexEndTemp)
                 {

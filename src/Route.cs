@@ -27,8 +27,8 @@ namespace Ixtezo.Sycle
 
     /// <summary>
     /// Resamples the grade segments into shorter pieces whose grades follow a cubic spline. Each
-    /// spline knot sits at the start of its segment, e.g. 0, 300 and 600 m with a 300 m span. Needs
-    /// at least one grade segment.
+    /// spline knot sits at the start of its segment, e.g. 0, 300 and 600 m with a 300 m span. A ride
+    /// shorter than one span has no knot, and its pieces are flat.
     /// </summary>
     private void ApplySpline()
     {
@@ -46,7 +46,7 @@ namespace Ixtezo.Sycle
       float elevation = 0;
       distance = 0.0;
       // With a 300 m span, each piece is 300 / 15 = 20 m long.
-      float segmentLength = this.mGradeSegments[0].Distance / mSegmentsPerSpan;
+      float segmentLength = mSpan / mSegmentsPerSpan;
       // The last coarse segment is not split here; the distance left to the route end is covered
       // below.
       for (int i = 0; i < this.mGradeSegments.Count - 1; i++)
@@ -64,8 +64,8 @@ namespace Ixtezo.Sycle
       double rest = this.mRideDataPoints[this.mRideDataPoints.Count - 1].Distance - distance;
       while (rest > segmentLength)
       {
-        GradeSegment gradeSegment = GradeSegment.Create(elevation, (float)GetSplineAt(distance), this.mGradeSegments[this.mGradeSegments.Count - 1].Distance / mSegmentsPerSpan);
-        distance += this.mGradeSegments[this.mGradeSegments.Count - 1].Distance / mSegmentsPerSpan;
+        GradeSegment gradeSegment = GradeSegment.Create(elevation, (float)GetSplineAt(distance), segmentLength);
+        distance += segmentLength;
         elevation = gradeSegment.ElevationEnd;
         newGradeSegments.Add(gradeSegment);
         rest -= segmentLength;
@@ -169,8 +169,8 @@ namespace Ixtezo.Sycle
           GradeSegment gradeSegment = GradeSegment.Create(elevation, this.mRideDataPoints[i].Grade2, mSpan);
           elevation = gradeSegment.ElevationEnd;
           this.mGradeSegments.Add(gradeSegment);
-          // A grade outside the configured limits is replaced by the mean of the neighbouring
-          // points' grades. Elevation has already been carried on from the raw grade.
+          // A grade outside the configured limits is replaced by the grade across the closing
+          // point. Elevation has already been carried on from the raw grade.
           if (gradeSegment.Grade > config.mMaximumGrade || gradeSegment.Grade < config.mMinimumGrade)
           {
             gradeSegment.Grade = this.GetAverageGrade(i);
@@ -343,7 +343,7 @@ namespace Ixtezo.Sycle
     }
 
     /// <summary>
-    /// Mean of the raw grades of the points either side of index, clamped to the list ends.
+    /// Grade between the points either side of index, clamped to the list ends.
     /// </summary>
     private float GetAverageGrade(int index)
     {
@@ -357,7 +357,7 @@ namespace Ixtezo.Sycle
       {
         endIndex = this.mRideDataPoints.Count - 1;
       }
-      return (this.mRideDataPoints[startIndex].Grade2 + this.mRideDataPoints[endIndex].Grade2) / 2.0f;
+      return (this.mRideDataPoints[endIndex].Altitude - this.mRideDataPoints[startIndex].Altitude) / (this.mRideDataPoints[endIndex].Distance - this.mRideDataPoints[startIndex].Distance) * 100;
     }
 
     private void CreateCsv()

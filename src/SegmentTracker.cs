@@ -50,8 +50,8 @@ namespace Ixtezo.Sycle
 		}
 
 		/// <summary>
-		/// Any failure to load or parse falls through to building an empty document with both child
-		/// nodes.
+		/// A malformed segment is skipped and stays in the file. Any other failure to load or parse
+		/// falls through to building an empty document with both child nodes.
 		/// </summary>
 		private void ReadSegmentsFile()
 		{
@@ -64,26 +64,33 @@ namespace Ixtezo.Sycle
 				mXmlRides	= xmlRoot.SelectSingleNode("Rides");
 				foreach(XmlNode xmlSegment in mXmlSegments.SelectNodes("Segment"))
 				{
-					Segment	segment	= new Segment();
-					segment.mName	= xmlSegment.Attributes["name"].Value;
-					segment.mTime	= int.Parse(xmlSegment.Attributes["time"].Value);
-					segment.mDistance = double.Parse(xmlSegment.Attributes["distance"].Value);
-					// Stored lat and lon are integer semicircles; they are turned into degrees for
-					// the in-memory points.
-					foreach(XmlNode xmlText in xmlSegment.SelectNodes("Location"))
+					try
 					{
-						PointLatLng	text = new PointLatLng
-						(
-							PositionHelper.FromSemiCircleToDegrees((double)Int32.Parse(xmlText.Attributes["lat"].Value)),
-							PositionHelper.FromSemiCircleToDegrees((double)Int32.Parse(xmlText.Attributes["lon"].Value))
-						);
-						segment.mPoints.Add(text);
+						Segment	segment	= new Segment();
+						segment.mName	= xmlSegment.Attributes["name"].Value;
+						segment.mTime	= int.Parse(xmlSegment.Attributes["time"].Value);
+						segment.mDistance = double.Parse(xmlSegment.Attributes["distance"].Value);
+						// Stored lat and lon are integer semicircles; they are turned into degrees for
+						// the in-memory points.
+						foreach(XmlNode xmlText in xmlSegment.SelectNodes("Location"))
+						{
+							PointLatLng	text = new PointLatLng
+							(
+								PositionHelper.FromSemiCircleToDegrees((double)Int32.Parse(xmlText.Attributes["lat"].Value)),
+								PositionHelper.FromSemiCircleToDegrees((double)Int32.Parse(xmlText.Attributes["lon"].Value))
+							);
+							segment.mPoints.Add(text);
+						}
+						mSegments.Add(segment);
 					}
-					mSegments.Add(segment);
+					catch (Exception)
+					{
+					}
 				}
 			}
 			catch (Exception)
 			{
+				mSegmentsDocument = new XmlDocument();
 				var root = mSegmentsDocument.CreateElement("Sycle.Rides");
 				mSegmentsDocument.AppendChild(root);
 				mXmlSegments= mSegmentsDocument.CreateElement("Segments");
@@ -129,7 +136,7 @@ namespace Ixtezo.Sycle
 			// as "126".
 			xmlAttr.Value = deltaTime.TotalSeconds.ToString("0");
 			xmlSegment.Attributes.Append(xmlAttr);
-			segment.mTime	= (int)deltaTime.TotalSeconds;
+			segment.mTime	= int.Parse(xmlAttr.Value);
 
 			xmlAttr = mSegmentsDocument.CreateAttribute("distance");
 			// Uses the difference between the two points' running Distance values.
@@ -185,8 +192,8 @@ namespace Ixtezo.Sycle
 				if (!found)
 				{
 					// A nonzero index makes FindSegmentEndPoint search for the segment's last
-					// point, starting from the matched start.
-					referencePointEnd   = referencePointStart;
+					// point, starting after the matched start.
+					referencePointEnd   = referencePointStart + 1;
 					found			    = !FindSegmentEndPoint(ref referencePointEnd, segment); //  Match the last segment point with this segment
 					if (!found)
 					{

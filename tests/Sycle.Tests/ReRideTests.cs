@@ -208,7 +208,7 @@ namespace Ixtezo.Sycle.Tests
 		/// <summary>
 		/// Part of the descent ridden at ten times the simulation speed, paused while the HR monitor, gone out of range, is
 		/// reconnected: each grade of the ride's segments is sent to the trainer (in the ANT log that Close saves), the paused
-		/// distance is taken off, and Save writes the ride.
+		/// distance is taken off, and Save writes the ride, stopped while paused; connected again, a new ride rides on.
 		/// </summary>
 		[Fact]
 		public void ARideSendsTheGradesOfTheRouteAndIsSaved()
@@ -240,6 +240,7 @@ namespace Ixtezo.Sycle.Tests
 			Assert.True(Wait.For(() => !Get<bool>(mForm, "mHeartRateMonitorCommunicationDropped")));
 
 			Assert.True(Wait.For(() => data.mDistance - Get<double>(mReRide, "mTotalPauseDistance") > 110));
+			Controls.mPauseBtn.PerformClick();
 			Controls.mStartBtn.PerformClick();
 			Assert.True(Wait.For(() => mReRide.mThread == null));
 			Assert.True(Controls.mSaveBtn.Enabled);
@@ -258,6 +259,35 @@ namespace Ixtezo.Sycle.Tests
 			Assert.InRange(saved.Count, 20, 400);
 			Assert.Equal(mReRide.mRideDataPoints[0].Altitude, saved[0].Altitude, 0);
 			Assert.InRange(saved.Last().Altitude, 455, 464);
+
+			Get<Button>(mForm, "mConnectBtn").PerformClick();
+			Assert.True(Wait.For(() => Controls.mStartBtn.Enabled));
+			Controls.mStartBtn.PerformClick();
+			Assert.True(Wait.For(() => mReRide.mTotalRiddenDistance == 0));
+			Assert.True(Wait.For(() => mReRide.mTotalRiddenDistance > 0, 15000));
+		}
+
+		/// <summary>
+		/// The grade chart labels each rise over half the steepest grade with its highest grade, also where the next grade
+		/// falls below that half, and draws the profile of a flat route.
+		/// </summary>
+		[Fact]
+		public void TheGradeChartLabelsThePeaksAndDrawsAFlatRoute()
+		{
+			ReRide reRide = new ReRide(t => { }, new EquipmentCollection(), null);
+			ReRideGrade chart = Get<ReRideGrade>(reRide, "mReRideGrade");
+			reRide.mRideDataPoints = new ProgressDataPoints(new[] { new ProgressDataPoint(T0, 0, 0, 100, 5, 80, 130, 200, 0) });
+			reRide.mTotalDistance = 600;
+			foreach (float grade in new[] { 0, 10, 4, 0, 6, 0 })
+				reRide.mGradeSegments.Add(GradeSegment.Create(grade, 100));
+			chart.CreateGradeChartData();
+			Assert.Equal(new[] { 10f, 6 }, Get<System.Collections.IEnumerable>(chart, "mInterestingPeaks").Cast<object>().Select(p => Get<GradeSegment>(p, "mGradeSegment").Grade));
+
+			reRide.mGradeSegments = new GradeSegmentList();
+			reRide.mGradeSegments.Add(GradeSegment.Create(0, 600));
+			chart.CreateGradeChartData();
+			Assert.DoesNotContain(Get<List<System.Drawing.PointF>>(chart, "mElevation"), p => float.IsNaN(p.Y));
+			reRide.Dispose();
 		}
 
 		/// <summary>

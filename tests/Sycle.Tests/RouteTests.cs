@@ -83,6 +83,9 @@ namespace Ixtezo.Sycle.Tests
 			Assert.Equal(new[] { 6, 5.333f }, new[] { 0, 15 }.Select(i => (float)Math.Round(Grades(route)[i], 3)));
 			Assert.Equal(1000, route.RideStats.mDistance);
 			Assert.Equal(TimeSpan.FromSeconds(100), route.RideStats.mRideTime);
+			// A stretch shorter than one 300 m span is covered too.
+			route.ChangeRoute(RouteChangeType.RouteEnd, new RoutePosition { mDataPoint = start }, new RoutePosition { mDataPoint = route.mReferenceDataPoints[51] });
+			Assert.Equal(200, route.mGradeSegments.AsReadOnly().Sum(s => s.Distance), 3);
 
 			points = route.ChangeRoute(RouteChangeType.RouteReset, null, null);
 			Assert.Equal(161, points.Count);
@@ -92,13 +95,13 @@ namespace Ixtezo.Sycle.Tests
 		}
 
 		/// <summary>
-		/// As the Re-Ride view names a segment on an opened route and finds it when the route is opened again, on a route
-		/// whose points lie 50 m and 15 s apart.
+		/// As the Re-Ride view names segments on an opened route and finds them when the route is opened again, on a route
+		/// whose points lie 50 m and 15 s apart; a segments file without its children, or with a malformed segment, is read.
 		/// </summary>
 		[Fact]
 		public void ASegmentIsFoundOnARouteOfSparsePoints()
 		{
-			File.Delete("Ixtezo.Sycle.Segments.xml");
+			File.WriteAllText("Ixtezo.Sycle.Segments.xml", "<Sycle.Rides />");
 			DateTime t0 = new DateTime(2021, 5, 2, 10, 0, 0, DateTimeKind.Utc);
 			FitFileData data = new FitFileData();
 			for (int i = 0; i <= 40; i++)
@@ -111,19 +114,27 @@ namespace Ixtezo.Sycle.Tests
 			SegmentTracker tracker = new SegmentTracker();
 			tracker.SetCurrentRide(points);
 			tracker.AddSegment(points[10], points[30], "Climb");
+			tracker.AddSegment(points[0], points[10], "Start");
+			File.WriteAllText("Ixtezo.Sycle.Segments.xml", File.ReadAllText("Ixtezo.Sycle.Segments.xml").Replace("<Segments>", "<Segments><Segment name=\"Bad\" />"));
 
 			tracker = new SegmentTracker();
 			tracker.SetCurrentRide(new Route(mFile).mReferenceDataPoints);
-			Assert.Equal("Climb", tracker.mActiveSegments.Single().mName);
+			Assert.Equal(new[] { "Climb", "Start" }, tracker.mActiveSegments.Select(s => s.mName));
+			// The start's effort runs from the first point to the segment's last stored one.
+			Assert.Equal("00:02:15", tracker.GetListOfRides(tracker.mActiveSegments[1]).Single().SubItems[1].Text);
+			Assert.Contains("\"Bad\"", File.ReadAllText("Ixtezo.Sycle.Segments.xml"));
 		}
 
+		/// <summary>
+		/// A span's grade over the maximum becomes the grade across its closing point: 6 % on the climb, -4 % for the
+		/// span (5.667 %) that closes just past the top.
+		/// </summary>
 		[Fact]
 		public void GradesOutsideTheConfiguredLimitsAreReplaced()
 		{
-			UserConfiguration.GetConfiguration().mMaximumGrade = 5;
+			UserConfiguration.GetConfiguration().mMaximumGrade = 5.5f;
 			float[] grades = Grades(new Route(mFile));
-			Assert.All(new[] { 0, 15, 30 }, i => Assert.InRange(grades[i], -20, 5));
-			Assert.Equal(-4, grades[45], 3);
+			Assert.Equal(new[] { 6f, 6, -4, -4 }, new[] { 0, 15, 30, 45 }.Select(i => (float)Math.Round(grades[i], 3)));
 		}
 	}
 }
