@@ -774,7 +774,7 @@ namespace Ixtezo.Sycle {
             }
 
             // The token is refreshed only once it has expired. A non-empty result from the refresh
-            // counts as success.
+            // is its errors: authenticated then holds true, which the callers take as failure.
             if (sc.ExpiresAt < DateTime.Now) {
                 authenticated = sc.RefreshAuthentication().Length > 0;
             }
