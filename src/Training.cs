@@ -714,9 +714,9 @@ namespace Ixtezo.Sycle
 				this.mTargetOffset = -100;
 			}
 
-			if (this.mTargetOffset > mInitialThreashold)
+			if (this.mTargetOffset > mInitialThreshold)
 			{
-				this.mTargetOffset = mInitialThreashold;
+				this.mTargetOffset = mInitialThreshold;
 			}
 		}
 
@@ -1081,7 +1081,7 @@ namespace Ixtezo.Sycle
 
 			// The threshold is reset so every ride's spiral starts from the same size. mState is
 			// not reset, so the heading continues from the previous ride.
-			this.mCurrentThreshold = mInitialThreashold;
+			this.mCurrentThreshold = mInitialThreshold;
 
 			this.OnStarted(this, new EventArgs());
 
@@ -1488,9 +1488,9 @@ namespace Ixtezo.Sycle
 		private const double LatPerMeter = 107;
 		private const double LongPerMeter = 107;
 
-		private const int mInitialThreashold = 100;
+		private const int mInitialThreshold = 100;
 
-		private double mCurrentThreshold = mInitialThreashold;
+		private double mCurrentThreshold = mInitialThreshold;
 
 		//
 		// Simulation settings
