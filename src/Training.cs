@@ -260,8 +260,8 @@ namespace Ixtezo.Sycle
 				this.mCurrentData.mPowerPercentOfFtp = this.ConvertPowerToPercentOfFtp((UInt16) e.Power);
 				// Speed and distance are scaled by the workout ratio. A ratio near 0 makes a save
 				// below classify the ride as a workout.
-				this.mCurrentData.mSpeed = e.Speed * mWC.mRatio;
-				this.mCurrentData.mDistance = e.DistanceTraveled * mWC.mRatio;
+				this.mCurrentData.mSpeed = e.Speed * mWorkoutConfiguration.mRatio;
+				this.mCurrentData.mDistance = e.DistanceTraveled * mWorkoutConfiguration.mRatio;
 			}
 		}
 
@@ -653,7 +653,7 @@ namespace Ixtezo.Sycle
 				{
                     // A ratio under 0.01 means distance was effectively zeroed, so the ride is
                     // uploaded as a workout rather than a ride.
-                    if (mWC.mRatio < 0.01)
+                    if (mWorkoutConfiguration.mRatio < 0.01)
                     {
                         OnUploadToStrava?.Invoke(StravaConfiguration.Type.Workout, dialog.FileName);
                     }
@@ -1499,7 +1499,7 @@ namespace Ixtezo.Sycle
 
 		private UserConfiguration mUserConfiguration;
 		private EquipmentCollection mEquipmentCollection;
-		private WorkoutConfiguration mWC = WorkoutConfiguration.GetConfiguration();
+		private WorkoutConfiguration mWorkoutConfiguration = WorkoutConfiguration.GetConfiguration();
 
 		private bool mPaused;
 		private Thread mDataMonitorThread;
