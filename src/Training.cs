@@ -724,7 +724,7 @@ namespace Ixtezo.Sycle
 
 		private UInt16 ConvertPowerToPercentOfFtp(UInt16 power)
 		{
-			return (UInt16)((((float)power) * 100.0F) / ((float)this.mUserConfiguration.mFtp));
+			return (UInt16)((power * 100.0F) / this.mUserConfiguration.mFtp);
 		}
 
 		private double SetTargetPower(IntervalSegment previousInterval, IntervalSegment currentInterval, double currentPower)
@@ -884,7 +884,7 @@ namespace Ixtezo.Sycle
 
 					// This converts a percentage of the reference value into an absolute target.
 					// Example: 60% of an FTP of 250 gives 150 W.
-					return (((slope * (time - (double)xOffset) + yOffset) * targetValueReference) / 100.0F);
+					return (((slope * (time - xOffset) + yOffset) * targetValueReference) / 100.0F);
 				}
 			}
 			// Past the last interval, or when there are no intervals, the target is 0.
@@ -1360,7 +1360,7 @@ namespace Ixtezo.Sycle
 						(float)this.mCurrentData.mSpeed, (byte)this.mCurrentData.mCadence, (byte)this.mCurrentData.mHeartRate,
 						(ushort)this.mCurrentData.mPowerWatts, null);
 
-					max = max > (float)this.mCurrentData.mHeartRate ? max : (float)this.mCurrentData.mHeartRate;
+					max = max > this.mCurrentData.mHeartRate ? max : this.mCurrentData.mHeartRate;
 					// This is a ring of the last five power samples. The initial values of 100
 					// keep the first seconds from tripping the stop check.
 					powerMonitor[counter % powerMonitor.Length] = this.mCurrentData.mPowerWatts;
@@ -1428,7 +1428,7 @@ namespace Ixtezo.Sycle
 					config.mMaxHeartRate = maxBPM;
 					// LTHR is taken as 85% of the maximum, rounded. Example: 188 × 0.85 = 159.8,
 					// which becomes 160.
-					config.mLTHR = (byte)((double)maxBPM * 0.85 + 0.5);
+					config.mLTHR = (byte)(maxBPM * 0.85 + 0.5);
 					config.Save();
 					break;
 				case DialogResult.No:
