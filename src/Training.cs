@@ -967,10 +967,10 @@ namespace Ixtezo.Sycle
 					currentInterval = this.mIntervalDisplay.GetInterval(this.mCurrentData.mElapsedTime);
 
 					// Update target power and adjust target HR.
-					double hrDif = pid.Calculate(nextHeartRate, this.mCurrentData.mHeartRate);
+					double powerCorrection = pid.Calculate(nextHeartRate, this.mCurrentData.mHeartRate);
 					// targetPower accumulates corrections and never resets. It starts at 60% of
 					// FTP.
-					targetPower += hrDif; // Actual power is on top of the given value.
+					targetPower += powerCorrection; // Actual power is on top of the given value.
 
 					if (!Utils.Simulation)
 					{
