@@ -71,15 +71,15 @@ namespace Ixtezo.Sycle
 					throw new System.Xml.XmlException("No node found.");
 				}
 
-				System.Xml.XmlNode objNode = node.SelectSingleNode("Ratio");
+				System.Xml.XmlNode ratioNode = node.SelectSingleNode("Ratio");
 				// A missing Ratio node makes this throw NullReferenceException, which the general
 				// catch swallows and keeps 1.
-				mRatio = float.Parse(objNode.InnerText);
+				mRatio = float.Parse(ratioNode.InnerText);
 			}
 			catch (System.Xml.XmlException)
 			{
-				System.Xml.XmlNode userNode = doc.CreateElement("Workout");
-				(doc.FirstChild ?? doc.AppendChild(doc.CreateElement("Sycle.Configuration"))).AppendChild(userNode);
+				System.Xml.XmlNode workoutNode = doc.CreateElement("Workout");
+				(doc.FirstChild ?? doc.AppendChild(doc.CreateElement("Sycle.Configuration"))).AppendChild(workoutNode);
 				doc.Save(Configuration.FileName);
 				Save();
 			}
@@ -104,9 +104,9 @@ namespace Ixtezo.Sycle
 			// RemoveAll also removes attributes on Workout.
 			node.RemoveAll();
 
-			System.Xml.XmlNode headNode = doc.CreateElement("Ratio");
-			node.AppendChild(headNode);
-			headNode.InnerText = mRatio.ToString();
+			System.Xml.XmlNode ratioNode = doc.CreateElement("Ratio");
+			node.AppendChild(ratioNode);
+			ratioNode.InnerText = mRatio.ToString();
 
 			doc.Save(Configuration.FileName);
 		}
