@@ -493,7 +493,7 @@ namespace Ixtezo.Sycle {
 
         }
 
-        private SegmentButton.SegmentType mIntervalType;
+        private SegmentButton.SegmentType mSegmentType;
 
         internal GradeEditor mGradeEditor;
         internal GradualGradeEditor mGradualGradeEditor;
@@ -519,7 +519,7 @@ namespace Ixtezo.Sycle {
             } else {
                 gradeSegment = (segment as GradeSegment);
             }
-            this.mIntervalType = segmentType;
+            this.mSegmentType = segmentType;
             this.InitializeComponent();
 
             // All editors share the same location, and the switch adds only the one that matches
@@ -657,7 +657,7 @@ namespace Ixtezo.Sycle {
         /// <param name="sender">Not used.</param>
         /// <param name="e">Not used.</param>
         private void OnOk(System.Object sender, System.EventArgs e) {
-            switch (this.mIntervalType) {
+            switch (this.mSegmentType) {
                 case SegmentButton.SegmentType.RampUp:
                 case SegmentButton.SegmentType.RampDown:
                     this.mRampParameters.mPercentBegin = (UInt16)this.mIntervalRampUpDownEditor.mPercentFtpBegin.Value;
