@@ -404,7 +404,7 @@ namespace Ixtezo.Sycle
             cadence = 0;
             power = 0;
 
-            for (int i = 0; i < 2; i++)
+            for (int i = 0; i < SampleSize; i++)
             {
                 heartRate += mHeartRateSamples[i];
                 heartRRInterval += mHeartRRIntervalSamples[i];
@@ -496,7 +496,7 @@ namespace Ixtezo.Sycle
             try
             {
                 mTrainingType = TrainingType.PowerInterval;
-                IntervalSegment.HeightRestriction = 125;
+                IntervalSegment.HeightRestriction = IntervalSegment.PowerHeightRestriction;
 
                 document.Load(fileName);
 
@@ -649,11 +649,11 @@ namespace Ixtezo.Sycle
 
                 if (mTrainingType == TrainingType.PowerInterval)
                 {
-                    IntervalSegment.HeightRestriction = 125;
+                    IntervalSegment.HeightRestriction = IntervalSegment.PowerHeightRestriction;
                 }
                 else
                 {
-                    IntervalSegment.HeightRestriction = 125;
+                    IntervalSegment.HeightRestriction = IntervalSegment.HeartRateHeightRestriction;
                 }
 
                 // now go through all the nodes
