@@ -127,9 +127,9 @@ namespace Ixtezo.Sycle
 
                 // LTHR as a whole percent of maximum heart rate, truncated. LTHR 170 with a
                 // maximum of 190 gives 89.47, which becomes 89.
-                ushort mLTHR_Percent = (ushort)(UserConfiguration.GetConfiguration().mLTHR * 1.0f / UserConfiguration.GetConfiguration().mMaxHeartRate * 100.0f);
-                mMaxHeartRatePoints[0] = new PointF(0.0f, this.Height - mHeartRateScale * mLTHR_Percent / 100.0f);
-                mMaxHeartRatePoints[1] = new PointF(this.Width, this.Height - mHeartRateScale * mLTHR_Percent / 100.0f);
+                ushort lthrPercent = (ushort)(UserConfiguration.GetConfiguration().mLTHR * 1.0f / UserConfiguration.GetConfiguration().mMaxHeartRate * 100.0f);
+                mMaxHeartRatePoints[0] = new PointF(0.0f, this.Height - mHeartRateScale * lthrPercent / 100.0f);
+                mMaxHeartRatePoints[1] = new PointF(this.Width, this.Height - mHeartRateScale * lthrPercent / 100.0f);
             }
 		}
 
@@ -955,13 +955,13 @@ namespace Ixtezo.Sycle
             document.Save(fileName);
 
             // now validate that the file we saved is the same as our local list
-            List<IntervalSegment> new_intervals = new List<IntervalSegment>();
+            List<IntervalSegment> savedIntervals = new List<IntervalSegment>();
 
             // The segments must be held before LoadFile, because LoadFile clears mIntervals and
             // rebuilds it from the file.
             foreach (IntervalSegment i in mIntervals)
             {
-                new_intervals.Add(i);
+                savedIntervals.Add(i);
             }
 
             // The reload also sets mTrainingType from the saved Type element and leaves the
@@ -969,13 +969,13 @@ namespace Ixtezo.Sycle
             LoadFile(fileName);
             bool saveSuccessful = true;
 
-            if (mIntervals.Count == new_intervals.Count)
+            if (mIntervals.Count == savedIntervals.Count)
             {
                 for (int i = 0; i < mIntervals.Count && saveSuccessful; i++)
                 {
-                    if (mIntervals[i].PercentBegin != new_intervals[i].PercentBegin ||
-                        mIntervals[i].PercentEnd != new_intervals[i].PercentEnd ||
-                        mIntervals[i].Time != new_intervals[i].Time)
+                    if (mIntervals[i].PercentBegin != savedIntervals[i].PercentBegin ||
+                        mIntervals[i].PercentEnd != savedIntervals[i].PercentEnd ||
+                        mIntervals[i].Time != savedIntervals[i].Time)
                     {
                         saveSuccessful = false;
                     }
@@ -1046,15 +1046,14 @@ namespace Ixtezo.Sycle
 
             mTrainingType = TrainingType.HeartRateMaximumMeasurement;
 
-            ushort current_power = 100;
-            ushort current_ftp = 0;
+            ushort startPower = 100;
 
             // do the warm up at 100 watts for 15 minutes
             for (int interval = 0; mIntervals.Count < 15; interval++)
             {
                 // With FTP 250, the first minute is 100 W = 40%. The fifteenth is 146 W, and 14600
                 // / 250 = 58.4 is truncated to 58.
-                IntervalSegment i = IntervalSegment.Create((ushort)(((current_ftp = (ushort)(current_power + interval * 3.3333333333333335)) * 100) / UserConfiguration.GetConfiguration().mFtp), 60f);
+                IntervalSegment i = IntervalSegment.Create((ushort)(((ushort)(startPower + interval * 3.3333333333333335) * 100) / UserConfiguration.GetConfiguration().mFtp), 60f);
                 i.OverrideColor(Color.Blue);
                 AddInterval(i);
             }
@@ -1204,15 +1203,15 @@ namespace Ixtezo.Sycle
         {
             if (!mEditing && mTrainingType != default(TrainingType))
             {
-                string mFTPText;
+                string thresholdText;
                 SizeF size;
                 PointF position;
 
                 // ftp
                 if (mTrainingType != TrainingType.HeartRateInterval)
                 {
-                    mFTPText = string.Format("FTP: {0}", UserConfiguration.GetConfiguration().mFtp);
-                    size = dc.MeasureString(mFTPText, Ui.mFileNameDisplayFont);
+                    thresholdText = string.Format("FTP: {0}", UserConfiguration.GetConfiguration().mFtp);
+                    size = dc.MeasureString(thresholdText, Ui.mFileNameDisplayFont);
 
                     position = mFtpPowerPoints[0];
                     position.Y -= 7.0f;
@@ -1221,24 +1220,24 @@ namespace Ixtezo.Sycle
                     position.X = (mFtpPowerPoints[0].X + mFtpPowerPoints[1].X) / 2.0f;
                     position.X -= size.Width / 2.0f;
 
-                    mLabelLocations[(int)LabelLocations.FTP] = new RectangleF(position, dc.MeasureString(mFTPText, Ui.mFileNameDisplayFont));
+                    mLabelLocations[(int)LabelLocations.FTP] = new RectangleF(position, dc.MeasureString(thresholdText, Ui.mFileNameDisplayFont));
 
                     dc.DrawLine(Ui.mPowerPenThin, mFtpPowerPoints[0], new PointF(position.X, mFtpPowerPoints[0].Y));
                     dc.DrawLine(Ui.mPowerPenThin, new PointF(position.X + size.Width, mFtpPowerPoints[1].Y), mFtpPowerPoints[1]);
 
-                    dc.DrawString(mFTPText, Ui.mFileNameDisplayFont, Ui.mPowerPen.Brush, mLabelLocations[(int)LabelLocations.FTP].Location);
+                    dc.DrawString(thresholdText, Ui.mFileNameDisplayFont, Ui.mPowerPen.Brush, mLabelLocations[(int)LabelLocations.FTP].Location);
                 }
 
                 // lthr
-                mFTPText = string.Format("LTHR: {0}", UserConfiguration.GetConfiguration().mLTHR);
-                size = dc.MeasureString(mFTPText, Ui.mFileNameDisplayFont);
+                thresholdText = string.Format("LTHR: {0}", UserConfiguration.GetConfiguration().mLTHR);
+                size = dc.MeasureString(thresholdText, Ui.mFileNameDisplayFont);
 
                 position = mMaxHeartRatePoints[0];
                 position.Y -= 7.0f;
                 position.X = (mMaxHeartRatePoints[0].X + mMaxHeartRatePoints[1].X) / 2.0f;
                 position.X -= size.Width / 2.0f;
 
-                mLabelLocations[(int)LabelLocations.LTHR] = new RectangleF(position, dc.MeasureString(mFTPText, Ui.mFileNameDisplayFont));
+                mLabelLocations[(int)LabelLocations.LTHR] = new RectangleF(position, dc.MeasureString(thresholdText, Ui.mFileNameDisplayFont));
 
                 // An LTHR label that would overlap the FTP label is pushed down by the FTP label's
                 // height.
@@ -1250,7 +1249,7 @@ namespace Ixtezo.Sycle
                 dc.DrawLine(Ui.mHeartRatePenThin, mMaxHeartRatePoints[0], new PointF(position.X, mMaxHeartRatePoints[0].Y));
                 dc.DrawLine(Ui.mHeartRatePenThin, new PointF(position.X + size.Width, mMaxHeartRatePoints[1].Y), mMaxHeartRatePoints[1]);
 
-                dc.DrawString(mFTPText, Ui.mFileNameDisplayFont, Ui.mHeartRatePen.Brush, mLabelLocations[(int)LabelLocations.LTHR].Location);
+                dc.DrawString(thresholdText, Ui.mFileNameDisplayFont, Ui.mHeartRatePen.Brush, mLabelLocations[(int)LabelLocations.LTHR].Location);
             }
         }
 
@@ -1465,15 +1464,15 @@ namespace Ixtezo.Sycle
                 {
                     // Heart-rate percentages are relative to maximum heart rate: 80% of 190 shows
                     // as 152.00 BPM.
-                    double resting_hr_delta = UserConfiguration.GetConfiguration().mMaxHeartRate;
+                    double maxHeartRate = UserConfiguration.GetConfiguration().mMaxHeartRate;
 
                     if (segment.IsRampUp || segment.IsRampDown)
                     {
-                        description = string.Format("[{0:0.00}, {1:0.00}] BPM, Duration: {2}", segment.PercentBegin * resting_hr_delta / 100.0, segment.PercentEnd * resting_hr_delta / 100.0, timeString);
+                        description = string.Format("[{0:0.00}, {1:0.00}] BPM, Duration: {2}", segment.PercentBegin * maxHeartRate / 100.0, segment.PercentEnd * maxHeartRate / 100.0, timeString);
                     }
                     else
                     {
-                        description = string.Format("{0:0.00} BPM, Duration: {1}", segment.PercentBegin * resting_hr_delta / 100.0, timeString);
+                        description = string.Format("{0:0.00} BPM, Duration: {1}", segment.PercentBegin * maxHeartRate / 100.0, timeString);
                     }
                 }
 
