@@ -1118,7 +1118,6 @@ namespace Ixtezo.Sycle
             if (mTrainingType == TrainingType.HeartRateMaximumMeasurement)
             {
                 string heartrateMax = "15 minute warm up followed by 30 watt increasing\nefforts for 2 minutes until you can no longer peddle.\nAt the end the opportunity to save will be presented.";
-                SizeF size = e.Graphics.MeasureString(heartrateMax, Ui.mSegmentDisplayFont);
 
                 Point location = new Point(50, 150);
                 e.Graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
@@ -1436,12 +1435,12 @@ namespace Ixtezo.Sycle
             {
                 TimeSpan time = new TimeSpan(0, 0, (int)segment.Time);
 
-                string timeString = String.Format(string.Format("{0}:{1:00}", time.Minutes, time.Seconds));
+                string timeString = string.Format("{0}:{1:00}", time.Minutes, time.Seconds);
                 // Hours are shown only above one hour: 125 s gives "2:05" and 3725 s gives
                 // "1:02:05".
                 if (time.TotalHours > 1)
                 {
-                    timeString = String.Format(string.Format("{0}:{1:00}:{2:00}", time.Hours, time.Minutes, time.Seconds));
+                    timeString = string.Format("{0}:{1:00}:{2:00}", time.Hours, time.Minutes, time.Seconds);
                 }
 
                 if (mTrainingType == TrainingType.HeartRateMaximumMeasurement)
@@ -1731,7 +1730,7 @@ namespace Ixtezo.Sycle
         /// </summary>
         internal IntervalSegment GetFirst()
         {
-            return (IntervalSegment)mIntervals[0];
+            return mIntervals[0];
         }
 
         /// <summary>
@@ -1739,7 +1738,7 @@ namespace Ixtezo.Sycle
         /// </summary>
         internal IntervalSegment GetLast()
         {
-            return (IntervalSegment)mIntervals[mIntervals.Count - 1];
+            return mIntervals[mIntervals.Count - 1];
         }
 
         protected override void
