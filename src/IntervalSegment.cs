@@ -116,13 +116,12 @@ namespace Ixtezo.Sycle
                 // off, those calls return at once, so the split is only one level deep.
                 mGenerateSubIntervals = false;
 
-                float time = this.mTime;
                 float curTime = 0;
                 // Percent change per unit of time. The ushort difference is an int, so a
                 // descending ramp gives a negative slope. For example, 50 to 100 over 10 gives 5.
-                float slope = ((this.mPercentEnd - this.mPercentBegin) / (this.mTime * 1.0f));
+                float slope = ((this.mPercentEnd - this.mPercentBegin) / this.mTime);
 
-                float curPercent = (float)this.mPercentBegin;
+                float curPercent = this.mPercentBegin;
                 ushort start = this.mPercentBegin;
                 ushort begin, end;
 
@@ -262,14 +261,14 @@ namespace Ixtezo.Sycle
         {
             // Scales percent so that mMaximumPercent reaches y = HeightRestriction, which keeps
             // that many pixels free at the top. For example, with Height 325 and a maximum of 200,
-            // denom is 100, so 100 percent is drawn at y = 225. A zero maximum makes this division
+            // scale is 100, so 100 percent is drawn at y = 225. A zero maximum makes this division
             // produce a non-finite scale.
-            float denom = ((this.Height - IntervalSegment.HeightRestriction) / (mMaximumPercent / 100.0f));
+            float scale = ((this.Height - IntervalSegment.HeightRestriction) / (mMaximumPercent / 100.0f));
             this.mPoints = new PointF[4]
             {
                 new PointF(0, this.Height),
-                new PointF(0, (this.Height - ((denom * this.mPercentBegin) / 100))),
-                new PointF(this.Width, (this.Height - ((denom * this.mPercentEnd) / 100))),
+                new PointF(0, (this.Height - ((scale * this.mPercentBegin) / 100))),
+                new PointF(this.Width, (this.Height - ((scale * this.mPercentEnd) / 100))),
                 new PointF(this.Width, this.Height)
             };
 
@@ -277,7 +276,6 @@ namespace Ixtezo.Sycle
             {
                 PointF[] points;
 
-                float accumTime = this.mTime;
                 // This is the line through the top corners of the whole interval. Sub-interval
                 // tops are taken from this line, so together they trace the same ramp.
                 float slope = (this.mPoints[2].Y - this.mPoints[1].Y) / (this.mPoints[2].X - this.mPoints[1].X);
