@@ -387,7 +387,7 @@ namespace Ixtezo.Sycle
             float width = 0;
             for (int i = 1; i < mSegments.Count + 1; i++)
             {
-                PointF point = (PointF)location;
+                PointF point = location;
                 point.X -= width;
                 if (mSegments[i - 1].HitTest(point))
                 {
