@@ -76,8 +76,8 @@ namespace Ixtezo.Sycle
 						{
 							PointLatLng	text = new PointLatLng
 							(
-								PositionHelper.FromSemiCircleToDegrees((double)Int32.Parse(xmlText.Attributes["lat"].Value)),
-								PositionHelper.FromSemiCircleToDegrees((double)Int32.Parse(xmlText.Attributes["lon"].Value))
+								PositionHelper.FromSemiCircleToDegrees(Int32.Parse(xmlText.Attributes["lat"].Value)),
+								PositionHelper.FromSemiCircleToDegrees(Int32.Parse(xmlText.Attributes["lon"].Value))
 							);
 							segment.mPoints.Add(text);
 						}
@@ -159,8 +159,8 @@ namespace Ixtezo.Sycle
 				xmlLocation.Attributes.Append(xmlAttr);
 				PointLatLng coord	= new PointLatLng
 				(
-					PositionHelper.FromSemiCircleToDegrees((double)mReferenceDataPoints[referencePointN].Latitude),
-					PositionHelper.FromSemiCircleToDegrees((double)mReferenceDataPoints[referencePointN].Longitude)
+					PositionHelper.FromSemiCircleToDegrees(mReferenceDataPoints[referencePointN].Latitude),
+					PositionHelper.FromSemiCircleToDegrees(mReferenceDataPoints[referencePointN].Longitude)
 				);
 				segment.mPoints.Add(coord);
 			}
@@ -221,7 +221,7 @@ namespace Ixtezo.Sycle
 							// was already over 30 m, the ride missed this point.
 							for (;  segmentPointIndexBegin < referencePointEnd; segmentPointIndexBegin++)
 							{
-								PointLatLng	referenceCoord2	= new PointLatLng(PositionHelper.FromSemiCircleToDegrees((double)mReferenceDataPoints[segmentPointIndexBegin + 1].Latitude), PositionHelper.FromSemiCircleToDegrees((double)mReferenceDataPoints[segmentPointIndexBegin + 1].Longitude));
+								PointLatLng	referenceCoord2	= new PointLatLng(PositionHelper.FromSemiCircleToDegrees(mReferenceDataPoints[segmentPointIndexBegin + 1].Latitude), PositionHelper.FromSemiCircleToDegrees(mReferenceDataPoints[segmentPointIndexBegin + 1].Longitude));
 								double	delta			= MapControl.DistanceInMeters(closest, referenceCoord2);
 								if (delta < bestDelta)
 								{
@@ -293,8 +293,8 @@ namespace Ixtezo.Sycle
 			ride.Attributes.Append(xmlAttribute);
 
 			xmlAttribute	= mSegmentsDocument.CreateAttribute("distance");
-			PointLatLng	coordStart	= new PointLatLng(PositionHelper.FromSemiCircleToDegrees((double)start.Latitude), PositionHelper.FromSemiCircleToDegrees((double)start.Longitude));
-			PointLatLng	coordEnd	= new PointLatLng(PositionHelper.FromSemiCircleToDegrees((double)end.Latitude), PositionHelper.FromSemiCircleToDegrees((double)end.Longitude));
+			PointLatLng	coordStart	= new PointLatLng(PositionHelper.FromSemiCircleToDegrees(start.Latitude), PositionHelper.FromSemiCircleToDegrees(start.Longitude));
+			PointLatLng	coordEnd	= new PointLatLng(PositionHelper.FromSemiCircleToDegrees(end.Latitude), PositionHelper.FromSemiCircleToDegrees(end.Longitude));
 			// An effort's distance is the straight line between its endpoints. AddSegment instead
 			// uses the difference along the ride.
 			double		distance	= MapControl.DistanceInMeters(coordStart, coordEnd);
@@ -322,7 +322,7 @@ namespace Ixtezo.Sycle
 
 			while (referencePointN < mReferenceDataPoints.Count)
 			{
-				PointLatLng	referenceCoord	= new PointLatLng(PositionHelper.FromSemiCircleToDegrees((double)mReferenceDataPoints[referencePointN].Latitude), PositionHelper.FromSemiCircleToDegrees((double)mReferenceDataPoints[referencePointN].Longitude));
+				PointLatLng	referenceCoord	= new PointLatLng(PositionHelper.FromSemiCircleToDegrees(mReferenceDataPoints[referencePointN].Latitude), PositionHelper.FromSemiCircleToDegrees(mReferenceDataPoints[referencePointN].Longitude));
 				double distance				= MapControl.DistanceInMeters(referenceCoord, toFind);
 				if (distance <= MaximumSegmentEndPointDeviation)
 				{
@@ -372,7 +372,7 @@ namespace Ixtezo.Sycle
 					listItem.SubItems.Add((UserConfiguration.Distance(distance) / time.TotalHours).ToString("0.00") + " " + UserConfiguration.SpeedUnits);
 					listOfRides.Add(listItem);
 
-					if (xmlNode as Object == fasterNode as Object)
+					if (xmlNode == fasterNode)
 					{
 						listItem.ForeColor	= Color.Green;
 						listItem.Font		= new Font(listItem.Font, FontStyle.Bold);
