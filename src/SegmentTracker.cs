@@ -179,8 +179,7 @@ namespace Ixtezo.Sycle
 			FindSegments();
 		}
 		/// <summary>
-		/// Here found means rejected: a segment counts as ridden only when found stays false
-		/// through every check.
+		/// A segment counts as ridden only when rejected stays false through every check.
 		/// </summary>
 		private void FindSegments()
 		{
@@ -188,18 +187,18 @@ namespace Ixtezo.Sycle
 			{
 				int referencePointStart   = 0;
 				int referencePointEnd     = 0;
-				bool found = !FindSegmentEndPoint(ref referencePointStart, segment);    //  match the first segment point with this segment
-				if (!found)
+				bool rejected = !FindSegmentEndPoint(ref referencePointStart, segment);    //  match the first segment point with this segment
+				if (!rejected)
 				{
 					// A nonzero index makes FindSegmentEndPoint search for the segment's last
 					// point, starting after the matched start.
 					referencePointEnd   = referencePointStart + 1;
-					found			    = !FindSegmentEndPoint(ref referencePointEnd, segment); //  Match the last segment point with this segment
-					if (!found)
+					rejected			    = !FindSegmentEndPoint(ref referencePointEnd, segment); //  Match the last segment point with this segment
+					if (!rejected)
 					{
 						int	segmentPointIndexLast	= 0;
 						int segmentPointIndexBegin	= referencePointStart;
-						while(found == false && segmentPointIndexLast < (segment.mPoints.Count - 1) && segmentPointIndexBegin < referencePointEnd)
+						while(rejected == false && segmentPointIndexLast < (segment.mPoints.Count - 1) && segmentPointIndexBegin < referencePointEnd)
 						{
 							PointLatLng	referenceCoord1 = segment.mPoints[segmentPointIndexLast];
 							PointLatLng	closest			= segment.mPoints[segment.mPoints.Count - 1];
@@ -237,19 +236,19 @@ namespace Ixtezo.Sycle
 									{
 										if (bestDelta > 30.0)
 										{
-											found	= true;
+											rejected	= true;
 										}
 										break;
 									}
 									if (delta > bestDelta)
 									{
-										found	= true;
+										rejected	= true;
 									}
 									break;
 								}
 							}
 						}
-						if (found == false)
+						if (rejected == false)
 						{
 							// Saves only when a new effort was written.
 							if (AddToRideDataBase(segment, mReferenceDataPoints[referencePointStart], mReferenceDataPoints[referencePointEnd]))
