@@ -197,17 +197,17 @@ namespace Ixtezo.Sycle
 					if (!rejected)
 					{
 						int	segmentPointIndexLast	= 0;
-						int segmentPointIndexBegin	= referencePointStart;
-						while(rejected == false && segmentPointIndexLast < (segment.mPoints.Count - 1) && segmentPointIndexBegin < referencePointEnd)
+						int referencePointIndex	= referencePointStart;
+						while(rejected == false && segmentPointIndexLast < (segment.mPoints.Count - 1) && referencePointIndex < referencePointEnd)
 						{
-							PointLatLng	referenceCoord1 = segment.mPoints[segmentPointIndexLast];
+							PointLatLng	segmentCoord = segment.mPoints[segmentPointIndexLast];
 							PointLatLng	closest			= segment.mPoints[segment.mPoints.Count - 1];
 							// Steps along the segment to the next stored point at least 30 m from
 							// the current one, or to its last point.
 							for (; segmentPointIndexLast < (segment.mPoints.Count - 1); segmentPointIndexLast++)
 							{
 								closest	= segment.mPoints[segmentPointIndexLast + 1];
-								if (MapControl.DistanceInMeters(referenceCoord1, closest) >= 30.0)
+								if (MapControl.DistanceInMeters(segmentCoord, closest) >= 30.0)
 								{
 									segmentPointIndexLast++;
 									break;
@@ -218,10 +218,10 @@ namespace Ixtezo.Sycle
 							// Scans later ride points and keeps the closest distance to that
 							// segment point. If the distance then climbs past 30 m while the best
 							// was already over 30 m, the ride missed this point.
-							for (;  segmentPointIndexBegin < referencePointEnd; segmentPointIndexBegin++)
+							for (;  referencePointIndex < referencePointEnd; referencePointIndex++)
 							{
-								PointLatLng	referenceCoord2	= new PointLatLng(PositionHelper.FromSemiCircleToDegrees(mReferenceDataPoints[segmentPointIndexBegin + 1].Latitude), PositionHelper.FromSemiCircleToDegrees(mReferenceDataPoints[segmentPointIndexBegin + 1].Longitude));
-								double	delta			= MapControl.DistanceInMeters(closest, referenceCoord2);
+								PointLatLng	referenceCoord	= new PointLatLng(PositionHelper.FromSemiCircleToDegrees(mReferenceDataPoints[referencePointIndex + 1].Latitude), PositionHelper.FromSemiCircleToDegrees(mReferenceDataPoints[referencePointIndex + 1].Longitude));
+								double	delta			= MapControl.DistanceInMeters(closest, referenceCoord);
 								if (delta < bestDelta)
 								{
 									bestDelta	= delta;
