@@ -72,14 +72,14 @@ namespace Ixtezo.Sycle
 						segment.mDistance = double.Parse(xmlSegment.Attributes["distance"].Value);
 						// Stored lat and lon are integer semicircles; they are turned into degrees for
 						// the in-memory points.
-						foreach(XmlNode xmlText in xmlSegment.SelectNodes("Location"))
+						foreach(XmlNode xmlLocation in xmlSegment.SelectNodes("Location"))
 						{
-							PointLatLng	text = new PointLatLng
+							PointLatLng	location = new PointLatLng
 							(
-								PositionHelper.FromSemiCircleToDegrees(Int32.Parse(xmlText.Attributes["lat"].Value)),
-								PositionHelper.FromSemiCircleToDegrees(Int32.Parse(xmlText.Attributes["lon"].Value))
+								PositionHelper.FromSemiCircleToDegrees(Int32.Parse(xmlLocation.Attributes["lat"].Value)),
+								PositionHelper.FromSemiCircleToDegrees(Int32.Parse(xmlLocation.Attributes["lon"].Value))
 							);
-							segment.mPoints.Add(text);
+							segment.mPoints.Add(location);
 						}
 						mSegments.Add(segment);
 					}
@@ -342,7 +342,7 @@ namespace Ixtezo.Sycle
 			List<ListViewItem>	listOfRides		= new List<ListViewItem>();
 			var 				listOfNodes		= mXmlRides.SelectNodes("Segment");
 			double				fastestTime		= double.MaxValue;
-			XmlNode				fasterNode		= null;
+			XmlNode				fastestNode		= null;
 
 			foreach(XmlNode rideIterator in listOfNodes)
 			{
@@ -352,7 +352,7 @@ namespace Ixtezo.Sycle
 					if (fastestTime > time.TotalSeconds)
 					{
 						fastestTime	= time.TotalSeconds;
-						fasterNode	= rideIterator;
+						fastestNode	= rideIterator;
 					}
 				}
 			}
@@ -371,7 +371,7 @@ namespace Ixtezo.Sycle
 					listItem.SubItems.Add((UserConfiguration.Distance(distance) / time.TotalHours).ToString("0.00") + " " + UserConfiguration.SpeedUnits);
 					listOfRides.Add(listItem);
 
-					if (xmlNode == fasterNode)
+					if (xmlNode == fastestNode)
 					{
 						listItem.ForeColor	= Color.Green;
 						listItem.Font		= new Font(listItem.Font, FontStyle.Bold);
