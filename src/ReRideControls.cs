@@ -26,8 +26,8 @@ namespace Ixtezo.Sycle
 
             // The icon's top-left pixel colour is made transparent, so the ZoomMap image must have
             // its background colour at (0,0).
-            Bitmap button = (Bitmap) mZoomBtn.Image;
-            button.MakeTransparent(button.GetPixel(0, 0));
+            Bitmap icon = (Bitmap) mZoomBtn.Image;
+            icon.MakeTransparent(icon.GetPixel(0, 0));
 
             this.mReRide = reRide;
 
