@@ -592,7 +592,7 @@ namespace Ixtezo.Sycle {
                 mReRideControls.mPauseBtn.Enabled = true;
                 mReRideControls.mOpenBtn.Enabled = false;
                 mReRideControls.mSaveBtn.Enabled = false;
-                mReRideControls.mSaveBtn2.Enabled = false;
+                mReRideControls.mSaveSplitBtn.Enabled = false;
                 // Each ride starts a fresh FIT file, which Save later writes.
                 mFitFile = new FitFileData();
                 Started?.Invoke(sender, e);
@@ -622,7 +622,7 @@ namespace Ixtezo.Sycle {
                 mReRideControls.mPauseBtn.Enabled = false;
                 mReRideControls.mOpenBtn.Enabled = true;
                 mReRideControls.mSaveBtn.Enabled = true;
-                mReRideControls.mSaveBtn2.Enabled = true;
+                mReRideControls.mSaveSplitBtn.Enabled = true;
                 mThread = null;
                 Ended?.Invoke(sender, e);
             }

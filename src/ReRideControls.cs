@@ -16,7 +16,7 @@ namespace Ixtezo.Sycle
         private Label label1;
         internal Button mSegmentsBtn;
         internal Button mZoomBtn;
-        internal SplitButton mSaveBtn2;
+        internal SplitButton mSaveSplitBtn;
         private ReRide mReRide;
         private IContainer components;
 
@@ -42,20 +42,20 @@ namespace Ixtezo.Sycle
 
             mSegmentsBtn.Click += new EventHandler(this.mReRide.OnSegments);
 
-            mSaveBtn2 = new SplitButton();
-            this.mSaveBtn2.Enabled = false;
+            mSaveSplitBtn = new SplitButton();
+            this.mSaveSplitBtn.Enabled = false;
 
             // The split button is always created but only added to the controls when Strava is
             // configured; it takes the plain Save button's size and place and hides it.
             if (StravaConfiguration.GetConfiguration().mUseStrava)
             {
-                mSaveBtn2.Size = mSaveBtn.Size;
-                mSaveBtn2.Location = mSaveBtn.Location;
+                mSaveSplitBtn.Size = mSaveBtn.Size;
+                mSaveSplitBtn.Location = mSaveBtn.Location;
                 this.mSaveBtn.Visible = false;
-                Controls.Add(mSaveBtn2);
+                Controls.Add(mSaveSplitBtn);
                 // "Save..." calls the same OnSave handler as the plain Save button.
-                mSaveBtn2.AddMenuItem("Save...", new EventHandler(mReRide.OnSave));
-                mSaveBtn2.AddMenuItem("Save (no Strava)...", new EventHandler(mReRide.OnSaveNoStrava));
+                mSaveSplitBtn.AddMenuItem("Save...", new EventHandler(mReRide.OnSave));
+                mSaveSplitBtn.AddMenuItem("Save (no Strava)...", new EventHandler(mReRide.OnSaveNoStrava));
             }
         }
 
