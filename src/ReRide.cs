@@ -50,8 +50,8 @@ namespace Ixtezo.Sycle {
         internal string mLastFileOpened = string.Empty;
         private float mSimulationSpeed = 1f;
         internal GradeSegmentList mGradeSegments = new GradeSegmentList();
-        internal ProgressDataPoints mReferenceDataPoints = new ProgressDataPoints((ProgressDataPoint[])null);
-        internal ProgressDataPoints mRideDataPoints = new ProgressDataPoints((ProgressDataPoint[])null);
+        internal ProgressDataPoints mReferenceDataPoints = new ProgressDataPoints(null);
+        internal ProgressDataPoints mRideDataPoints = new ProgressDataPoints(null);
 
         internal ReRide(Form1.SetTitleDelegate titleDelegate, EquipmentCollection equipmentCollection, UploadToStrava uploadToStrava) {
             mSetTitle = titleDelegate;
