@@ -533,24 +533,24 @@ namespace Ixtezo.Sycle {
         /// distance of 150, they are 150 and 50.
         /// </summary>
         private void UpdateSegmentDistance() {
-            int distance1 = 0;
-            int distance2 = 0;
+            int remainingSegmentDistance = 0;
+            int elapsedSegmentDistance = 0;
             double distance;
             lock (mCurrentData) {
                 distance = mCurrentData.mDistance;
             }
             lock (mGradeSegments) {
-                double distance2curr = 0;
+                double segmentEndDistance = 0;
                 foreach (GradeSegment gradeSegment in mGradeSegments) {
-                    distance2curr += gradeSegment.Distance;
-                    if (distance2curr > distance) {
-                        distance1 = (int)(distance2curr - distance);
-                        distance2 = (int)(gradeSegment.Distance - distance1);
+                    segmentEndDistance += gradeSegment.Distance;
+                    if (segmentEndDistance > distance) {
+                        remainingSegmentDistance = (int)(segmentEndDistance - distance);
+                        elapsedSegmentDistance = (int)(gradeSegment.Distance - remainingSegmentDistance);
                         break;
                     }
                 }
             }
-            mMapControl.SetDistances(distance1, distance2, mTotalDistance - distance);
+            mMapControl.SetDistances(remainingSegmentDistance, elapsedSegmentDistance, mTotalDistance - distance);
         }
 
         private void OnCurrentStateUpdate(object sender, FitnessEquipment.CurrentState e) {
