@@ -135,15 +135,15 @@ namespace Ixtezo.Sycle
       // Averages divide sums by the point count. Zero ride time leaves the raw sums.
       if (this.mRideStatistics.mRideTime.TotalSeconds > 0)
       {
-        this.mRideStatistics.mCadenceAvg = (float)(this.mRideStatistics.mCadenceAvg / this.mRideDataPoints.Count);
+        this.mRideStatistics.mCadenceAvg = this.mRideStatistics.mCadenceAvg / this.mRideDataPoints.Count;
       }
       if (this.mRideStatistics.mRideTime.TotalSeconds > 0)
       {
-        this.mRideStatistics.mHeartRateAvg = (float)(this.mRideStatistics.mHeartRateAvg / this.mRideDataPoints.Count);
+        this.mRideStatistics.mHeartRateAvg = this.mRideStatistics.mHeartRateAvg / this.mRideDataPoints.Count;
       }
       if (this.mRideStatistics.mRideTime.TotalSeconds > 0)
       {
-        this.mRideStatistics.mPowerAvg = (float)(this.mRideStatistics.mPowerAvg / this.mRideDataPoints.Count);
+        this.mRideStatistics.mPowerAvg = this.mRideStatistics.mPowerAvg / this.mRideDataPoints.Count;
       }
     }
 
@@ -165,7 +165,7 @@ namespace Ixtezo.Sycle
         if (this.mRideDataPoints[i].Distance > distanceBase)
         {
           distanceBase += mSpan;
-          this.mRideDataPoints[i].Grade2 = ((float)(this.mRideDataPoints[i].Altitude - this.mRideDataPoints[j].Altitude) / (float)(this.mRideDataPoints[i].Distance - this.mRideDataPoints[j].Distance)) * 100;
+          this.mRideDataPoints[i].Grade2 = ((this.mRideDataPoints[i].Altitude - this.mRideDataPoints[j].Altitude) / (this.mRideDataPoints[i].Distance - this.mRideDataPoints[j].Distance)) * 100;
           GradeSegment gradeSegment = GradeSegment.Create(elevation, this.mRideDataPoints[i].Grade2, mSpan);
           elevation = gradeSegment.ElevationEnd;
           this.mGradeSegments.Add(gradeSegment);
