@@ -362,14 +362,14 @@ namespace Ixtezo.Sycle
 
     private void CreateCsv()
     {
-      StreamWriter fixError = new StreamWriter("Route.csv");
-      fixError.WriteLine("Latitude,Longitude,Altitude,Total Distance,Distance,Grade %");
+      StreamWriter writer = new StreamWriter("Route.csv");
+      writer.WriteLine("Latitude,Longitude,Altitude,Total Distance,Distance,Grade %");
       float runningDistance = 0;
       PositionInformation posi = new PositionInformation();
       for (int i = 0; i < this.mGradeSegments.Count; i++)
       {
         posi = this.GetNextDataPoint(posi.mIndex, runningDistance);
-        fixError.WriteLine(
+        writer.WriteLine(
           string.Format("{0},{1},{2},{3},{4},{5}",
             posi.mDataPoint.Latitude,
             posi.mDataPoint.Longitude,
@@ -377,8 +377,8 @@ namespace Ixtezo.Sycle
             runningDistance, this.mGradeSegments[i].Distance, this.mGradeSegments[i].Grade));
         runningDistance += this.mGradeSegments[i].Distance;
       }
-      fixError.Close();
-      fixError.Dispose();
+      writer.Close();
+      writer.Dispose();
     }
 
     /// <summary>
