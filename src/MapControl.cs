@@ -205,16 +205,14 @@ namespace Ixtezo.Sycle
       // with its reference points; it requires at least one point.
       Reset();
       PointLatLng point;
-      PointLatLng prevPoint = new PointLatLng();
       lock (mBikeRouteOverLay.Markers)
       {
         mBikeRouteOverLay.Markers.Clear();
 
-        prevPoint = new PointLatLng(
+        mRouteBegin = new PointLatLng(
         PositionHelper.FromSemiCircleToDegrees(mReRide.mReferenceDataPoints[0].Latitude),
         PositionHelper.FromSemiCircleToDegrees(mReRide.mReferenceDataPoints[0].Longitude));
 
-        mRouteBegin = prevPoint;
         mRouteEnd = new PointLatLng(
         PositionHelper.FromSemiCircleToDegrees(mReRide.mReferenceDataPoints[
          mReRide.mReferenceDataPoints.Count - 1].Latitude),
