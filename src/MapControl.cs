@@ -27,7 +27,7 @@ namespace Ixtezo.Sycle
 
     private Pen mTranslucentYellow = new Pen(Color.FromArgb(128, Color.Yellow), 8.0f);
 
-    private int mDistanceAndScaleRect;
+    private int mDistanceAndScaleWidth;
 
     protected bool mCountDownEnabled;
     protected string mCountDownString = "";
@@ -155,7 +155,7 @@ namespace Ixtezo.Sycle
       SizeF s2 = graphics.MeasureString(rideDistanceString,
         Ui.mStatusDisplayFont);
       graphics.Dispose();
-      mDistanceAndScaleRect = (int)(s.Width + s2.Width);
+      mDistanceAndScaleWidth = (int)(s.Width + s2.Width);
     }
 
     public void ConfigureMap(int minZoom, int maxZoom, int zoomLevel)
@@ -410,7 +410,7 @@ namespace Ixtezo.Sycle
             $"{UserConfiguration.Distance(mRemainingRideDistance):0.000}";
           SizeF s2 = dc.MeasureString(rideDistanceString,
             Ui.mStatusDisplayFont);
-          mDistanceAndScaleRect = (int)(s.Width + s2.Width);
+          mDistanceAndScaleWidth = (int)(s.Width + s2.Width);
           RectangleF rectangle =
             new RectangleF((float)(centerDotPos - s.Width),
             Height - Ui.mStatusDisplayFont.Height * 2,
@@ -454,7 +454,7 @@ namespace Ixtezo.Sycle
           if (mScaleParameters[mScaleParameterIndex] != null)
           {
             int unitSteps = Math.Max(1,
-              mDistanceAndScaleRect /
+              mDistanceAndScaleWidth /
               mScaleParameters[mScaleParameterIndex].mPixelWidth);
             while (mScaleParameterIndex <
               mScaleParameters.Length)
@@ -470,7 +470,7 @@ namespace Ixtezo.Sycle
               string scaleString =
                 $"{(unitSteps * mScaleParameters[mScaleParameterIndex].mUnitValue)} {mScaleParameters[mScaleParameterIndex].mUnitName}";
               s2 = dc.MeasureString(scaleString, mScaleFont);
-              if (scaleRect.Width + s2.Width + 3 < mDistanceAndScaleRect)
+              if (scaleRect.Width + s2.Width + 3 < mDistanceAndScaleWidth)
               {
                 dc.FillRectangle(Ui.mReRideDistanceBrush, scaleRect);
                 dc.DrawString(scaleString, mScaleFont,
@@ -486,7 +486,7 @@ namespace Ixtezo.Sycle
                   return;
                 }
                 ++mScaleParameterIndex;
-                unitSteps = Math.Max(1, mDistanceAndScaleRect / mScaleParameters[mScaleParameterIndex].mPixelWidth) + 1;
+                unitSteps = Math.Max(1, mDistanceAndScaleWidth / mScaleParameters[mScaleParameterIndex].mPixelWidth) + 1;
               }
               --unitSteps;
             }
@@ -790,13 +790,13 @@ namespace Ixtezo.Sycle
     /// Rebuilds the scale bar table for the new zoom, using the ground resolution (metres per
     /// pixel) at the latitude of the first ride point. Entries go from the largest unit at index 0
     /// to the smallest at index 6. For example, at 2 m/px the 1 km entry is 500 px wide and the 100
-    /// m entry is 50 px wide. The table is only rebuilt once mDistanceAndScaleRect has been
+    /// m entry is 50 px wide. The table is only rebuilt once mDistanceAndScaleWidth has been
     /// measured, which Set or a live paint does.
     /// </summary>
     private void OnMapZoomChanged()
     {
       MapZoomChanged?.Invoke(this, new EventArgs());
-      if (mDistanceAndScaleRect > 0)
+      if (mDistanceAndScaleWidth > 0)
       {
         double resolution =
         mMainMap.MapProvider.Projection.GetGroundResolution((int)Zoom,
@@ -819,7 +819,7 @@ namespace Ixtezo.Sycle
         // distance label. If none fits, the previous index is kept.
         for (int i = 0; i < mScaleParameters.Length; i++)
         {
-          if (mDistanceAndScaleRect >= mScaleParameters[i].mPixelWidth)
+          if (mDistanceAndScaleWidth >= mScaleParameters[i].mPixelWidth)
           {
             mScaleParameterIndex = i;
             return;
