@@ -50,8 +50,8 @@ namespace Ixtezo.Sycle {
         internal string mLastFileOpened = string.Empty;
         private float mSimulationSpeed = 1f;
         internal GradeSegmentList mGradeSegments = new GradeSegmentList();
-        internal ProgressDataPoints mReferenceDataPoints = new ProgressDataPoints((ProgressDataPoint[])null);
-        internal ProgressDataPoints mRideDataPoints = new ProgressDataPoints((ProgressDataPoint[])null);
+        internal ProgressDataPoints mReferenceDataPoints = new ProgressDataPoints(null);
+        internal ProgressDataPoints mRideDataPoints = new ProgressDataPoints(null);
 
         internal ReRide(Form1.SetTitleDelegate titleDelegate, EquipmentCollection equipmentCollection, UploadToStrava uploadToStrava) {
             mSetTitle = titleDelegate;
@@ -533,24 +533,24 @@ namespace Ixtezo.Sycle {
         /// distance of 150, they are 150 and 50.
         /// </summary>
         private void UpdateSegmentDistance() {
-            int distance1 = 0;
-            int distance2 = 0;
+            int remainingSegmentDistance = 0;
+            int elapsedSegmentDistance = 0;
             double distance;
             lock (mCurrentData) {
                 distance = mCurrentData.mDistance;
             }
             lock (mGradeSegments) {
-                double distance2curr = 0;
+                double segmentEndDistance = 0;
                 foreach (GradeSegment gradeSegment in mGradeSegments) {
-                    distance2curr += gradeSegment.Distance;
-                    if (distance2curr > distance) {
-                        distance1 = (int)(distance2curr - distance);
-                        distance2 = (int)(gradeSegment.Distance - distance1);
+                    segmentEndDistance += gradeSegment.Distance;
+                    if (segmentEndDistance > distance) {
+                        remainingSegmentDistance = (int)(segmentEndDistance - distance);
+                        elapsedSegmentDistance = (int)(gradeSegment.Distance - remainingSegmentDistance);
                         break;
                     }
                 }
             }
-            mMapControl.SetDistances(distance1, distance2, mTotalDistance - distance);
+            mMapControl.SetDistances(remainingSegmentDistance, elapsedSegmentDistance, mTotalDistance - distance);
         }
 
         private void OnCurrentStateUpdate(object sender, FitnessEquipment.CurrentState e) {
@@ -592,7 +592,7 @@ namespace Ixtezo.Sycle {
                 mReRideControls.mPauseBtn.Enabled = true;
                 mReRideControls.mOpenBtn.Enabled = false;
                 mReRideControls.mSaveBtn.Enabled = false;
-                mReRideControls.mSaveBtn2.Enabled = false;
+                mReRideControls.mSaveSplitBtn.Enabled = false;
                 // Each ride starts a fresh FIT file, which Save later writes.
                 mFitFile = new FitFileData();
                 Started?.Invoke(sender, e);
@@ -622,7 +622,7 @@ namespace Ixtezo.Sycle {
                 mReRideControls.mPauseBtn.Enabled = false;
                 mReRideControls.mOpenBtn.Enabled = true;
                 mReRideControls.mSaveBtn.Enabled = true;
-                mReRideControls.mSaveBtn2.Enabled = true;
+                mReRideControls.mSaveSplitBtn.Enabled = true;
                 mThread = null;
                 Ended?.Invoke(sender, e);
             }

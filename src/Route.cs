@@ -135,15 +135,15 @@ namespace Ixtezo.Sycle
       // Averages divide sums by the point count. Zero ride time leaves the raw sums.
       if (this.mRideStatistics.mRideTime.TotalSeconds > 0)
       {
-        this.mRideStatistics.mCadenceAvg = (float)(this.mRideStatistics.mCadenceAvg / this.mRideDataPoints.Count);
+        this.mRideStatistics.mCadenceAvg = this.mRideStatistics.mCadenceAvg / this.mRideDataPoints.Count;
       }
       if (this.mRideStatistics.mRideTime.TotalSeconds > 0)
       {
-        this.mRideStatistics.mHeartRateAvg = (float)(this.mRideStatistics.mHeartRateAvg / this.mRideDataPoints.Count);
+        this.mRideStatistics.mHeartRateAvg = this.mRideStatistics.mHeartRateAvg / this.mRideDataPoints.Count;
       }
       if (this.mRideStatistics.mRideTime.TotalSeconds > 0)
       {
-        this.mRideStatistics.mPowerAvg = (float)(this.mRideStatistics.mPowerAvg / this.mRideDataPoints.Count);
+        this.mRideStatistics.mPowerAvg = this.mRideStatistics.mPowerAvg / this.mRideDataPoints.Count;
       }
     }
 
@@ -165,7 +165,7 @@ namespace Ixtezo.Sycle
         if (this.mRideDataPoints[i].Distance > distanceBase)
         {
           distanceBase += mSpan;
-          this.mRideDataPoints[i].Grade2 = ((float)(this.mRideDataPoints[i].Altitude - this.mRideDataPoints[j].Altitude) / (float)(this.mRideDataPoints[i].Distance - this.mRideDataPoints[j].Distance)) * 100;
+          this.mRideDataPoints[i].Grade2 = ((this.mRideDataPoints[i].Altitude - this.mRideDataPoints[j].Altitude) / (this.mRideDataPoints[i].Distance - this.mRideDataPoints[j].Distance)) * 100;
           GradeSegment gradeSegment = GradeSegment.Create(elevation, this.mRideDataPoints[i].Grade2, mSpan);
           elevation = gradeSegment.ElevationEnd;
           this.mGradeSegments.Add(gradeSegment);
@@ -362,14 +362,14 @@ namespace Ixtezo.Sycle
 
     private void CreateCsv()
     {
-      StreamWriter fixError = new StreamWriter("Route.csv");
-      fixError.WriteLine("Latitude,Longitude,Altitude,Total Distance,Distance,Grade %");
+      StreamWriter writer = new StreamWriter("Route.csv");
+      writer.WriteLine("Latitude,Longitude,Altitude,Total Distance,Distance,Grade %");
       float runningDistance = 0;
       PositionInformation posi = new PositionInformation();
       for (int i = 0; i < this.mGradeSegments.Count; i++)
       {
         posi = this.GetNextDataPoint(posi.mIndex, runningDistance);
-        fixError.WriteLine(
+        writer.WriteLine(
           string.Format("{0},{1},{2},{3},{4},{5}",
             posi.mDataPoint.Latitude,
             posi.mDataPoint.Longitude,
@@ -377,8 +377,8 @@ namespace Ixtezo.Sycle
             runningDistance, this.mGradeSegments[i].Distance, this.mGradeSegments[i].Grade));
         runningDistance += this.mGradeSegments[i].Distance;
       }
-      fixError.Close();
-      fixError.Dispose();
+      writer.Close();
+      writer.Dispose();
     }
 
     /// <summary>

@@ -72,14 +72,14 @@ namespace Ixtezo.Sycle
 						segment.mDistance = double.Parse(xmlSegment.Attributes["distance"].Value);
 						// Stored lat and lon are integer semicircles; they are turned into degrees for
 						// the in-memory points.
-						foreach(XmlNode xmlText in xmlSegment.SelectNodes("Location"))
+						foreach(XmlNode xmlLocation in xmlSegment.SelectNodes("Location"))
 						{
-							PointLatLng	text = new PointLatLng
+							PointLatLng	location = new PointLatLng
 							(
-								PositionHelper.FromSemiCircleToDegrees((double)Int32.Parse(xmlText.Attributes["lat"].Value)),
-								PositionHelper.FromSemiCircleToDegrees((double)Int32.Parse(xmlText.Attributes["lon"].Value))
+								PositionHelper.FromSemiCircleToDegrees(Int32.Parse(xmlLocation.Attributes["lat"].Value)),
+								PositionHelper.FromSemiCircleToDegrees(Int32.Parse(xmlLocation.Attributes["lon"].Value))
 							);
-							segment.mPoints.Add(text);
+							segment.mPoints.Add(location);
 						}
 						mSegments.Add(segment);
 					}
@@ -159,8 +159,8 @@ namespace Ixtezo.Sycle
 				xmlLocation.Attributes.Append(xmlAttr);
 				PointLatLng coord	= new PointLatLng
 				(
-					PositionHelper.FromSemiCircleToDegrees((double)mReferenceDataPoints[referencePointN].Latitude),
-					PositionHelper.FromSemiCircleToDegrees((double)mReferenceDataPoints[referencePointN].Longitude)
+					PositionHelper.FromSemiCircleToDegrees(mReferenceDataPoints[referencePointN].Latitude),
+					PositionHelper.FromSemiCircleToDegrees(mReferenceDataPoints[referencePointN].Longitude)
 				);
 				segment.mPoints.Add(coord);
 			}
@@ -179,8 +179,7 @@ namespace Ixtezo.Sycle
 			FindSegments();
 		}
 		/// <summary>
-		/// Here found means rejected: a segment counts as ridden only when found stays false
-		/// through every check.
+		/// A segment counts as ridden only when rejected stays false through every check.
 		/// </summary>
 		private void FindSegments()
 		{
@@ -188,27 +187,27 @@ namespace Ixtezo.Sycle
 			{
 				int referencePointStart   = 0;
 				int referencePointEnd     = 0;
-				bool found = !FindSegmentEndPoint(ref referencePointStart, segment);    //  match the first segment point with this segment
-				if (!found)
+				bool rejected = !FindSegmentEndPoint(ref referencePointStart, segment);    //  match the first segment point with this segment
+				if (!rejected)
 				{
 					// A nonzero index makes FindSegmentEndPoint search for the segment's last
 					// point, starting after the matched start.
 					referencePointEnd   = referencePointStart + 1;
-					found			    = !FindSegmentEndPoint(ref referencePointEnd, segment); //  Match the last segment point with this segment
-					if (!found)
+					rejected			    = !FindSegmentEndPoint(ref referencePointEnd, segment); //  Match the last segment point with this segment
+					if (!rejected)
 					{
 						int	segmentPointIndexLast	= 0;
-						int segmentPointIndexBegin	= referencePointStart;
-						while(found == false && segmentPointIndexLast < (segment.mPoints.Count - 1) && segmentPointIndexBegin < referencePointEnd)
+						int referencePointIndex	= referencePointStart;
+						while(rejected == false && segmentPointIndexLast < (segment.mPoints.Count - 1) && referencePointIndex < referencePointEnd)
 						{
-							PointLatLng	referenceCoord1 = segment.mPoints[segmentPointIndexLast];
+							PointLatLng	segmentCoord = segment.mPoints[segmentPointIndexLast];
 							PointLatLng	closest			= segment.mPoints[segment.mPoints.Count - 1];
 							// Steps along the segment to the next stored point at least 30 m from
 							// the current one, or to its last point.
 							for (; segmentPointIndexLast < (segment.mPoints.Count - 1); segmentPointIndexLast++)
 							{
 								closest	= segment.mPoints[segmentPointIndexLast + 1];
-								if (MapControl.DistanceInMeters(referenceCoord1, closest) >= 30.0)
+								if (MapControl.DistanceInMeters(segmentCoord, closest) >= 30.0)
 								{
 									segmentPointIndexLast++;
 									break;
@@ -219,10 +218,10 @@ namespace Ixtezo.Sycle
 							// Scans later ride points and keeps the closest distance to that
 							// segment point. If the distance then climbs past 30 m while the best
 							// was already over 30 m, the ride missed this point.
-							for (;  segmentPointIndexBegin < referencePointEnd; segmentPointIndexBegin++)
+							for (;  referencePointIndex < referencePointEnd; referencePointIndex++)
 							{
-								PointLatLng	referenceCoord2	= new PointLatLng(PositionHelper.FromSemiCircleToDegrees((double)mReferenceDataPoints[segmentPointIndexBegin + 1].Latitude), PositionHelper.FromSemiCircleToDegrees((double)mReferenceDataPoints[segmentPointIndexBegin + 1].Longitude));
-								double	delta			= MapControl.DistanceInMeters(closest, referenceCoord2);
+								PointLatLng	referenceCoord	= new PointLatLng(PositionHelper.FromSemiCircleToDegrees(mReferenceDataPoints[referencePointIndex + 1].Latitude), PositionHelper.FromSemiCircleToDegrees(mReferenceDataPoints[referencePointIndex + 1].Longitude));
+								double	delta			= MapControl.DistanceInMeters(closest, referenceCoord);
 								if (delta < bestDelta)
 								{
 									bestDelta	= delta;
@@ -237,19 +236,19 @@ namespace Ixtezo.Sycle
 									{
 										if (bestDelta > 30.0)
 										{
-											found	= true;
+											rejected	= true;
 										}
 										break;
 									}
 									if (delta > bestDelta)
 									{
-										found	= true;
+										rejected	= true;
 									}
 									break;
 								}
 							}
 						}
-						if (found == false)
+						if (rejected == false)
 						{
 							// Saves only when a new effort was written.
 							if (AddToRideDataBase(segment, mReferenceDataPoints[referencePointStart], mReferenceDataPoints[referencePointEnd]))
@@ -293,8 +292,8 @@ namespace Ixtezo.Sycle
 			ride.Attributes.Append(xmlAttribute);
 
 			xmlAttribute	= mSegmentsDocument.CreateAttribute("distance");
-			PointLatLng	coordStart	= new PointLatLng(PositionHelper.FromSemiCircleToDegrees((double)start.Latitude), PositionHelper.FromSemiCircleToDegrees((double)start.Longitude));
-			PointLatLng	coordEnd	= new PointLatLng(PositionHelper.FromSemiCircleToDegrees((double)end.Latitude), PositionHelper.FromSemiCircleToDegrees((double)end.Longitude));
+			PointLatLng	coordStart	= new PointLatLng(PositionHelper.FromSemiCircleToDegrees(start.Latitude), PositionHelper.FromSemiCircleToDegrees(start.Longitude));
+			PointLatLng	coordEnd	= new PointLatLng(PositionHelper.FromSemiCircleToDegrees(end.Latitude), PositionHelper.FromSemiCircleToDegrees(end.Longitude));
 			// An effort's distance is the straight line between its endpoints. AddSegment instead
 			// uses the difference along the ride.
 			double		distance	= MapControl.DistanceInMeters(coordStart, coordEnd);
@@ -322,7 +321,7 @@ namespace Ixtezo.Sycle
 
 			while (referencePointN < mReferenceDataPoints.Count)
 			{
-				PointLatLng	referenceCoord	= new PointLatLng(PositionHelper.FromSemiCircleToDegrees((double)mReferenceDataPoints[referencePointN].Latitude), PositionHelper.FromSemiCircleToDegrees((double)mReferenceDataPoints[referencePointN].Longitude));
+				PointLatLng	referenceCoord	= new PointLatLng(PositionHelper.FromSemiCircleToDegrees(mReferenceDataPoints[referencePointN].Latitude), PositionHelper.FromSemiCircleToDegrees(mReferenceDataPoints[referencePointN].Longitude));
 				double distance				= MapControl.DistanceInMeters(referenceCoord, toFind);
 				if (distance <= MaximumSegmentEndPointDeviation)
 				{
@@ -343,7 +342,7 @@ namespace Ixtezo.Sycle
 			List<ListViewItem>	listOfRides		= new List<ListViewItem>();
 			var 				listOfNodes		= mXmlRides.SelectNodes("Segment");
 			double				fastestTime		= double.MaxValue;
-			XmlNode				fasterNode		= null;
+			XmlNode				fastestNode		= null;
 
 			foreach(XmlNode rideIterator in listOfNodes)
 			{
@@ -353,7 +352,7 @@ namespace Ixtezo.Sycle
 					if (fastestTime > time.TotalSeconds)
 					{
 						fastestTime	= time.TotalSeconds;
-						fasterNode	= rideIterator;
+						fastestNode	= rideIterator;
 					}
 				}
 			}
@@ -372,7 +371,7 @@ namespace Ixtezo.Sycle
 					listItem.SubItems.Add((UserConfiguration.Distance(distance) / time.TotalHours).ToString("0.00") + " " + UserConfiguration.SpeedUnits);
 					listOfRides.Add(listItem);
 
-					if (xmlNode as Object == fasterNode as Object)
+					if (xmlNode == fastestNode)
 					{
 						listItem.ForeColor	= Color.Green;
 						listItem.Font		= new Font(listItem.Font, FontStyle.Bold);
