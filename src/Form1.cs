@@ -237,12 +237,12 @@ namespace Ixtezo.Sycle {
             while (!mTerminate.WaitOne(delay)) {
                 // In simulation the dongle always counts as present, so the real USB query is
                 // skipped.
-                uint newDetcted = 1;
+                uint newDetected = 1;
                 if (!Utils.Simulation) {
-                    newDetcted = ANT_Common.getNumDetectedUSBDevices();
+                    newDetected = ANT_Common.getNumDetectedUSBDevices();
                 }
-                if (newDetcted != detected) {
-                    detected = newDetcted;
+                if (newDetected != detected) {
+                    detected = newDetected;
                     SetAntState(detected != 0);
                 }
 
