@@ -763,7 +763,7 @@ namespace Ixtezo.Sycle {
 
         internal bool AuthenticateStrava() {
             StravaConfiguration sc = StravaConfiguration.GetConfiguration();
-            bool authenticated = false;
+            bool failed = false;
 
             // Without automatic authentication the user authorizes interactively each time, and
             // the resulting exchange token is traded for an access token.
@@ -774,17 +774,17 @@ namespace Ixtezo.Sycle {
             }
 
             // The token is refreshed only once it has expired. A non-empty result from the refresh
-            // is its errors: authenticated then holds true, which the callers take as failure.
+            // is its errors, so failed then holds true.
             if (sc.ExpiresAt < DateTime.Now) {
-                authenticated = sc.RefreshAuthentication().Length > 0;
+                failed = sc.RefreshAuthentication().Length > 0;
             }
 
-            if (!authenticated) {
+            if (!failed) {
                 global::Strava.NET.Client.Configuration.ApiKey["access_token"] = sc.mAccessToken;
                 global::Strava.NET.Client.Configuration.ApiKey["refresh_token"] = sc.mRefreshToken;
             }
 
-            return authenticated;
+            return failed;
         }
 
         internal void OnGetLatestActivities(object sender, EventArgs e) {
