@@ -693,23 +693,23 @@ namespace Ixtezo.Sycle {
                     bool failed = AuthenticateStrava();
                     string errors = string.Empty;
                     if (!failed) {
-                        string gpxFile = fileName;
+                        string fileToUpload = fileName;
                         // Workouts and simulated-grade rides are converted to a GPX file next to
                         // the FIT file and that file is uploaded. The temporary GPX file is
                         // deleted afterwards, even when the upload failed.
                         if (type == StravaConfiguration.Type.Workout || type == StravaConfiguration.Type.SimulatedGradeActivity) {
-                            gpxFile = Path.ChangeExtension(fileName, "gpx");
-                            FileConverter.FitToGpx(fileName, gpxFile, Path.GetFileName(fileName), type == StravaConfiguration.Type.SimulatedGradeActivity);
+                            fileToUpload = Path.ChangeExtension(fileName, "gpx");
+                            FileConverter.FitToGpx(fileName, fileToUpload, Path.GetFileName(fileName), type == StravaConfiguration.Type.SimulatedGradeActivity);
                         }
 
                         try {
-                            failed = UploadFile(type, gpxFile, out errors);
+                            failed = UploadFile(type, fileToUpload, out errors);
                         } catch (Exception ex) {
                             failed = true;
                             errors = "Failed to upload file.\r\n" + ex.Message;
                         }
                         if (type == StravaConfiguration.Type.Workout || type == StravaConfiguration.Type.SimulatedGradeActivity) {
-                            File.Delete(gpxFile);
+                            File.Delete(fileToUpload);
                         }
                     }
                     if (failed) {
@@ -813,7 +813,7 @@ namespace Ixtezo.Sycle {
             int lookingFor = 1;                     // Looking for the matching '}'
             index = beginIndex;
             while ((index = json.IndexOfAny(new char[] { '{', '}', '"' }, index + 1)) != -1) {
-                int curly;
+                int closingQuote;
                 switch (json[index]) {
                     case '{':                       // Found another matching '{'
                         lookingFor++;
@@ -827,10 +827,10 @@ namespace Ixtezo.Sycle {
                     // A quoted string is skipped up to its closing '"' (an escaped character is
                     // stepped over), so braces and quotes inside names or descriptions do not change the depth.
                     case '"':                       //Ignore stuff between double quotes
-                        for (curly = index + 1; json[curly] != '"'; curly++) {
-                            if (json[curly] == '\\') curly++;
+                        for (closingQuote = index + 1; json[closingQuote] != '"'; closingQuote++) {
+                            if (json[closingQuote] == '\\') closingQuote++;
                         }
-                        index = curly;
+                        index = closingQuote;
                         break;
                 }
             }
