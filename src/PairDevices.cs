@@ -128,9 +128,9 @@ namespace Ixtezo.Sycle
 
             // In simulation exactly one device is reported, so the setup path runs without
             // hardware.
-            uint DetectedUSBDevice = Utils.Simulation ? 1 : ANT_Common.getNumDetectedUSBDevices();
+            uint detectedUSBDevices = Utils.Simulation ? 1 : ANT_Common.getNumDetectedUSBDevices();
 
-            switch (DetectedUSBDevice)
+            switch (detectedUSBDevices)
             {
             case 0:
                 mStatus.Text = "No ANT+ devices found. Ensure ANT+ dongle is installed\r\nand press \"Retry\" to scan again.";
@@ -150,7 +150,7 @@ namespace Ixtezo.Sycle
 
             this.Cursor = Cursors.Default;
 
-            return DetectedUSBDevice;
+            return detectedUSBDevices;
         }
 
         //===============================
@@ -453,9 +453,9 @@ namespace Ixtezo.Sycle
             StringBuilder finalstring = new StringBuilder(@"Device: ", 100);
             finalstring.Append(response.timeReceived.Second.ToString(@"00") + "." + response.timeReceived.Millisecond.ToString(@"000") + " ");
 
-            ANT_ReferenceLibrary.ANTMessageID masterSetupMessage = ((ANT_ReferenceLibrary.ANTMessageID)response.responseID);
+            ANT_ReferenceLibrary.ANTMessageID messageId = ((ANT_ReferenceLibrary.ANTMessageID)response.responseID);
 
-            if (masterSetupMessage == ANT_ReferenceLibrary.ANTMessageID.VERSION_0x3E)
+            if (messageId == ANT_ReferenceLibrary.ANTMessageID.VERSION_0x3E)
             {
                 finalstring.Append(((ANT_ReferenceLibrary.ANTMessageID)response.responseID).ToString());
                 mAntVersion = @"Ant Version: " + Encoding.ASCII.GetString(response.messageContents);
@@ -472,7 +472,7 @@ namespace Ixtezo.Sycle
                 // value once WaitAll returns.
                 mVersionEvent.Set();
             }
-            else if (masterSetupMessage == ANT_ReferenceLibrary.ANTMessageID.RESPONSE_SERIAL_NUMBER_0x61)
+            else if (messageId == ANT_ReferenceLibrary.ANTMessageID.RESPONSE_SERIAL_NUMBER_0x61)
             {
                 finalstring.Append(((ANT_ReferenceLibrary.ANTMessageID)response.responseID).ToString());
                 // The serial number arrives as four bytes, least significant first. Bytes 0x01,
@@ -486,7 +486,7 @@ namespace Ixtezo.Sycle
                 t.Start();
                 mSerialNumberEvent.Set();
             }
-            else if (masterSetupMessage == ANT_ReferenceLibrary.ANTMessageID.RESPONSE_CAPABILITIES_0x54)
+            else if (messageId == ANT_ReferenceLibrary.ANTMessageID.RESPONSE_CAPABILITIES_0x54)
             {
                 finalstring.Append(((ANT_ReferenceLibrary.ANTMessageID)response.responseID).ToString());
                 mCapabilities = string.Format("Max Channels: {0}\r\n", response.messageContents[0]);
@@ -495,7 +495,7 @@ namespace Ixtezo.Sycle
                 t.Start();
                 mCapabilitiesEvent.Set();
             }
-            else if (masterSetupMessage == ANT_ReferenceLibrary.ANTMessageID.RESPONSE_CHANNEL__0x40)
+            else if (messageId == ANT_ReferenceLibrary.ANTMessageID.RESPONSE_CHANNEL__0x40)
             {
                 finalstring.Append(((ANT_ReferenceLibrary.ANTMessageID)response.messageContents[1]).ToString() + @", Ch:" + response.messageContents[0]);
                 // A zero event code carries no event, so nothing more is added.
@@ -504,7 +504,7 @@ namespace Ixtezo.Sycle
                     finalstring.Append(((ANT_ReferenceLibrary.ANTEventID)response.messageContents[2]).ToString());
                 }
             }
-            else if (masterSetupMessage == ANT_ReferenceLibrary.ANTMessageID.CHANNEL_ID_0x51)
+            else if (messageId == ANT_ReferenceLibrary.ANTMessageID.CHANNEL_ID_0x51)
             {
                 // The response channel decides which sensor asked for its ID. Only a channel that
                 // matches a ScanChannelNumber is handled; any other is ignored.
