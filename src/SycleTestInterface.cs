@@ -59,57 +59,57 @@ namespace Ixtezo.Sycle
 						// The file paths arrive on the clipboard, separated by ';', in the order
 						// first file;second file;output file. Fewer parts cause an
 						// IndexOutOfRangeException.
-						string [] tempValues = Clipboard.GetText().Split(';');
-						CombineFitFiles fitFile = new CombineFitFiles();
+						string [] paths = Clipboard.GetText().Split(';');
+						CombineFitFiles combineFitFiles = new CombineFitFiles();
 						// The dialog is shown before its fields are set and the click is
 						// performed, so that the controls exist. Error popups are turned off so an
 						// unattended test does not block.
-						fitFile.Show();
-						fitFile.mShowMessageOnError = false;
-						fitFile.mFirstFile.Text = tempValues[0];
-						fitFile.mSecondFile.Text = tempValues[1];
-						fitFile.mOutputFile.Text = tempValues[2];
-						fitFile.mOK.PerformClick();
-						fitFile.Close();
+						combineFitFiles.Show();
+						combineFitFiles.mShowMessageOnError = false;
+						combineFitFiles.mFirstFile.Text = paths[0];
+						combineFitFiles.mSecondFile.Text = paths[1];
+						combineFitFiles.mOutputFile.Text = paths[2];
+						combineFitFiles.mOK.PerformClick();
+						combineFitFiles.Close();
 					}
 					return;
 
 				case AutomationSubCommand.ConvertFitToGpx:
 				case AutomationSubCommand.ConvertFitToKml:
 					{
-						string [] tempValues = Clipboard.GetText().Split(';');
+						string [] paths = Clipboard.GetText().Split(';');
 						// One dialog handles both targets. The constructor flag is true for GPX
 						// output and false for KML.
-						ConvertFitToGpx gpxFile = new ConvertFitToGpx(param == AutomationSubCommand.ConvertFitToGpx);
-						gpxFile.Show();
-						gpxFile.mFirstFile.Text = tempValues[0];
-						gpxFile.mOutputFile.Text = tempValues[1];
-						gpxFile.mOK.PerformClick();
-						gpxFile.Close();
+						ConvertFitToGpx convertFitToGpx = new ConvertFitToGpx(param == AutomationSubCommand.ConvertFitToGpx);
+						convertFitToGpx.Show();
+						convertFitToGpx.mFirstFile.Text = paths[0];
+						convertFitToGpx.mOutputFile.Text = paths[1];
+						convertFitToGpx.mOK.PerformClick();
+						convertFitToGpx.Close();
 					}
 					return;
 				case AutomationSubCommand.ConvertGpxToFit:
 				case AutomationSubCommand.ConvertKmlToFit:
 					{
-						string [] tempValues = Clipboard.GetText().Split(';');
+						string [] paths = Clipboard.GetText().Split(';');
 						// One dialog handles both sources. The flag is true when the input is GPX
 						// and false when it is KML.
-						ConvertGpxToFit gpxFile = new ConvertGpxToFit(param == AutomationSubCommand.ConvertGpxToFit);
-						gpxFile.Show();
-						gpxFile.mFirstFile.Text = tempValues[0];
-						gpxFile.mOutputFile.Text = tempValues[1];
-						gpxFile.mOK.PerformClick();
-						gpxFile.Close();
+						ConvertGpxToFit convertGpxToFit = new ConvertGpxToFit(param == AutomationSubCommand.ConvertGpxToFit);
+						convertGpxToFit.Show();
+						convertGpxToFit.mFirstFile.Text = paths[0];
+						convertGpxToFit.mOutputFile.Text = paths[1];
+						convertGpxToFit.mOK.PerformClick();
+						convertGpxToFit.Close();
 					}
 					return;
 				case AutomationSubCommand.ReverseRoute:
 					{
 						// The clipboard must hold input;output.
-						string [] tempValues = Clipboard.GetText().Split(';');
+						string [] paths = Clipboard.GetText().Split(';');
 						ReverseRoute reverseRoute = new ReverseRoute();
 						reverseRoute.Show();
-						reverseRoute.mFirstFile.Text = tempValues[0];
-						reverseRoute.mOutputFile.Text = tempValues[1];
+						reverseRoute.mFirstFile.Text = paths[0];
+						reverseRoute.mOutputFile.Text = paths[1];
 						reverseRoute.mOK.PerformClick();
 						reverseRoute.Close();
 					}
