@@ -16,7 +16,7 @@ namespace Ixtezo.Sycle
 		internal void SetZone(ZoneDefinition zone1, ZoneDefinition zone2, bool power)
 		{
 			mText.Text = zone2.mZone.ToString();
-			mPercent.Value = (decimal)zone1.mMaximumPercent;
+			mPercent.Value = zone1.mMaximumPercent;
 			// The last zone, passed as the same object twice, uses its own color, while a range
 			// shows the color of zone2.
 			if (zone1 == zone2)
@@ -84,12 +84,12 @@ namespace Ixtezo.Sycle
 
 				if (mPower)
 				{
-					double maximum = (double)(mPercent.Value * (decimal)config.mFtp / 100);
+					double maximum = (double)(mPercent.Value * config.mFtp / 100);
 					mValue.Text = maximum.ToString("0");
 				}
 				else
 				{
-					double maximum = (double)(mPercent.Value * (decimal)config.mMaxHeartRate / 100);
+					double maximum = (double)(mPercent.Value * config.mMaxHeartRate / 100);
 					mValue.Text = maximum.ToString("0");
 				}
 			}
