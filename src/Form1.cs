@@ -351,9 +351,9 @@ namespace Ixtezo.Sycle {
         /// Indicators whose link has dropped are left alone, so their red image stays.
         /// </summary>
         private void UpdateActivityThread() {
-            int feIndicator = 0;
-            int cadenceIndicator = 0;
-            int hrmIndicator = 0;
+            int feBlinkCount = 0;
+            int cadenceBlinkCount = 0;
+            int hrmBlinkCount = 0;
 
             Image[] feImages = new Image[] { Properties.Resources.FitEqu_Small, Properties.Resources.FitEqu_Small_Green };
             Image[] cadenceImages = new Image[] { Properties.Resources.Cadence_Small, Properties.Resources.Cadence_Small_Green };
@@ -380,7 +380,7 @@ namespace Ixtezo.Sycle {
                     if ((now - feLastUpdateTime).TotalSeconds < 0.25) {
                         // The counter alternates between the two images. For example, counts 0, 1,
                         // 2 pick normal, green, normal.
-                        SetImage(mFeIndicator, feImages[feIndicator++ % 2]);
+                        SetImage(mFeIndicator, feImages[feBlinkCount++ % 2]);
                     } else {
                         SetImage(mFeIndicator, Properties.Resources.FitEqu_Disable_Small);
                     }
@@ -388,7 +388,7 @@ namespace Ixtezo.Sycle {
 
                 if (!mCadenceSensorCommunicationDropped) {
                     if ((now - cadenceLastUpdateTime).TotalSeconds < 0.25) {
-                        SetImage(mCadenceIndicator, cadenceImages[cadenceIndicator++ % 2]);
+                        SetImage(mCadenceIndicator, cadenceImages[cadenceBlinkCount++ % 2]);
                     } else {
                         SetImage(mCadenceIndicator, Properties.Resources.Cadence_Disable_Small);
                     }
@@ -396,7 +396,7 @@ namespace Ixtezo.Sycle {
 
                 if (!mHeartRateMonitorCommunicationDropped) {
                     if ((now - hrmLastUpdateTime).TotalSeconds < 0.25) {
-                        SetImage(mHrmIndicator, hrmImages[hrmIndicator++ % 2]);
+                        SetImage(mHrmIndicator, hrmImages[hrmBlinkCount++ % 2]);
                     } else {
                         SetImage(mHrmIndicator, Properties.Resources.HRM_Disable_Small);
                     }
