@@ -237,12 +237,12 @@ namespace Ixtezo.Sycle {
             while (!mTerminate.WaitOne(delay)) {
                 // In simulation the dongle always counts as present, so the real USB query is
                 // skipped.
-                uint newDetcted = 1;
+                uint newDetected = 1;
                 if (!Utils.Simulation) {
-                    newDetcted = ANT_Common.getNumDetectedUSBDevices();
+                    newDetected = ANT_Common.getNumDetectedUSBDevices();
                 }
-                if (newDetcted != detected) {
-                    detected = newDetcted;
+                if (newDetected != detected) {
+                    detected = newDetected;
                     SetAntState(detected != 0);
                 }
 
@@ -351,9 +351,9 @@ namespace Ixtezo.Sycle {
         /// Indicators whose link has dropped are left alone, so their red image stays.
         /// </summary>
         private void UpdateActivityThread() {
-            int feIndicator = 0;
-            int cadenceIndicator = 0;
-            int hrmIndicator = 0;
+            int feBlinkCount = 0;
+            int cadenceBlinkCount = 0;
+            int hrmBlinkCount = 0;
 
             Image[] feImages = new Image[] { Properties.Resources.FitEqu_Small, Properties.Resources.FitEqu_Small_Green };
             Image[] cadenceImages = new Image[] { Properties.Resources.Cadence_Small, Properties.Resources.Cadence_Small_Green };
@@ -380,7 +380,7 @@ namespace Ixtezo.Sycle {
                     if ((now - feLastUpdateTime).TotalSeconds < 0.25) {
                         // The counter alternates between the two images. For example, counts 0, 1,
                         // 2 pick normal, green, normal.
-                        SetImage(mFeIndicator, feImages[feIndicator++ % 2]);
+                        SetImage(mFeIndicator, feImages[feBlinkCount++ % 2]);
                     } else {
                         SetImage(mFeIndicator, Properties.Resources.FitEqu_Disable_Small);
                     }
@@ -388,7 +388,7 @@ namespace Ixtezo.Sycle {
 
                 if (!mCadenceSensorCommunicationDropped) {
                     if ((now - cadenceLastUpdateTime).TotalSeconds < 0.25) {
-                        SetImage(mCadenceIndicator, cadenceImages[cadenceIndicator++ % 2]);
+                        SetImage(mCadenceIndicator, cadenceImages[cadenceBlinkCount++ % 2]);
                     } else {
                         SetImage(mCadenceIndicator, Properties.Resources.Cadence_Disable_Small);
                     }
@@ -396,7 +396,7 @@ namespace Ixtezo.Sycle {
 
                 if (!mHeartRateMonitorCommunicationDropped) {
                     if ((now - hrmLastUpdateTime).TotalSeconds < 0.25) {
-                        SetImage(mHrmIndicator, hrmImages[hrmIndicator++ % 2]);
+                        SetImage(mHrmIndicator, hrmImages[hrmBlinkCount++ % 2]);
                     } else {
                         SetImage(mHrmIndicator, Properties.Resources.HRM_Disable_Small);
                     }
@@ -693,23 +693,23 @@ namespace Ixtezo.Sycle {
                     bool failed = AuthenticateStrava();
                     string errors = string.Empty;
                     if (!failed) {
-                        string gpxFile = fileName;
+                        string fileToUpload = fileName;
                         // Workouts and simulated-grade rides are converted to a GPX file next to
                         // the FIT file and that file is uploaded. The temporary GPX file is
                         // deleted afterwards, even when the upload failed.
                         if (type == StravaConfiguration.Type.Workout || type == StravaConfiguration.Type.SimulatedGradeActivity) {
-                            gpxFile = Path.ChangeExtension(fileName, "gpx");
-                            FileConverter.FitToGpx(fileName, gpxFile, Path.GetFileName(fileName), type == StravaConfiguration.Type.SimulatedGradeActivity);
+                            fileToUpload = Path.ChangeExtension(fileName, "gpx");
+                            FileConverter.FitToGpx(fileName, fileToUpload, Path.GetFileName(fileName), type == StravaConfiguration.Type.SimulatedGradeActivity);
                         }
 
                         try {
-                            failed = UploadFile(type, gpxFile, out errors);
+                            failed = UploadFile(type, fileToUpload, out errors);
                         } catch (Exception ex) {
                             failed = true;
                             errors = "Failed to upload file.\r\n" + ex.Message;
                         }
                         if (type == StravaConfiguration.Type.Workout || type == StravaConfiguration.Type.SimulatedGradeActivity) {
-                            File.Delete(gpxFile);
+                            File.Delete(fileToUpload);
                         }
                     }
                     if (failed) {
@@ -763,7 +763,7 @@ namespace Ixtezo.Sycle {
 
         internal bool AuthenticateStrava() {
             StravaConfiguration sc = StravaConfiguration.GetConfiguration();
-            bool authenticated = false;
+            bool failed = false;
 
             // Without automatic authentication the user authorizes interactively each time, and
             // the resulting exchange token is traded for an access token.
@@ -774,17 +774,17 @@ namespace Ixtezo.Sycle {
             }
 
             // The token is refreshed only once it has expired. A non-empty result from the refresh
-            // is its errors: authenticated then holds true, which the callers take as failure.
+            // is its errors, so failed then holds true.
             if (sc.ExpiresAt < DateTime.Now) {
-                authenticated = sc.RefreshAuthentication().Length > 0;
+                failed = sc.RefreshAuthentication().Length > 0;
             }
 
-            if (!authenticated) {
+            if (!failed) {
                 global::Strava.NET.Client.Configuration.ApiKey["access_token"] = sc.mAccessToken;
                 global::Strava.NET.Client.Configuration.ApiKey["refresh_token"] = sc.mRefreshToken;
             }
 
-            return authenticated;
+            return failed;
         }
 
         internal void OnGetLatestActivities(object sender, EventArgs e) {
@@ -813,7 +813,7 @@ namespace Ixtezo.Sycle {
             int lookingFor = 1;                     // Looking for the matching '}'
             index = beginIndex;
             while ((index = json.IndexOfAny(new char[] { '{', '}', '"' }, index + 1)) != -1) {
-                int curly;
+                int closingQuote;
                 switch (json[index]) {
                     case '{':                       // Found another matching '{'
                         lookingFor++;
@@ -827,10 +827,10 @@ namespace Ixtezo.Sycle {
                     // A quoted string is skipped up to its closing '"' (an escaped character is
                     // stepped over), so braces and quotes inside names or descriptions do not change the depth.
                     case '"':                       //Ignore stuff between double quotes
-                        for (curly = index + 1; json[curly] != '"'; curly++) {
-                            if (json[curly] == '\\') curly++;
+                        for (closingQuote = index + 1; json[closingQuote] != '"'; closingQuote++) {
+                            if (json[closingQuote] == '\\') closingQuote++;
                         }
-                        index = curly;
+                        index = closingQuote;
                         break;
                 }
             }
