@@ -201,15 +201,15 @@ namespace Ixtezo.Sycle
                 if (mStreamSet.Latlng != null)
                 {
                     LatLng ll = mStreamSet.Latlng.Data[i];
-                    position = new PositionHelper.Position(PositionHelper.FromDegreesToSemiCircle((double)ll[0].Value), PositionHelper.FromDegreesToSemiCircle((double)ll[1].Value));
+                    position = new PositionHelper.Position(PositionHelper.FromDegreesToSemiCircle(ll[0].Value), PositionHelper.FromDegreesToSemiCircle(ll[1].Value));
                 }
                 // Stream time values are seconds from the start. After the loop, timeStamp holds
                 // the last sample time, which is used as the end time below.
-                timeStamp = mStartTime.AddSeconds((double)mStreamSet.Time.Data[i].Value);
+                timeStamp = mStartTime.AddSeconds(mStreamSet.Time.Data[i].Value);
                 // A missing distance, speed, cadence, heart rate, power or altitude stream is written as zero.
-                data.AddRecord(timeStamp, position, (float)(mStreamSet.Distance == null ? 0 : mStreamSet.Distance.Data[i]).Value, (float)(mStreamSet.VelocitySmooth == null ? 0 : mStreamSet.VelocitySmooth.Data[i]).Value,
+                data.AddRecord(timeStamp, position, (mStreamSet.Distance == null ? 0 : mStreamSet.Distance.Data[i]).Value, (mStreamSet.VelocitySmooth == null ? 0 : mStreamSet.VelocitySmooth.Data[i]).Value,
                     (byte)(mStreamSet.Cadence == null ? 0 : mStreamSet.Cadence.Data[i]).Value, (byte)(mStreamSet.Heartrate == null ? 0 : mStreamSet.Heartrate.Data[i]).Value,
-                    (ushort)(mStreamSet.Watts == null ? 0 : mStreamSet.Watts.Data[i]).Value, (float)(mStreamSet.Altitude == null ? 0 : mStreamSet.Altitude.Data[i]).Value);
+                    (ushort)(mStreamSet.Watts == null ? 0 : mStreamSet.Watts.Data[i]).Value, (mStreamSet.Altitude == null ? 0 : mStreamSet.Altitude.Data[i]).Value);
             }
             string path = Utils.GetLastSavedRideStoreLocation();
             if (!path.EndsWith(@"\"))
@@ -275,14 +275,14 @@ namespace Ixtezo.Sycle
             }
             path += mFileName;
             string newName = path;
-            int i2 = 1;
+            int copyNumber = 1;
             // Never overwrites an existing file. It tries " - Copy (1)", " - Copy (2)" and so on
             // until a free name is found. Replace acts on every ".fit" in the whole path, not just
             // the extension.
             while (System.IO.File.Exists(newName))
             {
-                newName = path.Replace(".fit", string.Format(" - Copy ({0}).fit", i2));
-                i2++;
+                newName = path.Replace(".fit", string.Format(" - Copy ({0}).fit", copyNumber));
+                copyNumber++;
             }
             path = newName;
             data.SaveActivity(path, mStartTime, timeStamp);
