@@ -169,10 +169,10 @@ namespace Ixtezo.Sycle
 			XmlNode rootNode = xmldoc.CreateElement("gpx");
 			xmldoc.AppendChild(rootNode);
 
-			XmlNode positionNode = xmldoc.CreateElement("metadata");
-			rootNode.AppendChild(positionNode);
+			XmlNode metadataNode = xmldoc.CreateElement("metadata");
+			rootNode.AppendChild(metadataNode);
 			// Metadata time comes from the first point, so an empty FIT file fails here.
-			AddElement(positionNode, "time", GpxFileToUtcTimeString(points[0].Time));
+			AddElement(metadataNode, "time", GpxFileToUtcTimeString(points[0].Time));
 
 			XmlNode trkNode = xmldoc.CreateElement("trk");
 			rootNode.AppendChild(trkNode);
@@ -211,11 +211,11 @@ namespace Ixtezo.Sycle
 				// none.
 				AddElement(extensionsNode, "power", trkPoint.Power.ToString());
 
-				XmlNode trackPointNode = xmldoc.CreateElement("TrackPointExtension");
-				extensionsNode.AppendChild(trackPointNode);
+				XmlNode trackPointExtensionNode = xmldoc.CreateElement("TrackPointExtension");
+				extensionsNode.AppendChild(trackPointExtensionNode);
 
-				AddElement(trackPointNode, "hr", trkPoint.HeartRate.ToString());
-				AddElement(trackPointNode, "cad", trkPoint.Cadence.ToString());				
+				AddElement(trackPointExtensionNode, "hr", trkPoint.HeartRate.ToString());
+				AddElement(trackPointExtensionNode, "cad", trkPoint.Cadence.ToString());				
 			}
 
 			XmlWriterSettings settings = new XmlWriterSettings();
@@ -275,16 +275,16 @@ namespace Ixtezo.Sycle
 
 		private static XmlNode AddElement(XmlNode node, string name, string value, string nameSpace = "")
 		{
-			XmlNode positionNode;
+			XmlNode element;
 			if (nameSpace.Length == 0)
-				positionNode = node.OwnerDocument.CreateElement(name);
+				element = node.OwnerDocument.CreateElement(name);
 			else
-				positionNode = node.OwnerDocument.CreateElement(name, nameSpace);
+				element = node.OwnerDocument.CreateElement(name, nameSpace);
 
-			positionNode.InnerText = value;
-			node.AppendChild(positionNode);
+			element.InnerText = value;
+			node.AppendChild(element);
 
-			return positionNode;
+			return element;
 		}
 
 		/// <summary>
@@ -302,37 +302,37 @@ namespace Ixtezo.Sycle
 
 			FitFileData fitFileData = new FitFileData();
 
-			XmlDocument gpxData = new XmlDocument();
-			gpxData.LoadXml(kmlText);
+			XmlDocument kmlDocument = new XmlDocument();
+			kmlDocument.LoadXml(kmlText);
 
 			// Check the root element
-			XmlNode rootNode = gpxData.FirstChild;
+			XmlNode rootNode = kmlDocument.FirstChild;
 			if (rootNode.Name != "kml")
 				rootNode = rootNode.NextSibling;
 
 			XmlAttribute nameSpace = rootNode.Attributes["xmlns"];
-			XmlNamespaceManager nsmgr = new XmlNamespaceManager(gpxData.NameTable);
+			XmlNamespaceManager nsmgr = new XmlNamespaceManager(kmlDocument.NameTable);
 			nsmgr.AddNamespace("KML", nameSpace.Value);
 
 			// The "//" paths search the whole document, so each call after the first ignores the
 			// node it is called on.
 			string coordinates = rootNode.SelectSingleNode("//KML:Document", nsmgr).SelectSingleNode("//KML:Placemark", nsmgr).SelectSingleNode("//KML:LineString", nsmgr).SelectSingleNode("//KML:coordinates", nsmgr).InnerText;
 			// Points are separated by any white space, on one line or on several.
-			string[] points1 = coordinates.Split(new char[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+			string[] points = coordinates.Split(new char[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
 
 			// Read trackpoints
 			DateTime startTime = DateTime.Now;
 			DateTime dateTime = startTime;
 			double distance = 0;
 			// KML order is longitude, latitude, altitude, and ReadKmlData swaps the first two.
-			ProgressDataPoint trackPoint = ReadKmlData(points1[0].Split(new char[] { ',' }));
+			ProgressDataPoint trackPoint = ReadKmlData(points[0].Split(new char[] { ',' }));
 			fitFileData.AddRecord(dateTime, new PositionHelper.Position(trackPoint.Latitude, trackPoint.Longitude), (float)distance, trackPoint.Speed, trackPoint.Cadence, trackPoint.HeartRate, trackPoint.Power, trackPoint.Altitude);
 
 			ProgressDataPoint currentPoint = trackPoint;
 
-			for (int i = 1; i < points1.Length; i++)
+			for (int i = 1; i < points.Length; i++)
 			{
-				trackPoint = ReadKmlData(points1[i].Split(new char[] { ',' }), trackPoint);
+				trackPoint = ReadKmlData(points[i].Split(new char[] { ',' }), trackPoint);
 
 				double d = PositionHelper.DistanceInMeters(trackPoint.Latitude, trackPoint.Longitude, currentPoint.Latitude, currentPoint.Longitude);
 
@@ -434,16 +434,16 @@ namespace Ixtezo.Sycle
 			XmlNode coordinatesNode = xmldoc.CreateElement("coordinates", "http://earth.google.com/kml/2.1");
 			lineStringNode.AppendChild(coordinatesNode);
 
-			StringBuilder json = new StringBuilder();
+			StringBuilder coordinatesText = new StringBuilder();
 
 			foreach (ProgressDataPoint trackPoint in points)
 			{
 				PositionHelper.PositionF degreesPosition = PositionHelper.FromSemiCircleToDegrees(trackPoint.Latitude, trackPoint.Longitude);
 				// Five decimals and whole-metre altitude, one point per line, in longitude-first
 				// order, which KmlToFit reads back.
-				json.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0:0.00000},{1:0.00000},{2:0}", degreesPosition.Longitude, degreesPosition.Latitude, trackPoint.Altitude));
+				coordinatesText.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0:0.00000},{1:0.00000},{2:0}", degreesPosition.Longitude, degreesPosition.Latitude, trackPoint.Altitude));
 			}
-			coordinatesNode.InnerText = json.ToString();
+			coordinatesNode.InnerText = coordinatesText.ToString();
 
 			XmlWriterSettings settings = new XmlWriterSettings();
 			settings.Indent = true;
