@@ -78,7 +78,7 @@ namespace Ixtezo.Sycle
       {
         return;
       }
-      FitFileData inFile = new FitFileData();
+      FitFileData outFile = new FitFileData();
       DateTime startTime = DateTime.Now;
 
       DateTime time = startTime;
@@ -95,12 +95,12 @@ namespace Ixtezo.Sycle
         // One record per second from now, whatever the original timing, so the new ride's duration
         // in seconds equals the point count.
         time = time.AddSeconds(1);
-        inFile.AddRecord(pdp.Time, new PositionHelper.Position(pdp.Latitude, pdp.Longitude), 
+        outFile.AddRecord(pdp.Time, new PositionHelper.Position(pdp.Latitude, pdp.Longitude), 
           pdp.Distance, pdp.Speed, pdp.Cadence, pdp.HeartRate, pdp.Power, pdp.Altitude);
       }
 
       // Saving happens before the bar moves, so the bar only fills after the file is written.
-      inFile.SaveActivity(this.mOutputFile.Text, startTime, time);
+      outFile.SaveActivity(this.mOutputFile.Text, startTime, time);
 
       this.mProgressBar.Value = 0;
       this.mProgressBar.Maximum = 100;
