@@ -38,11 +38,11 @@ namespace Ixtezo.Sycle
 			{
 				var	items = e.Url.OriginalString.Split(new Char[] {'&'});
 				mExchangeToken	= String.Empty;
-				foreach (var iterator in items)
+				foreach (var item in items)
 				{
-					if (iterator.StartsWith("code="))
+					if (item.StartsWith("code="))
 					{
-						mExchangeToken = iterator.Replace("code=", "");
+						mExchangeToken = item.Replace("code=", "");
 					}
 				}
 				Close();
