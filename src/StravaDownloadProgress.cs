@@ -31,9 +31,9 @@ namespace Ixtezo.Sycle
 				int size = 0;
 				// The first pass only counts rides so the progress text can show "n of total".
 				// Each activity is therefore parsed twice.
-				foreach (string acts in activities)
+				foreach (string activityJson in activities)
 				{
-					Activity act = new Activity(acts);
+					Activity act = new Activity(activityJson);
 					if (act.Ride)
 					{
 						size += 1;
@@ -41,9 +41,9 @@ namespace Ixtezo.Sycle
 				}
 				UpdateStatus(string.Format("{0} rides found.", size));
 				int count = 0;
-				foreach (string acts in activities)
+				foreach (string activityJson in activities)
 				{
-					Activity act = new Activity(acts);
+					Activity act = new Activity(activityJson);
 					if (act.Ride)
 					{
 						count += 1;
