@@ -9,7 +9,7 @@ namespace Ixtezo.Sycle
     /// </summary>
     class UIConfiguration
     {
-        private static UIConfiguration mUserConfiguration = null;
+        private static UIConfiguration mUIConfiguration = null;
         internal bool mShowRRInterval;
 
         /// <summary>
@@ -18,11 +18,11 @@ namespace Ixtezo.Sycle
         /// </summary>
         internal static UIConfiguration GetConfiguration()
         {
-            if (mUserConfiguration == null) {
-                mUserConfiguration = new UIConfiguration();
+            if (mUIConfiguration == null) {
+                mUIConfiguration = new UIConfiguration();
             }
 
-            return mUserConfiguration;
+            return mUIConfiguration;
         }
 
         UIConfiguration()
@@ -41,13 +41,13 @@ namespace Ixtezo.Sycle
                 xmlDoc.Load(Configuration.FileName);
 
                 // Get UIConfiguration node
-                XmlNode user = xmlDoc.FirstChild.SelectSingleNode("UIConfiguration");
+                XmlNode ui = xmlDoc.FirstChild.SelectSingleNode("UIConfiguration");
                 // A missing node is treated like malformed XML so the catch below creates it.
-                if (user == null) {
+                if (ui == null) {
                     throw new XmlException("No node found.");
                 }
 
-                XmlNode node = user.SelectSingleNode("ShowRRInterval");
+                XmlNode node = ui.SelectSingleNode("ShowRRInterval");
                 if (node != null) {
                     mShowRRInterval = Boolean.Parse(node.InnerText);
                 }
@@ -70,12 +70,12 @@ namespace Ixtezo.Sycle
             var xmlDoc = new XmlDocument();
             xmlDoc.Load(Configuration.FileName);
 
-            XmlNode user = xmlDoc.FirstChild.SelectSingleNode("UIConfiguration");
+            XmlNode ui = xmlDoc.FirstChild.SelectSingleNode("UIConfiguration");
             // Clears all children so the node is rewritten from scratch each time.
-            user.RemoveAll();
+            ui.RemoveAll();
 
             XmlNode element = xmlDoc.CreateElement("ShowRRInterval");
-            user.AppendChild(element);
+            ui.AppendChild(element);
             element.InnerText = mShowRRInterval.ToString();
 
             xmlDoc.Save(Configuration.FileName);
