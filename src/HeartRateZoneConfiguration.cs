@@ -115,16 +115,16 @@ namespace Ixtezo.Sycle
 		}
 
 		/// <summary>
-		/// Returns the band holding heartRate; min is the previous limit plus one. Example: 75
+		/// Returns the band holding percent; min is the previous limit plus one. Example: 75
 		/// gives 71 to 80. Above every limit both stay 0, since Zone6's -1 never matches.
 		/// </summary>
-		internal void GetZoneRange(ushort heartRate, out ushort minPercent, out ushort maxPercent)
+		internal void GetZoneRange(ushort percent, out ushort minPercent, out ushort maxPercent)
 		{
 			minPercent = 0;
 			maxPercent = 0;
 			for(int i=0; i<mZones.Length; i++)
 			{
-				if(heartRate <= mZones[i].mMaximumPercent)
+				if(percent <= mZones[i].mMaximumPercent)
 				{
 					if(i>0)
 					{
@@ -136,11 +136,11 @@ namespace Ixtezo.Sycle
 			}
 		}
 
-		internal Color GetColor(ushort heartRate)
+		internal Color GetColor(ushort percent)
 		{
 			for(int i=0; i<mZones.Length; i++)
 			{
-				if(heartRate <= mZones[i].mMaximumPercent)
+				if(percent <= mZones[i].mMaximumPercent)
 				{
 					return mZones[i].mColor;
 				}
