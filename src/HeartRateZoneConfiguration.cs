@@ -84,17 +84,17 @@ namespace Ixtezo.Sycle
 			for(int i=0; i<mZones.Length; i++)
 			{
 				XmlNode zoneNode = xmlDoc.CreateElement("Zone");
-				XmlAttribute zone = xmlDoc.CreateAttribute("zone");
-				zone.Value = mZones[i].mZone.ToString();
-				zoneNode.Attributes.Append(zone);
+				XmlAttribute attribute = xmlDoc.CreateAttribute("zone");
+				attribute.Value = mZones[i].mZone.ToString();
+				zoneNode.Attributes.Append(attribute);
 				
-				zone = xmlDoc.CreateAttribute("percent");
-				zone.Value = mZones[i].mMaximumPercent.ToString();
-				zoneNode.Attributes.Append(zone);
+				attribute = xmlDoc.CreateAttribute("percent");
+				attribute.Value = mZones[i].mMaximumPercent.ToString();
+				zoneNode.Attributes.Append(attribute);
 
-				zone = xmlDoc.CreateAttribute("color");
-				zone.Value = mZones[i].mColor.ToArgb().ToString();
-				zoneNode.Attributes.Append(zone);
+				attribute = xmlDoc.CreateAttribute("color");
+				attribute.Value = mZones[i].mColor.ToArgb().ToString();
+				zoneNode.Attributes.Append(attribute);
 				
 				node.AppendChild(zoneNode);
 			}
