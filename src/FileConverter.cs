@@ -172,7 +172,7 @@ namespace Ixtezo.Sycle
 			XmlNode metadataNode = xmldoc.CreateElement("metadata");
 			rootNode.AppendChild(metadataNode);
 			// Metadata time comes from the first point, so an empty FIT file fails here.
-			AddElement(metadataNode, "time", GpxFileToUtcTimeString(points[0].Time));
+			AddElement(metadataNode, "time", ToGpxUtcTimeString(points[0].Time));
 
 			XmlNode trkNode = xmldoc.CreateElement("trk");
 			rootNode.AppendChild(trkNode);
@@ -202,7 +202,7 @@ namespace Ixtezo.Sycle
 
 				AddElement(trkPointNode, "ele", trkPoint.Altitude.ToString(CultureInfo.InvariantCulture));
 
-				AddElement(trkPointNode, "time", GpxFileToUtcTimeString(trkPoint.Time));
+				AddElement(trkPointNode, "time", ToGpxUtcTimeString(trkPoint.Time));
 
 				XmlNode extensionsNode = xmldoc.CreateElement("extensions");
 				trkPointNode.AppendChild(extensionsNode);
@@ -265,7 +265,7 @@ namespace Ixtezo.Sycle
 		/// Writes an ISO 8601 UTC time with whole seconds. Local times are converted, and
 		/// Unspecified times are taken as UTC already.
 		/// </summary>
-		private static string GpxFileToUtcTimeString(DateTime time)
+		private static string ToGpxUtcTimeString(DateTime time)
 		{
 			DateTime t = time;
 			if (t.Kind == DateTimeKind.Local)
