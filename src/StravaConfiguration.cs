@@ -164,10 +164,10 @@ namespace Ixtezo.Sycle
 			option.InnerText = mRefreshToken;
 			option = xml.CreateElement("ExpiresIn");
 			node.AppendChild(option);
-			option.InnerText = mExpiresIn.ToString();
+			option.InnerText = mExpiresIn;
 			option = xml.CreateElement("ExpiresAt");
 			node.AppendChild(option);
-			option.InnerText = mExpiresAt.ToString();
+			option.InnerText = mExpiresAt;
 			option = xml.CreateElement("LastEpoch");
 			node.AppendChild(option);
 			option.InnerText = mLastEpoch.ToString();
