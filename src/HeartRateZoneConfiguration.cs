@@ -84,17 +84,17 @@ namespace Ixtezo.Sycle
 			for(int i=0; i<mZones.Length; i++)
 			{
 				XmlNode zoneNode = xmlDoc.CreateElement("Zone");
-				XmlAttribute zone = xmlDoc.CreateAttribute("zone");
-				zone.Value = mZones[i].mZone.ToString();
-				zoneNode.Attributes.Append(zone);
+				XmlAttribute attribute = xmlDoc.CreateAttribute("zone");
+				attribute.Value = mZones[i].mZone.ToString();
+				zoneNode.Attributes.Append(attribute);
 				
-				zone = xmlDoc.CreateAttribute("percent");
-				zone.Value = mZones[i].mMaximumPercent.ToString();
-				zoneNode.Attributes.Append(zone);
+				attribute = xmlDoc.CreateAttribute("percent");
+				attribute.Value = mZones[i].mMaximumPercent.ToString();
+				zoneNode.Attributes.Append(attribute);
 
-				zone = xmlDoc.CreateAttribute("color");
-				zone.Value = mZones[i].mColor.ToArgb().ToString();
-				zoneNode.Attributes.Append(zone);
+				attribute = xmlDoc.CreateAttribute("color");
+				attribute.Value = mZones[i].mColor.ToArgb().ToString();
+				zoneNode.Attributes.Append(attribute);
 				
 				node.AppendChild(zoneNode);
 			}
@@ -115,16 +115,16 @@ namespace Ixtezo.Sycle
 		}
 
 		/// <summary>
-		/// Returns the band holding heartRate; min is the previous limit plus one. Example: 75
+		/// Returns the band holding percent; min is the previous limit plus one. Example: 75
 		/// gives 71 to 80. Above every limit both stay 0, since Zone6's -1 never matches.
 		/// </summary>
-		internal void GetZoneRange(ushort heartRate, out ushort minPercent, out ushort maxPercent)
+		internal void GetZoneRange(ushort percent, out ushort minPercent, out ushort maxPercent)
 		{
 			minPercent = 0;
 			maxPercent = 0;
 			for(int i=0; i<mZones.Length; i++)
 			{
-				if(heartRate <= mZones[i].mMaximumPercent)
+				if(percent <= mZones[i].mMaximumPercent)
 				{
 					if(i>0)
 					{
@@ -136,11 +136,11 @@ namespace Ixtezo.Sycle
 			}
 		}
 
-		internal Color GetColor(ushort heartRate)
+		internal Color GetColor(ushort percent)
 		{
 			for(int i=0; i<mZones.Length; i++)
 			{
-				if(heartRate <= mZones[i].mMaximumPercent)
+				if(percent <= mZones[i].mMaximumPercent)
 				{
 					return mZones[i].mColor;
 				}
