@@ -52,7 +52,7 @@ namespace Ixtezo.Components.SycleLib
 
 		public static PositionF FromSemiCircleToDegrees(int latitude, int longitude)
 		{
-			return new PositionF(FromSemiCircleToDegrees((double)latitude), FromSemiCircleToDegrees((double)longitude));
+			return new PositionF(FromSemiCircleToDegrees(latitude), FromSemiCircleToDegrees(longitude));
 		}
 
 		/// <summary>
