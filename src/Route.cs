@@ -165,8 +165,8 @@ namespace Ixtezo.Sycle
         if (this.mRideDataPoints[i].Distance > distanceBase)
         {
           distanceBase += mSpan;
-          this.mRideDataPoints[i].Grade2 = ((this.mRideDataPoints[i].Altitude - this.mRideDataPoints[j].Altitude) / (this.mRideDataPoints[i].Distance - this.mRideDataPoints[j].Distance)) * 100;
-          GradeSegment gradeSegment = GradeSegment.Create(elevation, this.mRideDataPoints[i].Grade2, mSpan);
+          this.mRideDataPoints[i].Grade = ((this.mRideDataPoints[i].Altitude - this.mRideDataPoints[j].Altitude) / (this.mRideDataPoints[i].Distance - this.mRideDataPoints[j].Distance)) * 100;
+          GradeSegment gradeSegment = GradeSegment.Create(elevation, this.mRideDataPoints[i].Grade, mSpan);
           elevation = gradeSegment.ElevationEnd;
           this.mGradeSegments.Add(gradeSegment);
           // A grade outside the configured limits is replaced by the grade across the closing

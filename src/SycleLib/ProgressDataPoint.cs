@@ -34,6 +34,6 @@ namespace Ixtezo.Components.SycleLib
 		/// <summary>
 		/// Grade in percent towards this point, set by the route.
 		/// </summary>
-		public float Grade2 { get; set; }
+		public float Grade { get; set; }
 	}
 }
