@@ -298,11 +298,10 @@ namespace Ixtezo.Sycle
         /// </summary>
         protected override void UpdatePoints(SycleData sycleData)
         {
-            // Each trace is scaled so that a value of 100 reaches half the drawing height. Heart
-            // rate uses mphPixels and power uses bpmPixels, but all three are equal.
-            int bpmPixels = (int)((ControlHeight / 2));
-            int rpmPixels = (int)((ControlHeight / 2));
-            int mphPixels = (int)((ControlHeight / 2));
+            // Each trace is scaled so that a value of 100 reaches half the drawing height.
+            int bpmPixels = ControlHeight / 2;
+            int rpmPixels = ControlHeight / 2;
+            int powerPixels = ControlHeight / 2;
 
             mSamples++;
             mHeartRateSamples[mSamples % 2] = sycleData.mHeartRate;
@@ -330,11 +329,11 @@ namespace Ixtezo.Sycle
                 // The x position uses the same distance-to-pixel ratio as the segment widths, so
                 // the traces line up with the profile.
                 float xValue = (float)(this.mTotalSegmentWidth / this.mTotalDistance * sycleData.mDistance);
-                this.mHeartRatePoints.Add(new PointF(xValue, this.ControlHeight - mphPixels * heartRate / 100f));
+                this.mHeartRatePoints.Add(new PointF(xValue, this.ControlHeight - bpmPixels * heartRate / 100f));
                 this.mCadencePoints.Add(new PointF(xValue, this.ControlHeight - rpmPixels * cadence / 100f));
                 // Speed is not averaged. It is scaled so that 100 reaches the full drawing height.
                 this.mSpeedPoints.Add(new PointF(xValue, this.ControlHeight - (float)(sycleData.mSpeed * (ControlHeight / 100f))));
-                this.mPowerPoints.Add(new PointF(xValue, (float)(this.ControlHeight - bpmPixels * power / 100d)));
+                this.mPowerPoints.Add(new PointF(xValue, (float)(this.ControlHeight - powerPixels * power / 100d)));
             }
         }
 
