@@ -304,14 +304,14 @@ namespace Ixtezo.Sycle
             int powerPixels = ControlHeight / 2;
 
             mSamples++;
-            mHeartRateSamples[mSamples % 2] = sycleData.mHeartRate;
-            mCadenceSamples[mSamples % 2] = sycleData.mCadence;
-            mPowerSamples[mSamples % 2] = (float)sycleData.mPowerPercentOfFtp;
+            mHeartRateSamples[mSamples % SampleSize] = sycleData.mHeartRate;
+            mCadenceSamples[mSamples % SampleSize] = sycleData.mCadence;
+            mPowerSamples[mSamples % SampleSize] = (float)sycleData.mPowerPercentOfFtp;
             float heartRate = 0;
             float cadence = 0;
             double power = 0;
 
-            for (int i = 0; i < 2; i++)
+            for (int i = 0; i < SampleSize; i++)
             {
                 heartRate += mHeartRateSamples[i];
                 cadence += mCadenceSamples[i];
@@ -320,9 +320,9 @@ namespace Ixtezo.Sycle
 
             // Until a second sample arrives, the sum holds only one real value, so it is divided
             // by the sample count instead of 2.
-            heartRate /= mSamples < 2 ? mSamples : 2;
-            cadence /= mSamples < 2 ? mSamples : 2;
-            power /= mSamples < 2 ? mSamples : 2;
+            heartRate /= mSamples < SampleSize ? mSamples : SampleSize;
+            cadence /= mSamples < SampleSize ? mSamples : SampleSize;
+            power /= mSamples < SampleSize ? mSamples : SampleSize;
 
             lock (this.mSycleData)
             {
