@@ -601,7 +601,7 @@ namespace Ixtezo.Sycle
             dc.TextRenderingHint = TextRenderingHint.AntiAlias;
 
             int statusIndex = 0;
-            int rightStatusIndex = 0;
+            int leftStatusIndex = 0;
             Bitmap im = null;
 
 
@@ -666,25 +666,25 @@ namespace Ixtezo.Sycle
 
             // The left column starts at row 1, leaving row 0 free for the file name or segment
             // description.
-            rightStatusIndex++;
+            leftStatusIndex++;
             text = String.Format("{0:0.00}", UserConfiguration.Elevation(cycleDataCopy.mElevationGain));
             sizef = dc.MeasureString(text, Ui.mStatusDisplayFont);
-            dc.DrawString(text, Ui.mStatusDisplayFont, Ui.mElevationBrush, new Point(0, Ui.mStatusDisplayFont.Height * rightStatusIndex));
+            dc.DrawString(text, Ui.mStatusDisplayFont, Ui.mElevationBrush, new Point(0, Ui.mStatusDisplayFont.Height * leftStatusIndex));
 
             im.Dispose();
             im = Properties.Resources.Grade;
             im.MakeTransparent(im.GetPixel(0, 0));
-            dc.DrawImage(im, new Point((int)sizef.Width, Ui.mStatusDisplayFont.Height * rightStatusIndex));
+            dc.DrawImage(im, new Point((int)sizef.Width, Ui.mStatusDisplayFont.Height * leftStatusIndex));
 
-            rightStatusIndex++;
+            leftStatusIndex++;
             text = Utils.FormatTime((int)cycleDataCopy.mElapsedTime);
             sizef = dc.MeasureString(text, Ui.mStatusDisplayFont);
-            dc.DrawString(text, Ui.mStatusDisplayFont, Ui.mElapsedTimeBrush, new Point(0, Ui.mStatusDisplayFont.Height * rightStatusIndex));
+            dc.DrawString(text, Ui.mStatusDisplayFont, Ui.mElapsedTimeBrush, new Point(0, Ui.mStatusDisplayFont.Height * leftStatusIndex));
 
             im.Dispose();
             im = Properties.Resources.Clock;
             im.MakeTransparent(im.GetPixel(0, 0));
-            dc.DrawImage(im, new Point((int)sizef.Width, Ui.mStatusDisplayFont.Height * rightStatusIndex));
+            dc.DrawImage(im, new Point((int)sizef.Width, Ui.mStatusDisplayFont.Height * leftStatusIndex));
             im.Dispose();
         }
 
