@@ -783,16 +783,15 @@ namespace Ixtezo.Sycle
             // line is drawn at the pointer's x position.
             GradeSegment tempsegment = (GradeSegment) GetSegment(e.Location);
 
-            string segmentDiscription = String.Empty;
+            string segmentDescription = String.Empty;
             if (tempsegment != null)
             {
                 this.mShowCursorLocation = true;
                 this.mCursorLocation = e.Location.X;
-                double distance = tempsegment.Distance;
-                segmentDiscription = String.Format("Grade: {0:0.000}%, Distance: {1:0.000} {2}", tempsegment.Grade, UserConfiguration.Distance(distance), UserConfiguration.DistanceUnits);
-                if (segmentDiscription != this.mSegmentDescription)
+                segmentDescription = String.Format("Grade: {0:0.000}%, Distance: {1:0.000} {2}", tempsegment.Grade, UserConfiguration.Distance(tempsegment.Distance), UserConfiguration.DistanceUnits);
+                if (segmentDescription != this.mSegmentDescription)
                 {
-                    this.mSegmentDescription = segmentDiscription;
+                    this.mSegmentDescription = segmentDescription;
                 }
                 this.Refresh();
             }
@@ -813,18 +812,17 @@ namespace Ixtezo.Sycle
 
                 if (tempsegment != null)
                 {
-                    double distance = tempsegment.Distance;
-                    segmentDiscription = String.Format("Grade: {0:0.000}%, Distance: {1:0.000} {2}", tempsegment.Grade, UserConfiguration.Distance(distance), UserConfiguration.DistanceUnits);
-                    if (segmentDiscription != this.mSegmentDescription)
+                    segmentDescription = String.Format("Grade: {0:0.000}%, Distance: {1:0.000} {2}", tempsegment.Grade, UserConfiguration.Distance(tempsegment.Distance), UserConfiguration.DistanceUnits);
+                    if (segmentDescription != this.mSegmentDescription)
                     {
-                        this.mSegmentDescription = segmentDiscription;
+                        this.mSegmentDescription = segmentDescription;
                     }
                 }
                 else
                 {
-                    if (segmentDiscription != this.mSegmentDescription)
+                    if (segmentDescription != this.mSegmentDescription)
                     {
-                        this.mSegmentDescription = segmentDiscription;
+                        this.mSegmentDescription = segmentDescription;
                     }
                 }
 
