@@ -844,9 +844,9 @@ namespace Ixtezo.Sycle
 
             string segmentTitle = e.Data.GetData(DataFormats.Text).ToString();
             SegmentButton.SegmentType segmentType = (SegmentButton.SegmentType)Enum.Parse(typeof(SegmentButton.SegmentType), segmentTitle, false);
-            SegmentEditor segmentEditior = new SegmentEditor(segmentType, null, mTrainingType);
+            SegmentEditor segmentEditor = new SegmentEditor(segmentType, null, mTrainingType);
 
-            if (segmentEditior.ShowDialog() == DialogResult.OK)
+            if (segmentEditor.ShowDialog() == DialogResult.OK)
             {
                 switch (segmentType)
                 {
@@ -855,7 +855,7 @@ namespace Ixtezo.Sycle
                     case SegmentButton.SegmentType.Decend:
                         // Distance from the editor is converted from the user's units to
                         // kilometres and then to metres, the unit segments hold in memory.
-                        mouseClickSegment = GradeSegment.Create(segmentEditior.mGradeParameters.mGrade, (float)(UserConfiguration.FromSelectedUnitsToToKilometers(segmentEditior.mGradeParameters.mDistance) * 1000));
+                        mouseClickSegment = GradeSegment.Create(segmentEditor.mGradeParameters.mGrade, (float)(UserConfiguration.FromSelectedUnitsToToKilometers(segmentEditor.mGradeParameters.mDistance) * 1000));
                         if (this.mLeftSegment == null && this.mRightSegment == null)
                         {
                             this.AddGradeSegment(mouseClickSegment);
@@ -871,10 +871,10 @@ namespace Ixtezo.Sycle
                         break;
                     case SegmentButton.SegmentType.GradualGradeUp:
                     case SegmentButton.SegmentType.GradualGradeDn:
-                        float startgrade = segmentEditior.mGradualGradeParameters.mStartGrade;
-                        float endgrade = segmentEditior.mGradualGradeParameters.mEndGrade;
-                        int segments = segmentEditior.mGradualGradeParameters.mNumberOfSegments;
-                        float segmentlength = (float)UserConfiguration.FromSelectedUnitsToToKilometers(segmentEditior.mGradualGradeParameters.mSegmentLength) / segments * 1000;
+                        float startgrade = segmentEditor.mGradualGradeParameters.mStartGrade;
+                        float endgrade = segmentEditor.mGradualGradeParameters.mEndGrade;
+                        int segments = segmentEditor.mGradualGradeParameters.mNumberOfSegments;
+                        float segmentlength = (float)UserConfiguration.FromSelectedUnitsToToKilometers(segmentEditor.mGradualGradeParameters.mSegmentLength) / segments * 1000;
                         // The grades step evenly from start to end inclusive. Going from 2 to 8 in
                         // 4 segments gives 2, 4, 6 and 8. A count of 1 divides by zero here.
                         float gradestep = (endgrade - startgrade) / (segments - 1);
