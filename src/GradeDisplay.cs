@@ -356,20 +356,20 @@ namespace Ixtezo.Sycle
             try
             {
                 document.Load(fileName);
-                XmlNode cadnet = document.SelectSingleNode("Sycle.Training");
+                XmlNode root = document.SelectSingleNode("Sycle.Training");
                 Version fileVersion = new Version();
                 // If the version attribute is missing or unreadable, the version stays at 0.0 and
                 // is handled as the oldest format.
                 try
                 {
-                    fileVersion = Version.Parse(cadnet.Attributes["version"].Value);
+                    fileVersion = Version.Parse(root.Attributes["version"].Value);
                 }
                 catch (Exception)
                 {
                 }
 
-                cadnet = cadnet.SelectSingleNode("GradeSegments");
-                foreach (XmlNode gradeSegment in cadnet.SelectNodes("GradeSegment"))
+                root = root.SelectSingleNode("GradeSegments");
+                foreach (XmlNode gradeSegment in root.SelectNodes("GradeSegment"))
                 {
                     float grade = float.Parse(gradeSegment.Attributes["grade"].Value);
                     float distance = float.Parse(gradeSegment.Attributes["distance"].Value);
@@ -476,22 +476,22 @@ namespace Ixtezo.Sycle
             xmlAttribute.Value = "1.0";
             parentNode.Attributes.Append(xmlAttribute);
             document.AppendChild(parentNode);
-            XmlNode cadnetsNode = document.CreateElement("GradeSegments");
-            parentNode.AppendChild(cadnetsNode);
+            XmlNode gradeSegmentsNode = document.CreateElement("GradeSegments");
+            parentNode.AppendChild(gradeSegmentsNode);
 
             foreach (GradeSegment gradeSegment in this.mGradeSegments)
             {
-                XmlNode cadnetNode = document.CreateElement("GradeSegment");
-                cadnetsNode.AppendChild(cadnetNode);
+                XmlNode gradeSegmentNode = document.CreateElement("GradeSegment");
+                gradeSegmentsNode.AppendChild(gradeSegmentNode);
                 xmlAttribute = document.CreateAttribute("distance");
                 // String.Format uses the current culture, and float.Parse in LoadFile also uses
                 // the current culture. Files therefore load back correctly only under a culture
                 // with the same decimal separator.
                 xmlAttribute.Value = String.Format("{0:0.000}", gradeSegment.Distance);
-                cadnetNode.Attributes.Append(xmlAttribute);
+                gradeSegmentNode.Attributes.Append(xmlAttribute);
                 xmlAttribute = document.CreateAttribute("grade");
                 xmlAttribute.Value = String.Format("{0:0.0}", gradeSegment.Grade);
-                cadnetNode.Attributes.Append(xmlAttribute);
+                gradeSegmentNode.Attributes.Append(xmlAttribute);
             }
 
             document.Save(fileName);
