@@ -266,10 +266,10 @@ namespace Ixtezo.Sycle
 
         void UpdateSegmentDistance()
         {
-            double mDistance;
+            double riddenDistance;
             lock (this.mCurrentCycleData)
             {
-                mDistance = this.mCurrentCycleData.mDistance;
+                riddenDistance = this.mCurrentCycleData.mDistance;
             }
 
             lock (this.mGradeSegments)
@@ -282,9 +282,9 @@ namespace Ixtezo.Sycle
                     // distance. With segments of 1000 and 2000 and a ridden distance of 1500,
                     // remaining is 1500 and elapsed is 500. Past the end of the course nothing is
                     // found and both values stay as they were.
-                    if (totalDistance > mDistance)
+                    if (totalDistance > riddenDistance)
                     {
-                        this.mRemainingSegmentDistance = (int)(totalDistance - mDistance);
+                        this.mRemainingSegmentDistance = (int)(totalDistance - riddenDistance);
                         this.mElapsedSegmentDistance = (int)(gradeSegment.Distance - this.mRemainingSegmentDistance);
                         return;
                     }
