@@ -426,15 +426,15 @@ namespace Ixtezo.Sycle
 
             // This is the vertical centre of the grade chart band below the control area. Zero
             // grade is drawn there.
-            float controlHeight = (ControlHeight + this.Height) / 2;
+            float zeroLine = (ControlHeight + this.Height) / 2;
             // The largest grade uses 80% of the band in either direction. For example, a band of
             // 200 pixels and a 10% maximum gives 8 pixels per percent.
-            float ratio_vertical_to_grade = (Height - ControlHeight) * 0.8F / (maxGrade * 2);
+            float pixelsPerGrade = (Height - ControlHeight) * 0.8F / (maxGrade * 2);
             // When every grade is 0, the ratio divides by zero and becomes infinity. A ratio of 1
             // is used instead so the line stays on the centre.
-            if (float.IsInfinity(ratio_vertical_to_grade))
+            if (float.IsInfinity(pixelsPerGrade))
             {
-                ratio_vertical_to_grade = 1;
+                pixelsPerGrade = 1;
             }
                 
             float distance = 0;
@@ -447,9 +447,9 @@ namespace Ixtezo.Sycle
                 float xValue = (float)(this.mTotalSegmentWidth / this.mTotalDistance * distance);
                 distance += gradeSegment.Distance;
 
-                this.mGrade.Add(new PointF(xValue, controlHeight - (ratio_vertical_to_grade * gradeSegment.Grade)));
+                this.mGrade.Add(new PointF(xValue, zeroLine - (pixelsPerGrade * gradeSegment.Grade)));
                 xValue = (float)(this.mTotalSegmentWidth / this.mTotalDistance * distance);
-                this.mGrade.Add(new PointF(xValue, controlHeight - (ratio_vertical_to_grade * gradeSegment.Grade)));
+                this.mGrade.Add(new PointF(xValue, zeroLine - (pixelsPerGrade * gradeSegment.Grade)));
             }
         }
 
