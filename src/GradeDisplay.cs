@@ -708,7 +708,7 @@ namespace Ixtezo.Sycle
             // to its left, and remaining values are drawn starting at it.
             int xValue = (int)(this.Width / this.mTotalDistance * this.mSycleData[this.mSycleData.Count - 1].mDistance);
 
-            string text = FormatDistance(UserConfiguration.Distance(this.mTotalDistance - cycleDataCopy.mDistance)) + "";
+            string text = FormatDistance(UserConfiguration.Distance(this.mTotalDistance - cycleDataCopy.mDistance));
 
             SizeF sizef = dc.MeasureString(text, Ui.mStatusDisplayFont);
             RectangleF rectf = new RectangleF(xValue, Ui.mStatusDisplayFont.Height * 5, sizef.Width, sizef.Height);
@@ -720,18 +720,18 @@ namespace Ixtezo.Sycle
 			format.Alignment = StringAlignment.Far;
             dc.DrawString(text, Ui.mStatusDisplayFont, Ui.mTrainingDistanceBrush, rectf, format);
 
-            text = FormatDistance(UserConfiguration.Distance(cycleDataCopy.mDistance)) + "";
+            text = FormatDistance(UserConfiguration.Distance(cycleDataCopy.mDistance));
             sizef = dc.MeasureString(text, Ui.mStatusDisplayFont);
             dc.DrawString(text, Ui.mStatusDisplayFont, Ui.mTrainingDistanceBrush, new Point((int)(xValue - sizef.Width), Ui.mStatusDisplayFont.Height * 5));
 
-            text = FormatDistance(UserConfiguration.Distance(this.mRemainingSegmentDistance)) + "";
+            text = FormatDistance(UserConfiguration.Distance(this.mRemainingSegmentDistance));
             sizef = dc.MeasureString(text, Ui.mStatusDisplayFont);
             this.mRemainingDistanceWidth = this.mRemainingDistanceWidth > (int)sizef.Width ? this.mRemainingDistanceWidth : (int)sizef.Width;
 
             rectf.Y = Ui.mStatusDisplayFont.Height * 6;
             dc.DrawString(text, Ui.mStatusDisplayFont, Ui.mIntervalTimeBrush, rectf, format);
 
-            text = FormatDistance(UserConfiguration.Distance(this.mElapsedSegmentDistance)) + "";
+            text = FormatDistance(UserConfiguration.Distance(this.mElapsedSegmentDistance));
             sizef = dc.MeasureString(text, Ui.mStatusDisplayFont);
             dc.DrawString(text, Ui.mStatusDisplayFont, Ui.mIntervalTimeBrush, new Point((int)(xValue - sizef.Width), Ui.mStatusDisplayFont.Height * 6));
             format.Dispose();
