@@ -170,7 +170,7 @@ namespace Ixtezo.Sycle
 
             // Calculate the mapping
             float offset = this.Height / 2;
-            float pixelsPerGrade = ((float) this.Height * 0.8f) / maxGrade / 2;
+            float pixelsPerGrade = (this.Height * 0.8f) / maxGrade / 2;
             // All-zero grades make maxGrade 0 and the division infinite; 1 px per percent is used
             // instead.
             if (float.IsInfinity(pixelsPerGrade))
@@ -223,7 +223,7 @@ namespace Ixtezo.Sycle
                         double distance3 = 0;
                         {
                             // Create the ride data chart data
-                            float offset2 = ((float) this.Height * 0.9f) / (maxAltitude - minAltitude);
+                            float offset2 = (this.Height * 0.9f) / (maxAltitude - minAltitude);
                             // A flat route would divide by zero; its profile lies on the bottom.
                             if (maxAltitude == minAltitude)
                             {
@@ -245,7 +245,7 @@ namespace Ixtezo.Sycle
                                 // x uses the summed segment distance, not mTotalDistance, so the
                                 // profile always ends at the right edge.
                                 float xa = (float) (this.Width / distance2 * distance3);
-                                this.mElevation.Add(new PointF(xa, (float) this.Height * 0.95f - (offset2 * (altitude - minAltitude))));
+                                this.mElevation.Add(new PointF(xa, this.Height * 0.95f - (offset2 * (altitude - minAltitude))));
                             }
                             this.mElevation.Add(new PointF(this.Width, this.Height));
                         }
@@ -267,7 +267,7 @@ namespace Ixtezo.Sycle
 
                 this.mElevation.Clear();
                 // Create the ride data chart data
-                float offset2 = ((float) this.Height * 0.9f);
+                float offset2 = (this.Height * 0.9f);
                 if (this.mReRide.mRideDataPoints.Count > 0)
                 {
                     offset2 = offset2 / (maxAltitude - minAltitude);
@@ -278,7 +278,7 @@ namespace Ixtezo.Sycle
                 foreach (ProgressDataPoint rideDataPoint in this.mReRide.mRideDataPoints)
                 {
                     float x = (float) (this.Width / this.mReRide.mTotalDistance * rideDataPoint.Distance);
-                    this.mElevation.Add(new PointF(x, (float) this.Height * 0.95f - (offset2 * (rideDataPoint.Altitude - minAltitude))));
+                    this.mElevation.Add(new PointF(x, this.Height * 0.95f - (offset2 * (rideDataPoint.Altitude - minAltitude))));
                 }
                 this.mElevation.Add(new PointF(this.Width, this.Height));
             }
@@ -445,31 +445,31 @@ namespace Ixtezo.Sycle
             UserConfiguration uc = UserConfiguration.GetConfiguration();
             // Max heart rate is half that of the vertical screen estate
             float value = averageHeartRate / (2 * uc.mMaxHeartRate);
-            float y = ((float) this.Height) * value;
+            float y = this.Height * value;
             y = this.Height - y;
             this.mHeartRatePoints.Add(new PointF(x, y));
 
             // A heart rr interval of 1150 fills the vertical screen estate
             value = averageHeartRRInterval / 1150.0f;
-            y = ((float) this.Height) * value;
+            y = this.Height * value;
             y = this.Height - y;
             this.mHeartRRIntervalPoints.Add(new PointF(x, y));
 
             // Max cadence is half that of the vertical screen estate
             value = averageCadence / (2 * uc.mMaxCadence);
-            y = ((float) this.Height) * value;
+            y = this.Height * value;
             y = this.Height - y;
             this.mCadencePoints.Add(new PointF(x, y));
 
             // Max speed is half that of the vertical screen estate
             value = (float) speed / (2 * uc.mMaxSpeed);
-            y = ((float) this.Height) * value;
+            y = this.Height * value;
             y = this.Height - y;
             this.mSpeedPoints.Add(new PointF(x, y));
 
             // Max power is half that of the vertical screen estate
             value = (float) averagePower / (2 * uc.mFtp);
-            y = ((float) this.Height) * value;
+            y = this.Height * value;
             y = this.Height - y;
             this.mPowerPoints.Add(new PointF(x, y));
         }
