@@ -223,11 +223,11 @@ namespace Ixtezo.Sycle
                         double distance3 = 0;
                         {
                             // Create the ride data chart data
-                            float offset2 = (this.Height * 0.9f) / (maxAltitude - minAltitude);
+                            float pixelsPerAltitude = (this.Height * 0.9f) / (maxAltitude - minAltitude);
                             // A flat route would divide by zero; its profile lies on the bottom.
                             if (maxAltitude == minAltitude)
                             {
-                                offset2 = 0;
+                                pixelsPerAltitude = 0;
                             }
 
                             // The first and last points sit on the bottom edge so FillPolygon
@@ -245,7 +245,7 @@ namespace Ixtezo.Sycle
                                 // x uses the summed segment distance, not mTotalDistance, so the
                                 // profile always ends at the right edge.
                                 float xa = (float) (this.Width / distance2 * distance3);
-                                this.mElevation.Add(new PointF(xa, this.Height * 0.95f - (offset2 * (altitude - minAltitude))));
+                                this.mElevation.Add(new PointF(xa, this.Height * 0.95f - (pixelsPerAltitude * (altitude - minAltitude))));
                             }
                             this.mElevation.Add(new PointF(this.Width, this.Height));
                         }
@@ -267,10 +267,10 @@ namespace Ixtezo.Sycle
 
                 this.mElevation.Clear();
                 // Create the ride data chart data
-                float offset2 = (this.Height * 0.9f);
+                float pixelsPerAltitude = (this.Height * 0.9f);
                 if (this.mReRide.mRideDataPoints.Count > 0)
                 {
-                    offset2 = offset2 / (maxAltitude - minAltitude);
+                    pixelsPerAltitude = pixelsPerAltitude / (maxAltitude - minAltitude);
                 }
 
                 this.mElevation.Add(new PointF(0, this.Height));
@@ -278,7 +278,7 @@ namespace Ixtezo.Sycle
                 foreach (ProgressDataPoint rideDataPoint in this.mReRide.mRideDataPoints)
                 {
                     float x = (float) (this.Width / this.mReRide.mTotalDistance * rideDataPoint.Distance);
-                    this.mElevation.Add(new PointF(x, this.Height * 0.95f - (offset2 * (rideDataPoint.Altitude - minAltitude))));
+                    this.mElevation.Add(new PointF(x, this.Height * 0.95f - (pixelsPerAltitude * (rideDataPoint.Altitude - minAltitude))));
                 }
                 this.mElevation.Add(new PointF(this.Width, this.Height));
             }
