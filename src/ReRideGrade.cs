@@ -643,10 +643,10 @@ namespace Ixtezo.Sycle
             {
                 if (e.Button == MouseButtons.Left)
                 {
-                    int indexStart = this.ConvertMouseCoordinateToDataPointIndex(e.Location);
+                    int indexEnd = this.ConvertMouseCoordinateToDataPointIndex(e.Location);
                     if (e.Button == MouseButtons.Left)
                     {
-                        this.mIndexEndTemp = indexStart;
+                        this.mIndexEndTemp = indexEnd;
                     }
                 }
                 this.mShowCursorLocation = true;
