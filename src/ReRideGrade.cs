@@ -138,7 +138,7 @@ namespace Ixtezo.Sycle
                 {
                     // mElapsedTime holds the completion fraction stored by UpdateStats, so each
                     // replayed point lands at the same relative x.
-                    this.UpdateStats2(sycleData, sycleData.mElapsedTime);
+                    this.UpdatePoints(sycleData, sycleData.mElapsedTime);
                 }
             }
         }
@@ -381,7 +381,7 @@ namespace Ixtezo.Sycle
                 this.mSycleData.Add(tmpData);
             }
 
-            this.UpdateStats2(sycleData, percentComplete);
+            this.UpdatePoints(sycleData, percentComplete);
 
             this.mComplete = percentComplete;
             // Clamped so the progress fill and scrolling never pass the chart width.
@@ -416,7 +416,7 @@ namespace Ixtezo.Sycle
         /// from the bottom so the configured maximum reaches half the height. Example: max heart
         /// rate 190, rate 95, height 200 gives y = 150.
         /// </summary>
-        private void UpdateStats2(SycleData sycleData, double percentComplete)
+        private void UpdatePoints(SycleData sycleData, double percentComplete)
         {
             this.mSamples++;
             this.mHeartRateSamples[this.mSamples % SampleSize] = sycleData.mHeartRate;
