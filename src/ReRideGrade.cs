@@ -617,8 +617,8 @@ namespace Ixtezo.Sycle
                     // Position details are looked up at the segment's start distance set by
                     // GetSegment, not at the exact cursor distance.
                     PositionInformation positionInformation = mReRide.GetNextDataPoint(0, this.mCursorDistance);
-                    double latitude = PositionHelper.FromSemiCircleToDegrees((double) positionInformation.mDataPoint.Latitude);
-                    double longitude = PositionHelper.FromSemiCircleToDegrees((double) positionInformation.mDataPoint.Longitude);
+                    double latitude = PositionHelper.FromSemiCircleToDegrees(positionInformation.mDataPoint.Latitude);
+                    double longitude = PositionHelper.FromSemiCircleToDegrees(positionInformation.mDataPoint.Longitude);
                     
                     ShowProfileStatus(mouseLocation, latitude, longitude, positionInformation, segment.Grade);
                 }
@@ -657,8 +657,8 @@ namespace Ixtezo.Sycle
                 if (segment != null)
                 {
                     PositionInformation positionInformation = mReRide.GetNextDataPoint(0, this.mCursorDistance);
-                    double latitude = PositionHelper.FromSemiCircleToDegrees((double) positionInformation.mDataPoint.Latitude);
-                    double longitude = PositionHelper.FromSemiCircleToDegrees((double) positionInformation.mDataPoint.Longitude);
+                    double latitude = PositionHelper.FromSemiCircleToDegrees(positionInformation.mDataPoint.Latitude);
+                    double longitude = PositionHelper.FromSemiCircleToDegrees(positionInformation.mDataPoint.Longitude);
                     PointLatLng pi = new PointLatLng(latitude, longitude);
                     this.mReRide.mMapControl.IndicatePosition(pi);
 
