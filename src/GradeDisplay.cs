@@ -266,10 +266,10 @@ namespace Ixtezo.Sycle
 
         void UpdateSegmentDistance()
         {
-            double mDistance;
+            double riddenDistance;
             lock (this.mCurrentCycleData)
             {
-                mDistance = this.mCurrentCycleData.mDistance;
+                riddenDistance = this.mCurrentCycleData.mDistance;
             }
 
             lock (this.mGradeSegments)
@@ -282,9 +282,9 @@ namespace Ixtezo.Sycle
                     // distance. With segments of 1000 and 2000 and a ridden distance of 1500,
                     // remaining is 1500 and elapsed is 500. Past the end of the course nothing is
                     // found and both values stay as they were.
-                    if (totalDistance > mDistance)
+                    if (totalDistance > riddenDistance)
                     {
-                        this.mRemainingSegmentDistance = (int)(totalDistance - mDistance);
+                        this.mRemainingSegmentDistance = (int)(totalDistance - riddenDistance);
                         this.mElapsedSegmentDistance = (int)(gradeSegment.Distance - this.mRemainingSegmentDistance);
                         return;
                     }
@@ -298,21 +298,20 @@ namespace Ixtezo.Sycle
         /// </summary>
         protected override void UpdatePoints(SycleData sycleData)
         {
-            // Each trace is scaled so that a value of 100 reaches half the drawing height. Heart
-            // rate uses mphPixels and power uses bpmPixels, but all three are equal.
-            int bpmPixels = (int)((ControlHeight / 2));
-            int rpmPixels = (int)((ControlHeight / 2));
-            int mphPixels = (int)((ControlHeight / 2));
+            // Each trace is scaled so that a value of 100 reaches half the drawing height.
+            int bpmPixels = ControlHeight / 2;
+            int rpmPixels = ControlHeight / 2;
+            int powerPixels = ControlHeight / 2;
 
             mSamples++;
-            mHeartRateSamples[mSamples % 2] = sycleData.mHeartRate;
-            mCadenceSamples[mSamples % 2] = sycleData.mCadence;
-            mPowerSamples[mSamples % 2] = (float)sycleData.mPowerPercentOfFtp;
+            mHeartRateSamples[mSamples % SampleSize] = sycleData.mHeartRate;
+            mCadenceSamples[mSamples % SampleSize] = sycleData.mCadence;
+            mPowerSamples[mSamples % SampleSize] = (float)sycleData.mPowerPercentOfFtp;
             float heartRate = 0;
             float cadence = 0;
             double power = 0;
 
-            for (int i = 0; i < 2; i++)
+            for (int i = 0; i < SampleSize; i++)
             {
                 heartRate += mHeartRateSamples[i];
                 cadence += mCadenceSamples[i];
@@ -321,20 +320,20 @@ namespace Ixtezo.Sycle
 
             // Until a second sample arrives, the sum holds only one real value, so it is divided
             // by the sample count instead of 2.
-            heartRate /= mSamples < 2 ? mSamples : 2;
-            cadence /= mSamples < 2 ? mSamples : 2;
-            power /= mSamples < 2 ? mSamples : 2;
+            heartRate /= mSamples < SampleSize ? mSamples : SampleSize;
+            cadence /= mSamples < SampleSize ? mSamples : SampleSize;
+            power /= mSamples < SampleSize ? mSamples : SampleSize;
 
             lock (this.mSycleData)
             {
                 // The x position uses the same distance-to-pixel ratio as the segment widths, so
                 // the traces line up with the profile.
                 float xValue = (float)(this.mTotalSegmentWidth / this.mTotalDistance * sycleData.mDistance);
-                this.mHeartRatePoints.Add(new PointF(xValue, this.ControlHeight - mphPixels * heartRate / 100f));
+                this.mHeartRatePoints.Add(new PointF(xValue, this.ControlHeight - bpmPixels * heartRate / 100f));
                 this.mCadencePoints.Add(new PointF(xValue, this.ControlHeight - rpmPixels * cadence / 100f));
                 // Speed is not averaged. It is scaled so that 100 reaches the full drawing height.
                 this.mSpeedPoints.Add(new PointF(xValue, this.ControlHeight - (float)(sycleData.mSpeed * (ControlHeight / 100f))));
-                this.mPowerPoints.Add(new PointF(xValue, (float)(this.ControlHeight - bpmPixels * power / 100d)));
+                this.mPowerPoints.Add(new PointF(xValue, (float)(this.ControlHeight - powerPixels * power / 100d)));
             }
         }
 
@@ -357,20 +356,20 @@ namespace Ixtezo.Sycle
             try
             {
                 document.Load(fileName);
-                XmlNode cadnet = document.SelectSingleNode("Sycle.Training");
+                XmlNode root = document.SelectSingleNode("Sycle.Training");
                 Version fileVersion = new Version();
                 // If the version attribute is missing or unreadable, the version stays at 0.0 and
                 // is handled as the oldest format.
                 try
                 {
-                    fileVersion = Version.Parse(cadnet.Attributes["version"].Value);
+                    fileVersion = Version.Parse(root.Attributes["version"].Value);
                 }
                 catch (Exception)
                 {
                 }
 
-                cadnet = cadnet.SelectSingleNode("GradeSegments");
-                foreach (XmlNode gradeSegment in cadnet.SelectNodes("GradeSegment"))
+                root = root.SelectSingleNode("GradeSegments");
+                foreach (XmlNode gradeSegment in root.SelectNodes("GradeSegment"))
                 {
                     float grade = float.Parse(gradeSegment.Attributes["grade"].Value);
                     float distance = float.Parse(gradeSegment.Attributes["distance"].Value);
@@ -427,15 +426,15 @@ namespace Ixtezo.Sycle
 
             // This is the vertical centre of the grade chart band below the control area. Zero
             // grade is drawn there.
-            float controlHeight = (ControlHeight + this.Height) / 2;
+            float zeroLine = (ControlHeight + this.Height) / 2;
             // The largest grade uses 80% of the band in either direction. For example, a band of
             // 200 pixels and a 10% maximum gives 8 pixels per percent.
-            float ratio_vertical_to_grade = (Height - ControlHeight) * 0.8F / (maxGrade * 2);
+            float pixelsPerGrade = (Height - ControlHeight) * 0.8F / (maxGrade * 2);
             // When every grade is 0, the ratio divides by zero and becomes infinity. A ratio of 1
             // is used instead so the line stays on the centre.
-            if (float.IsInfinity(ratio_vertical_to_grade))
+            if (float.IsInfinity(pixelsPerGrade))
             {
-                ratio_vertical_to_grade = 1;
+                pixelsPerGrade = 1;
             }
                 
             float distance = 0;
@@ -448,9 +447,9 @@ namespace Ixtezo.Sycle
                 float xValue = (float)(this.mTotalSegmentWidth / this.mTotalDistance * distance);
                 distance += gradeSegment.Distance;
 
-                this.mGrade.Add(new PointF(xValue, controlHeight - (ratio_vertical_to_grade * gradeSegment.Grade)));
+                this.mGrade.Add(new PointF(xValue, zeroLine - (pixelsPerGrade * gradeSegment.Grade)));
                 xValue = (float)(this.mTotalSegmentWidth / this.mTotalDistance * distance);
-                this.mGrade.Add(new PointF(xValue, controlHeight - (ratio_vertical_to_grade * gradeSegment.Grade)));
+                this.mGrade.Add(new PointF(xValue, zeroLine - (pixelsPerGrade * gradeSegment.Grade)));
             }
         }
 
@@ -477,22 +476,22 @@ namespace Ixtezo.Sycle
             xmlAttribute.Value = "1.0";
             parentNode.Attributes.Append(xmlAttribute);
             document.AppendChild(parentNode);
-            XmlNode cadnetsNode = document.CreateElement("GradeSegments");
-            parentNode.AppendChild(cadnetsNode);
+            XmlNode gradeSegmentsNode = document.CreateElement("GradeSegments");
+            parentNode.AppendChild(gradeSegmentsNode);
 
             foreach (GradeSegment gradeSegment in this.mGradeSegments)
             {
-                XmlNode cadnetNode = document.CreateElement("GradeSegment");
-                cadnetsNode.AppendChild(cadnetNode);
+                XmlNode gradeSegmentNode = document.CreateElement("GradeSegment");
+                gradeSegmentsNode.AppendChild(gradeSegmentNode);
                 xmlAttribute = document.CreateAttribute("distance");
                 // String.Format uses the current culture, and float.Parse in LoadFile also uses
                 // the current culture. Files therefore load back correctly only under a culture
                 // with the same decimal separator.
                 xmlAttribute.Value = String.Format("{0:0.000}", gradeSegment.Distance);
-                cadnetNode.Attributes.Append(xmlAttribute);
+                gradeSegmentNode.Attributes.Append(xmlAttribute);
                 xmlAttribute = document.CreateAttribute("grade");
                 xmlAttribute.Value = String.Format("{0:0.0}", gradeSegment.Grade);
-                cadnetNode.Attributes.Append(xmlAttribute);
+                gradeSegmentNode.Attributes.Append(xmlAttribute);
             }
 
             document.Save(fileName);
@@ -602,7 +601,7 @@ namespace Ixtezo.Sycle
             dc.TextRenderingHint = TextRenderingHint.AntiAlias;
 
             int statusIndex = 0;
-            int rightStatusIndex = 0;
+            int leftStatusIndex = 0;
             Bitmap im = null;
 
 
@@ -667,25 +666,25 @@ namespace Ixtezo.Sycle
 
             // The left column starts at row 1, leaving row 0 free for the file name or segment
             // description.
-            rightStatusIndex++;
+            leftStatusIndex++;
             text = String.Format("{0:0.00}", UserConfiguration.Elevation(cycleDataCopy.mElevationGain));
             sizef = dc.MeasureString(text, Ui.mStatusDisplayFont);
-            dc.DrawString(text, Ui.mStatusDisplayFont, Ui.mElevationBrush, new Point(0, Ui.mStatusDisplayFont.Height * rightStatusIndex));
+            dc.DrawString(text, Ui.mStatusDisplayFont, Ui.mElevationBrush, new Point(0, Ui.mStatusDisplayFont.Height * leftStatusIndex));
 
             im.Dispose();
             im = Properties.Resources.Grade;
             im.MakeTransparent(im.GetPixel(0, 0));
-            dc.DrawImage(im, new Point((int)sizef.Width, Ui.mStatusDisplayFont.Height * rightStatusIndex));
+            dc.DrawImage(im, new Point((int)sizef.Width, Ui.mStatusDisplayFont.Height * leftStatusIndex));
 
-            rightStatusIndex++;
+            leftStatusIndex++;
             text = Utils.FormatTime((int)cycleDataCopy.mElapsedTime);
             sizef = dc.MeasureString(text, Ui.mStatusDisplayFont);
-            dc.DrawString(text, Ui.mStatusDisplayFont, Ui.mElapsedTimeBrush, new Point(0, Ui.mStatusDisplayFont.Height * rightStatusIndex));
+            dc.DrawString(text, Ui.mStatusDisplayFont, Ui.mElapsedTimeBrush, new Point(0, Ui.mStatusDisplayFont.Height * leftStatusIndex));
 
             im.Dispose();
             im = Properties.Resources.Clock;
             im.MakeTransparent(im.GetPixel(0, 0));
-            dc.DrawImage(im, new Point((int)sizef.Width, Ui.mStatusDisplayFont.Height * rightStatusIndex));
+            dc.DrawImage(im, new Point((int)sizef.Width, Ui.mStatusDisplayFont.Height * leftStatusIndex));
             im.Dispose();
         }
 
@@ -709,7 +708,7 @@ namespace Ixtezo.Sycle
             // to its left, and remaining values are drawn starting at it.
             int xValue = (int)(this.Width / this.mTotalDistance * this.mSycleData[this.mSycleData.Count - 1].mDistance);
 
-            string text = FormatDistance(UserConfiguration.Distance(this.mTotalDistance - cycleDataCopy.mDistance)) + "";
+            string text = FormatDistance(UserConfiguration.Distance(this.mTotalDistance - cycleDataCopy.mDistance));
 
             SizeF sizef = dc.MeasureString(text, Ui.mStatusDisplayFont);
             RectangleF rectf = new RectangleF(xValue, Ui.mStatusDisplayFont.Height * 5, sizef.Width, sizef.Height);
@@ -721,18 +720,18 @@ namespace Ixtezo.Sycle
 			format.Alignment = StringAlignment.Far;
             dc.DrawString(text, Ui.mStatusDisplayFont, Ui.mTrainingDistanceBrush, rectf, format);
 
-            text = FormatDistance(UserConfiguration.Distance(cycleDataCopy.mDistance)) + "";
+            text = FormatDistance(UserConfiguration.Distance(cycleDataCopy.mDistance));
             sizef = dc.MeasureString(text, Ui.mStatusDisplayFont);
             dc.DrawString(text, Ui.mStatusDisplayFont, Ui.mTrainingDistanceBrush, new Point((int)(xValue - sizef.Width), Ui.mStatusDisplayFont.Height * 5));
 
-            text = FormatDistance(UserConfiguration.Distance(this.mRemainingSegmentDistance)) + "";
+            text = FormatDistance(UserConfiguration.Distance(this.mRemainingSegmentDistance));
             sizef = dc.MeasureString(text, Ui.mStatusDisplayFont);
             this.mRemainingDistanceWidth = this.mRemainingDistanceWidth > (int)sizef.Width ? this.mRemainingDistanceWidth : (int)sizef.Width;
 
             rectf.Y = Ui.mStatusDisplayFont.Height * 6;
             dc.DrawString(text, Ui.mStatusDisplayFont, Ui.mIntervalTimeBrush, rectf, format);
 
-            text = FormatDistance(UserConfiguration.Distance(this.mElapsedSegmentDistance)) + "";
+            text = FormatDistance(UserConfiguration.Distance(this.mElapsedSegmentDistance));
             sizef = dc.MeasureString(text, Ui.mStatusDisplayFont);
             dc.DrawString(text, Ui.mStatusDisplayFont, Ui.mIntervalTimeBrush, new Point((int)(xValue - sizef.Width), Ui.mStatusDisplayFont.Height * 6));
             format.Dispose();
@@ -784,16 +783,15 @@ namespace Ixtezo.Sycle
             // line is drawn at the pointer's x position.
             GradeSegment tempsegment = (GradeSegment) GetSegment(e.Location);
 
-            string segmentDiscription = String.Empty;
+            string segmentDescription = String.Empty;
             if (tempsegment != null)
             {
                 this.mShowCursorLocation = true;
                 this.mCursorLocation = e.Location.X;
-                double distance = tempsegment.Distance;
-                segmentDiscription = String.Format("Grade: {0:0.000}%, Distance: {1:0.000} {2}", tempsegment.Grade, UserConfiguration.Distance(distance), UserConfiguration.DistanceUnits);
-                if (segmentDiscription != this.mSegmentDescription)
+                segmentDescription = String.Format("Grade: {0:0.000}%, Distance: {1:0.000} {2}", tempsegment.Grade, UserConfiguration.Distance(tempsegment.Distance), UserConfiguration.DistanceUnits);
+                if (segmentDescription != this.mSegmentDescription)
                 {
-                    this.mSegmentDescription = segmentDiscription;
+                    this.mSegmentDescription = segmentDescription;
                 }
                 this.Refresh();
             }
@@ -814,18 +812,17 @@ namespace Ixtezo.Sycle
 
                 if (tempsegment != null)
                 {
-                    double distance = tempsegment.Distance;
-                    segmentDiscription = String.Format("Grade: {0:0.000}%, Distance: {1:0.000} {2}", tempsegment.Grade, UserConfiguration.Distance(distance), UserConfiguration.DistanceUnits);
-                    if (segmentDiscription != this.mSegmentDescription)
+                    segmentDescription = String.Format("Grade: {0:0.000}%, Distance: {1:0.000} {2}", tempsegment.Grade, UserConfiguration.Distance(tempsegment.Distance), UserConfiguration.DistanceUnits);
+                    if (segmentDescription != this.mSegmentDescription)
                     {
-                        this.mSegmentDescription = segmentDiscription;
+                        this.mSegmentDescription = segmentDescription;
                     }
                 }
                 else
                 {
-                    if (segmentDiscription != this.mSegmentDescription)
+                    if (segmentDescription != this.mSegmentDescription)
                     {
-                        this.mSegmentDescription = segmentDiscription;
+                        this.mSegmentDescription = segmentDescription;
                     }
                 }
 
@@ -847,9 +844,9 @@ namespace Ixtezo.Sycle
 
             string segmentTitle = e.Data.GetData(DataFormats.Text).ToString();
             SegmentButton.SegmentType segmentType = (SegmentButton.SegmentType)Enum.Parse(typeof(SegmentButton.SegmentType), segmentTitle, false);
-            SegmentEditor segmentEditior = new SegmentEditor(segmentType, null, mTrainingType);
+            SegmentEditor segmentEditor = new SegmentEditor(segmentType, null, mTrainingType);
 
-            if (segmentEditior.ShowDialog() == DialogResult.OK)
+            if (segmentEditor.ShowDialog() == DialogResult.OK)
             {
                 switch (segmentType)
                 {
@@ -858,7 +855,7 @@ namespace Ixtezo.Sycle
                     case SegmentButton.SegmentType.Decend:
                         // Distance from the editor is converted from the user's units to
                         // kilometres and then to metres, the unit segments hold in memory.
-                        mouseClickSegment = GradeSegment.Create(segmentEditior.mGradeParameters.mGrade, (float)(UserConfiguration.FromSelectedUnitsToToKilometers(segmentEditior.mGradeParameters.mDistance) * 1000));
+                        mouseClickSegment = GradeSegment.Create(segmentEditor.mGradeParameters.mGrade, (float)(UserConfiguration.FromSelectedUnitsToToKilometers(segmentEditor.mGradeParameters.mDistance) * 1000));
                         if (this.mLeftSegment == null && this.mRightSegment == null)
                         {
                             this.AddGradeSegment(mouseClickSegment);
@@ -874,10 +871,10 @@ namespace Ixtezo.Sycle
                         break;
                     case SegmentButton.SegmentType.GradualGradeUp:
                     case SegmentButton.SegmentType.GradualGradeDn:
-                        float startgrade = segmentEditior.mGradualGradeParameters.mStartGrade;
-                        float endgrade = segmentEditior.mGradualGradeParameters.mEndGrade;
-                        int segments = segmentEditior.mGradualGradeParameters.mNumberOfSegments;
-                        float segmentlength = (float)UserConfiguration.FromSelectedUnitsToToKilometers(segmentEditior.mGradualGradeParameters.mSegmentLength) / segments * 1000;
+                        float startgrade = segmentEditor.mGradualGradeParameters.mStartGrade;
+                        float endgrade = segmentEditor.mGradualGradeParameters.mEndGrade;
+                        int segments = segmentEditor.mGradualGradeParameters.mNumberOfSegments;
+                        float segmentlength = (float)UserConfiguration.FromSelectedUnitsToToKilometers(segmentEditor.mGradualGradeParameters.mSegmentLength) / segments * 1000;
                         // The grades step evenly from start to end inclusive. Going from 2 to 8 in
                         // 4 segments gives 2, 4, 6 and 8. A count of 1 divides by zero here.
                         float gradestep = (endgrade - startgrade) / (segments - 1);

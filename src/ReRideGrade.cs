@@ -138,7 +138,7 @@ namespace Ixtezo.Sycle
                 {
                     // mElapsedTime holds the completion fraction stored by UpdateStats, so each
                     // replayed point lands at the same relative x.
-                    this.UpdateStats2(sycleData, sycleData.mElapsedTime);
+                    this.UpdatePoints(sycleData, sycleData.mElapsedTime);
                 }
             }
         }
@@ -170,7 +170,7 @@ namespace Ixtezo.Sycle
 
             // Calculate the mapping
             float offset = this.Height / 2;
-            float pixelsPerGrade = ((float) this.Height * 0.8f) / maxGrade / 2;
+            float pixelsPerGrade = (this.Height * 0.8f) / maxGrade / 2;
             // All-zero grades make maxGrade 0 and the division infinite; 1 px per percent is used
             // instead.
             if (float.IsInfinity(pixelsPerGrade))
@@ -223,11 +223,11 @@ namespace Ixtezo.Sycle
                         double distance3 = 0;
                         {
                             // Create the ride data chart data
-                            float offset2 = ((float) this.Height * 0.9f) / (maxAltitude - minAltitude);
+                            float pixelsPerAltitude = (this.Height * 0.9f) / (maxAltitude - minAltitude);
                             // A flat route would divide by zero; its profile lies on the bottom.
                             if (maxAltitude == minAltitude)
                             {
-                                offset2 = 0;
+                                pixelsPerAltitude = 0;
                             }
 
                             // The first and last points sit on the bottom edge so FillPolygon
@@ -245,7 +245,7 @@ namespace Ixtezo.Sycle
                                 // x uses the summed segment distance, not mTotalDistance, so the
                                 // profile always ends at the right edge.
                                 float xa = (float) (this.Width / distance2 * distance3);
-                                this.mElevation.Add(new PointF(xa, (float) this.Height * 0.95f - (offset2 * (altitude - minAltitude))));
+                                this.mElevation.Add(new PointF(xa, this.Height * 0.95f - (pixelsPerAltitude * (altitude - minAltitude))));
                             }
                             this.mElevation.Add(new PointF(this.Width, this.Height));
                         }
@@ -267,10 +267,10 @@ namespace Ixtezo.Sycle
 
                 this.mElevation.Clear();
                 // Create the ride data chart data
-                float offset2 = ((float) this.Height * 0.9f);
+                float pixelsPerAltitude = (this.Height * 0.9f);
                 if (this.mReRide.mRideDataPoints.Count > 0)
                 {
-                    offset2 = offset2 / (maxAltitude - minAltitude);
+                    pixelsPerAltitude = pixelsPerAltitude / (maxAltitude - minAltitude);
                 }
 
                 this.mElevation.Add(new PointF(0, this.Height));
@@ -278,7 +278,7 @@ namespace Ixtezo.Sycle
                 foreach (ProgressDataPoint rideDataPoint in this.mReRide.mRideDataPoints)
                 {
                     float x = (float) (this.Width / this.mReRide.mTotalDistance * rideDataPoint.Distance);
-                    this.mElevation.Add(new PointF(x, (float) this.Height * 0.95f - (offset2 * (rideDataPoint.Altitude - minAltitude))));
+                    this.mElevation.Add(new PointF(x, this.Height * 0.95f - (pixelsPerAltitude * (rideDataPoint.Altitude - minAltitude))));
                 }
                 this.mElevation.Add(new PointF(this.Width, this.Height));
             }
@@ -381,7 +381,7 @@ namespace Ixtezo.Sycle
                 this.mSycleData.Add(tmpData);
             }
 
-            this.UpdateStats2(sycleData, percentComplete);
+            this.UpdatePoints(sycleData, percentComplete);
 
             this.mComplete = percentComplete;
             // Clamped so the progress fill and scrolling never pass the chart width.
@@ -416,7 +416,7 @@ namespace Ixtezo.Sycle
         /// from the bottom so the configured maximum reaches half the height. Example: max heart
         /// rate 190, rate 95, height 200 gives y = 150.
         /// </summary>
-        private void UpdateStats2(SycleData sycleData, double percentComplete)
+        private void UpdatePoints(SycleData sycleData, double percentComplete)
         {
             this.mSamples++;
             this.mHeartRateSamples[this.mSamples % SampleSize] = sycleData.mHeartRate;
@@ -445,31 +445,31 @@ namespace Ixtezo.Sycle
             UserConfiguration uc = UserConfiguration.GetConfiguration();
             // Max heart rate is half that of the vertical screen estate
             float value = averageHeartRate / (2 * uc.mMaxHeartRate);
-            float y = ((float) this.Height) * value;
+            float y = this.Height * value;
             y = this.Height - y;
             this.mHeartRatePoints.Add(new PointF(x, y));
 
             // A heart rr interval of 1150 fills the vertical screen estate
             value = averageHeartRRInterval / 1150.0f;
-            y = ((float) this.Height) * value;
+            y = this.Height * value;
             y = this.Height - y;
             this.mHeartRRIntervalPoints.Add(new PointF(x, y));
 
             // Max cadence is half that of the vertical screen estate
             value = averageCadence / (2 * uc.mMaxCadence);
-            y = ((float) this.Height) * value;
+            y = this.Height * value;
             y = this.Height - y;
             this.mCadencePoints.Add(new PointF(x, y));
 
             // Max speed is half that of the vertical screen estate
             value = (float) speed / (2 * uc.mMaxSpeed);
-            y = ((float) this.Height) * value;
+            y = this.Height * value;
             y = this.Height - y;
             this.mSpeedPoints.Add(new PointF(x, y));
 
             // Max power is half that of the vertical screen estate
             value = (float) averagePower / (2 * uc.mFtp);
-            y = ((float) this.Height) * value;
+            y = this.Height * value;
             y = this.Height - y;
             this.mPowerPoints.Add(new PointF(x, y));
         }
@@ -617,8 +617,8 @@ namespace Ixtezo.Sycle
                     // Position details are looked up at the segment's start distance set by
                     // GetSegment, not at the exact cursor distance.
                     PositionInformation positionInformation = mReRide.GetNextDataPoint(0, this.mCursorDistance);
-                    double latitude = PositionHelper.FromSemiCircleToDegrees((double) positionInformation.mDataPoint.Latitude);
-                    double longitude = PositionHelper.FromSemiCircleToDegrees((double) positionInformation.mDataPoint.Longitude);
+                    double latitude = PositionHelper.FromSemiCircleToDegrees(positionInformation.mDataPoint.Latitude);
+                    double longitude = PositionHelper.FromSemiCircleToDegrees(positionInformation.mDataPoint.Longitude);
                     
                     ShowProfileStatus(mouseLocation, latitude, longitude, positionInformation, segment.Grade);
                 }
@@ -643,10 +643,10 @@ namespace Ixtezo.Sycle
             {
                 if (e.Button == MouseButtons.Left)
                 {
-                    int indexStart = this.ConvertMouseCoordinateToDataPointIndex(e.Location);
+                    int indexEnd = this.ConvertMouseCoordinateToDataPointIndex(e.Location);
                     if (e.Button == MouseButtons.Left)
                     {
-                        this.mIndexEndTemp = indexStart;
+                        this.mIndexEndTemp = indexEnd;
                     }
                 }
                 this.mShowCursorLocation = true;
@@ -657,8 +657,8 @@ namespace Ixtezo.Sycle
                 if (segment != null)
                 {
                     PositionInformation positionInformation = mReRide.GetNextDataPoint(0, this.mCursorDistance);
-                    double latitude = PositionHelper.FromSemiCircleToDegrees((double) positionInformation.mDataPoint.Latitude);
-                    double longitude = PositionHelper.FromSemiCircleToDegrees((double) positionInformation.mDataPoint.Longitude);
+                    double latitude = PositionHelper.FromSemiCircleToDegrees(positionInformation.mDataPoint.Latitude);
+                    double longitude = PositionHelper.FromSemiCircleToDegrees(positionInformation.mDataPoint.Longitude);
                     PointLatLng pi = new PointLatLng(latitude, longitude);
                     this.mReRide.mMapControl.IndicatePosition(pi);
 
