@@ -855,7 +855,7 @@ namespace Ixtezo.Sycle
                     case SegmentButton.SegmentType.Decend:
                         // Distance from the editor is converted from the user's units to
                         // kilometres and then to metres, the unit segments hold in memory.
-                        mouseClickSegment = GradeSegment.Create(segmentEditor.mGradeParameters.mGrade, (float)(UserConfiguration.FromSelectedUnitsToToKilometers(segmentEditor.mGradeParameters.mDistance) * 1000));
+                        mouseClickSegment = GradeSegment.Create(segmentEditor.mGradeParameters.mGrade, (float)(UserConfiguration.FromSelectedUnitsToKilometers(segmentEditor.mGradeParameters.mDistance) * 1000));
                         if (this.mLeftSegment == null && this.mRightSegment == null)
                         {
                             this.AddGradeSegment(mouseClickSegment);
@@ -874,7 +874,7 @@ namespace Ixtezo.Sycle
                         float startgrade = segmentEditor.mGradualGradeParameters.mStartGrade;
                         float endgrade = segmentEditor.mGradualGradeParameters.mEndGrade;
                         int segments = segmentEditor.mGradualGradeParameters.mNumberOfSegments;
-                        float segmentlength = (float)UserConfiguration.FromSelectedUnitsToToKilometers(segmentEditor.mGradualGradeParameters.mSegmentLength) / segments * 1000;
+                        float segmentlength = (float)UserConfiguration.FromSelectedUnitsToKilometers(segmentEditor.mGradualGradeParameters.mSegmentLength) / segments * 1000;
                         // The grades step evenly from start to end inclusive. Going from 2 to 8 in
                         // 4 segments gives 2, 4, 6 and 8. A count of 1 divides by zero here.
                         float gradestep = (endgrade - startgrade) / (segments - 1);
@@ -982,7 +982,7 @@ namespace Ixtezo.Sycle
                     if (editor.ShowDialog() == DialogResult.OK)
                     {
                         gradeSegment.Grade = editor.mGradeParameters.mGrade;
-                        gradeSegment.Distance = (float)(UserConfiguration.FromSelectedUnitsToToKilometers(editor.mGradeParameters.mDistance) * 1000);
+                        gradeSegment.Distance = (float)(UserConfiguration.FromSelectedUnitsToKilometers(editor.mGradeParameters.mDistance) * 1000);
                         this.UpdateElevations();
                         this.UpdateMaximumElevation();
                         this.CalculateTotalElevationGain();

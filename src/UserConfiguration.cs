@@ -225,7 +225,7 @@ namespace Ixtezo.Sycle
         /// Returns kilometers unchanged in metric mode, otherwise treats the input as miles; 10
         /// miles gives about 16.09 km.
         /// </summary>
-        internal static double FromSelectedUnitsToToKilometers(double distance)
+        internal static double FromSelectedUnitsToKilometers(double distance)
         {
             if (mMetric) {
                 return distance;
