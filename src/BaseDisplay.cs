@@ -69,11 +69,11 @@ namespace Ixtezo.Sycle
             mStatusRectangle = new Rectangle(0, 0, 0, 0);
             mHeartRatePoints = new List<PointF>();
             mHeartRRIntervalPoints = new List<PointF>();
-            mMaxHeartRatePoints = new PointF[SampleSize];
+            mMaxHeartRatePoints = new PointF[2];
             mCadencePoints = new List<PointF>();
             mSpeedPoints = new List<PointF>();
             mPowerPoints = new List<PointF>();
-            mFtpPowerPoints = new PointF[SampleSize];
+            mFtpPowerPoints = new PointF[2];
         }
 
         protected override void OnLoad(EventArgs e)
