@@ -714,9 +714,9 @@ namespace Ixtezo.Sycle
 				this.mTargetOffset = -100;
 			}
 
-			if (this.mTargetOffset > mInitialThreshold)
+			if (this.mTargetOffset > 100)
 			{
-				this.mTargetOffset = mInitialThreshold;
+				this.mTargetOffset = 100;
 			}
 		}
 
